@@ -5,7 +5,7 @@ namespace SpectrumAnalyzerControl
 {
     public partial class DevDlg : Form
     {
-        public DevDlg(SA_Display spectrumPanel,TelnoZa SA,SAMainWnd mainWnd)
+        public DevDlg(SA_Display spectrumPanel,GarverenSpectrumAnalyzer SA,SAMainWnd mainWnd)
         {
             // Must run first: it creates the grids the SelectedObject assignments below use.
             InitializeComponent();

@@ -11,7 +11,7 @@ namespace SpectrumAnalyzerControl
     public partial class FWUpgradeDialog : Form
     {
         private Thread _thread;
-        private SafSpectrumAnalyzer SA;
+        private GarverenSpectrumAnalyzer SA;
         /// <summary>
         /// This counts 100 ms steps plus extra increments, not wall-clock time. A closed port adds
         /// 1100 per pass, so the budget drains in about 37 passes, roughly 3.7 s.
@@ -23,7 +23,7 @@ namespace SpectrumAnalyzerControl
         /// </summary>
         /// <param name="files">A list of available firmware versions</param>
         /// <param name="sa">The reference of current SA</param>
-        public FWUpgradeDialog(List<string> files, SafSpectrumAnalyzer sa)
+        public FWUpgradeDialog(List<string> files, GarverenSpectrumAnalyzer sa)
         {
             InitializeComponent();
             _lbFiles.Items.AddRange(files.ToArray());
@@ -129,20 +129,20 @@ namespace SpectrumAnalyzerControl
                 string str = SA.Port.ReadExisting();
                 if (str.Length > 0)
                 {
-                    SafSpectrumAnalyzer.log("readable port", false);
+                    GarverenSpectrumAnalyzer.log("readable port", false);
                     if (str.Contains("==|"))
                     {
                         startCounting = true;
-                        SafSpectrumAnalyzer.log("counting points", false);
+                        GarverenSpectrumAnalyzer.log("counting points", false);
                     }
                     if (startCounting)
                     {
                         string[] lines = str.Split(new char[] { '\r', '\n' });
-                        SafSpectrumAnalyzer.log("lines length - " + lines.Length, false);
+                        GarverenSpectrumAnalyzer.log("lines length - " + lines.Length, false);
                         Console.Write(lines);
                         foreach (string line in lines)
                         {
-                            SafSpectrumAnalyzer.log(line, false);
+                            GarverenSpectrumAnalyzer.log(line, false);
                             // get dot count from lines that begin with '.'
                             if (line.Trim().Length > 0 && line[0] == '.')
                             {
@@ -163,7 +163,7 @@ namespace SpectrumAnalyzerControl
                     // break if required amount of dots received
                     if (dotCount >= requiredDotCount)
                     {
-                        SafSpectrumAnalyzer.log("breaking after" + dotCount + " out of 20 timer :" + timer, false);
+                        GarverenSpectrumAnalyzer.log("breaking after" + dotCount + " out of 20 timer :" + timer, false);
                         break;
                     }
                 }

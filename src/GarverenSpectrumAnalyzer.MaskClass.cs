@@ -558,7 +558,7 @@ namespace SpectrumAnalyzerControl
                 if (points.Count > 0)
                 {
                     if (SA.Family == SpectrumFamily.Sub3.ToString())
-                        refLine = new SCRefLine(name, relative, points.ToArray(), max, file, (int)SA.FrequencyStep, SC_Device.SC_0_3_3);
+                        refLine = new SCRefLine(name, relative, points.ToArray(), max, filePath, (int)SA.FrequencyStep, SC_Device.SC_0_3_3);
                     else if (SA.Family == SpectrumFamily.V2.ToString())
                     {
                         SC_Device dev;
@@ -566,10 +566,10 @@ namespace SpectrumAnalyzerControl
                         int mx = Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]);
                         dev = mn >= 24000000 && mx <= 43000000 ? SC_Device.SC_24_43_V2 : mn >= 5925000 && mx <= 20000000 ? SC_Device.SC_6_20_V2 : mn >= 2000000 && mx <= 8000000 ? SC_Device.SC_2_8_V2 : SC_Device.SC_0_8_V2;
 
-                        refLine = new SCRefLine(name, relative, points.ToArray(), max, file, (int)SA.FrequencyStep, dev);
+                        refLine = new SCRefLine(name, relative, points.ToArray(), max, filePath, (int)SA.FrequencyStep, dev);
                     }
                     else
-                        refLine = new SCRefLine(name, relative, points.ToArray(), max, file, GarverenSpectrumAnalyzer.GetFreqStep(points[0].X), SA.CurrentDevice);
+                        refLine = new SCRefLine(name, relative, points.ToArray(), max, filePath, GarverenSpectrumAnalyzer.GetFreqStep(points[0].X), SA.CurrentDevice);
                 }
                 else
                     throw new Exception("Invalid file format!");

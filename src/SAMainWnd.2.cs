@@ -1,6 +1,4 @@
-using AFLibrary;
 using SpectrumAnalyzerControl.Properties;
-using SpectrumAnalyzerControl.SA_Panel;
 using System;
 using System.Data;
 using System.Diagnostics;

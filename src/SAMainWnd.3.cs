@@ -5,8 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
 using System.IO.Ports;
-using Measure;
-using AnalyzerSettings;
 using System.Xml.Serialization;
 using System.Net.NetworkInformation;
 using Microsoft.Win32;
@@ -393,9 +391,9 @@ namespace SpectrumAnalyzerControl
                             catch { }
 
                             setDefaultGuiState();
-                            // After reconnecting, the GUI and all 5 markers are reset, because the
+                            // After reconnecting, the GUI and all markers are reset, because the
                             // new device can have a different range.
-                            _spectrumPanel.resetMarkers(5);
+                            _spectrumPanel.resetMarkers(_markerCount);
                         }
                     }
                 }

@@ -5,7 +5,6 @@ namespace SpectrumAnalyzerControl {
 	using System.Drawing;
 	using System.IO;
 	using System.Windows.Forms;
-	using Domain;
     using System.Globalization;
 
 	public partial class SAMainWnd : System.Windows.Forms.Form {
@@ -26,13 +25,9 @@ namespace SpectrumAnalyzerControl {
                 ((SA_Button)_level3Menu[TOOLS_ID][REF_LINE_MENU_ID].Controls[REF_CENTER_ID]).setSelected(false);
 
                 // Enabling with no mask loaded opens the mask picker first; if the operator
-                // cancels, the enable button is deselected again.
+                // closes it without a mask, its "Mask" change deselects the enable button again.
                 if (SA.RefLine == null) {
                     selectMask();
-
-                    if (SA.RefLine == null) {
-                        ((SA_Button)_level3Menu[TOOLS_ID][REF_LINE_MENU_ID].Controls[REF_ENABLE_ID]).setSelected(false);
-                    }
                 }
                 else if (!SA.RefLine.Visible) {
                     // The mask is shown when hidden and hidden when shown; the button is set to
@@ -225,7 +220,7 @@ namespace SpectrumAnalyzerControl {
 
                 site.setFieldValue(ReportObjectField.Device.ToString(), SA.ActiveImport.getDeviceInfoString());
                 // The message array holds the text and what appears to be a display time of 1000.
-                SA.TemporaryMessage = new object[] { TelnoZa.FormatTmpMsg("{0} added to report", key), 1000 };
+                SA.TemporaryMessage = new object[] { GarverenSpectrumAnalyzer.FormatTmpMsg("{0} added to report", key), 1000 };
                 return;
             } else if (btnId == SHOW_REPORT_ID) {
                 if (_report != null) {

@@ -176,7 +176,7 @@ namespace SpectrumAnalyzerControl
                 dev_gain = SA.Gain;
             }            
             
-            if (_spectrumPanel.Markers[0].Type != Marker.NONE)
+            if (_spectrumPanel.Markers[0].Type != Marker.None)
             {
                 markerFreq = _spectrumPanel.Markers[0].LocationOnSpectrum.X;
             }
@@ -511,8 +511,8 @@ namespace SpectrumAnalyzerControl
                 lon = SA.ActiveImport.Longitude;
                 alt = SA.ActiveImport.Altitude;
             }
-            _bitmapImage = _spectrumPanel.getSpectrumImageForFile(_imageTime.ToString(TelnoZa.FORMAT_DATE_TIME), lat, lon, alt);
-            _metafileImage = _spectrumPanel.getSpectrumImageStream(_imageTime.ToString(TelnoZa.FORMAT_DATE_TIME));
+            _bitmapImage = _spectrumPanel.getSpectrumImageForFile(_imageTime.ToString(GarverenSpectrumAnalyzer.FORMAT_DATE_TIME), lat, lon, alt);
+            _metafileImage = _spectrumPanel.getSpectrumImageStream(_imageTime.ToString(GarverenSpectrumAnalyzer.FORMAT_DATE_TIME));
             this.Invoke(new MethodInvoker(delegate()
             {
                 if (_imageSaveProgressDialog != null)
@@ -766,7 +766,7 @@ namespace SpectrumAnalyzerControl
             {
                 return;
             }
-            if (_spectrumPanel.PropertyInEdit >= SAProperty.Marker1 && _spectrumPanel.PropertyInEdit <= SAProperty.Marker1 + (_spectrumPanel.Markers.Count - 1))
+            if (_spectrumPanel.PropertyInEdit >= SAProperty.M1 && _spectrumPanel.PropertyInEdit <= SAProperty.M1 + (_spectrumPanel.Markers.Count - 1))
             {
                 //only the frequency marker can change using slider
                 if (_spectrumPanel.Markers[(int)_spectrumPanel.PropertyInEdit - 1].Type != Marker.FREQ)
@@ -915,7 +915,7 @@ namespace SpectrumAnalyzerControl
                 // Names of 12 or more characters are cut to 12, trailing dots are trimmed, and
                 // "..." is added. For example, "spectrum_capture.scc" becomes "spectrum_cap...".
                 _lImportedFileName.Text = SA.ActiveImport.FileName.Length < 12 ? (SA.ActiveImport.FileName) : (SA.ActiveImport.FileName.Substring(0, 12).TrimEnd('.') + "...");
-                _lImportedFileTime.Text = SA.ActiveImport.SccTime.ToString(TelnoZa.FORMAT_DATE_TIME);
+                _lImportedFileTime.Text = SA.ActiveImport.SccTime.ToString(GarverenSpectrumAnalyzer.FORMAT_DATE_TIME);
             }
             if (SA.ImportedMode)
             {
@@ -972,7 +972,9 @@ namespace SpectrumAnalyzerControl
                 }
 
                 
-                Application.Exit();
+                // Application.Exit raises FormClosing again (ApplicationExitCall); under Mono
+                // exiting once more from there recursed without end.
+                if (e.CloseReason != CloseReason.ApplicationExitCall) Application.Exit();
 
 
         }
@@ -1073,7 +1075,7 @@ namespace SpectrumAnalyzerControl
                         return;
                     }
                 }
-                if (_spectrumPanel.PropertyInEdit >= SAProperty.Marker1 && _spectrumPanel.PropertyInEdit <= SAProperty.Marker1 + (_spectrumPanel.Markers.Count - 1))
+                if (_spectrumPanel.PropertyInEdit >= SAProperty.M1 && _spectrumPanel.PropertyInEdit <= SAProperty.M1 + (_spectrumPanel.Markers.Count - 1))
                 {
                     //only the frequency marker can change using keyboard
                     if (_spectrumPanel.Markers[(int)_spectrumPanel.PropertyInEdit - 1].Type != Marker.FREQ)

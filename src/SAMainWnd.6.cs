@@ -24,7 +24,7 @@ namespace SpectrumAnalyzerControl
 
             // Only reacts while the display reports a property in edit; frequency clicks outside
             // edit and all other display property names change nothing here.
-            if (_spectrumPanel.PropertyInEdit != SA_Display.InputType.NONE && data.PropertyName == SA_Display.FREQ_CLICK_EVENT) // freq. is in edit
+            if (_spectrumPanel.PropertyInEdit != SAProperty.None && data.PropertyName == SA_Display.FREQ_CLICK_EVENT) // freq. is in edit
             {
                 // Main menu button 0 is used as the frequency menu. When it is not already
                 // selected, the other menus are closed so that only it and its level 2 panel stay
@@ -99,7 +99,7 @@ namespace SpectrumAnalyzerControl
 
                 manageResize();
             }
-            else if (_spectrumPanel.PropertyInEdit != SA_Display.InputType.NONE && data.PropertyName.Equals(SA_Display.MARKER_CLICK_EVENT))
+            else if (_spectrumPanel.PropertyInEdit != SAProperty.None && data.PropertyName.Equals(SA_Display.MARKER_CLICK_EVENT))
             { // Marker is in edit
                 // Marker input types are taken to have the marker number as their enum value. For
                 // example, value 3 selects Markers[2], level 2 button 2 and level 3 panel 2.
@@ -593,6 +593,7 @@ namespace SpectrumAnalyzerControl
             DevDlg m_SettingsDlg = new DevDlg(_spectrumPanel, SA, this);
             // Non-modal, and each click opens a new dialog instance.
             m_SettingsDlg.Show();
+            GarverenSpectrumAnalyzer.EventLog.Show();
         }
 
         /// <summary>

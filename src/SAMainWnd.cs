@@ -22,7 +22,7 @@ namespace SpectrumAnalyzerControl
         /// <summary>
         /// The SpectrumAnalyzer object. This is the object we are working on
         /// </summary>
-        public TelnoZa SA;
+        public GarverenSpectrumAnalyzer SA;
 
         /// <summary>
         /// The screen where the spectrum is drawn
@@ -150,7 +150,7 @@ namespace SpectrumAnalyzerControl
         /// <summary>
         /// Constructor for the main screen is used for importing. It will be in Offline mode. We use a SA object for it also
         /// </summary>
-		public SAMainWnd (TelnoZa sa, string loadFile)
+		public SAMainWnd (GarverenSpectrumAnalyzer sa, string loadFile)
 		{
             this.SA = sa;
             this.SA.AutoDetect = SimpleSettings.AppSettings.AutoDetect;
@@ -197,14 +197,14 @@ namespace SpectrumAnalyzerControl
             {
                 // Setting value 0 selects a local serial connection; initPorts may return null
                 // when no port is found.
-                SA = new TelnoZa(initPorts(), null, null, null, COMServerType.Olimex, 23);
+                SA = new GarverenSpectrumAnalyzer(initPorts(), null, null, null, COMServerType.Olimex, 23);
             }
             else
             {
                 // Any other setting builds the analyzer for a remote server. Enum.Parse throws if
                 // RemoteServerType does not match a COMServerType name, so a bad setting stops the
                 // window from being built.
-                SA = new TelnoZa(
+                SA = new GarverenSpectrumAnalyzer(
                                                 null,
                                                 SimpleSettings.AppSettings.SCServerAddress,
                                                 SimpleSettings.AppSettings.SCServerUsername,
@@ -367,10 +367,13 @@ namespace SpectrumAnalyzerControl
             addFont("SpectrumAnalyzerControl.Resources.helvetica_condensed.ttf");
             addFont("SpectrumAnalyzerControl.Resources.OpenSans-Semibold.ttf");
             // The family names must match the names stored inside the embedded font files, not the
-            // resource names. A mismatch makes the FontFamily constructor throw.
-            FontBold = new FontFamily("Open Sans", PrivateFontCollection);
-            FontCondensed = new FontFamily("Helvetica Neue", PrivateFontCollection);
-            FontSemiBold = new FontFamily("Open Sans Semibold", PrivateFontCollection);
+            // resource names. A mismatch leaves the family null. All three come from one Families
+            // list: under Mono each FontFamily(name, collection) rebuilds the collection's list and
+            // breaks the families made from it before.
+            FontFamily[] families = PrivateFontCollection.Families;
+            FontBold = Array.Find(families, f => f.Name == "Open Sans");
+            FontCondensed = Array.Find(families, f => f.Name == "Helvetica Neue");
+            FontSemiBold = Array.Find(families, f => f.Name == "Open Sans Semibold");
         }
 
         /// <summary>
@@ -512,7 +515,7 @@ namespace SpectrumAnalyzerControl
                     _spectrumPanel.PropertyInEdit == SAProperty.MinLevel ||
                     _spectrumPanel.PropertyInEdit == SAProperty.MaxLevel ||
                     _spectrumPanel.PropertyInEdit == SAProperty.RefOffset ||
-                    (_spectrumPanel.PropertyInEdit > SAProperty.FreqMenu && _spectrumPanel.PropertyInEdit < SAProperty.MarkerMenu))
+                    (_spectrumPanel.PropertyInEdit > SAProperty.None && _spectrumPanel.PropertyInEdit < SAProperty.Center))
                 {
                     _spectrumPanel.changeValueInEditSign(null);
                 }
@@ -560,8 +563,8 @@ namespace SpectrumAnalyzerControl
             {
                     this._toolTip.SetToolTip(c, "Average trace from " + c.Text + " last sweeps");
             }
-            this._toolTip.SetToolTip(_level3Menu[SAMainWnd.TRACE_ID][SAMainWnd.HOLD_ID].Controls[0], "MIN Hold Trace + Current Sweep Trace");
-            this._toolTip.SetToolTip(_level3Menu[SAMainWnd.TRACE_ID][SAMainWnd.HOLD_ID].Controls[1], "MAX Hold Trace + Current Sweep Trace");
+            this._toolTip.SetToolTip(_level3Menu[SAMainWnd.TRACE_ID][SAMainWnd.HOLD_ID].Controls[0], "MAX Hold Trace + Current Sweep Trace");
+            this._toolTip.SetToolTip(_level3Menu[SAMainWnd.TRACE_ID][SAMainWnd.HOLD_ID].Controls[1], "MIN Hold Trace + Current Sweep Trace");
             this._toolTip.SetToolTip(_level3Menu[SAMainWnd.TRACE_ID][SAMainWnd.HOLD_ID].Controls[2], "MIN/MAX Hold Traces + Current Sweep Trace");
 
             this._toolTip.SetToolTip(_level3Menu[SAMainWnd.TRACE_ID][SAMainWnd.SWEEP_ID].Controls[0], "Continious Sweep"); 
@@ -585,7 +588,7 @@ namespace SpectrumAnalyzerControl
             this._toolTip.SetToolTip(_level3Menu[SAMainWnd.TOOLS_ID][SAMainWnd.IMPORT_MENU_ID].Controls[SAMainWnd.IMPORT_GPX_ID], "Load GPS coordinates from GPX File(s)");
 
             this._toolTip.SetToolTip(_level3Menu[SAMainWnd.TOOLS_ID][SAMainWnd.REF_LINE_MENU_ID].Controls[SAMainWnd.REF_ENABLE_ID], "Show/Hide spectrum mask line");
-            this._toolTip.SetToolTip(_level3Menu[SAMainWnd.TOOLS_ID][SAMainWnd.REF_LINE_MENU_ID].Controls[SAMainWnd.REF_LINE_MENU_ID], "Select and Edit spectrum mask");
+            this._toolTip.SetToolTip(_level3Menu[SAMainWnd.TOOLS_ID][SAMainWnd.REF_LINE_MENU_ID].Controls[SAMainWnd.REF_SELECT_ID], "Select and Edit spectrum mask");
             this._toolTip.SetToolTip(_level3Menu[SAMainWnd.TOOLS_ID][SAMainWnd.REF_LINE_MENU_ID].Controls[SAMainWnd.REF_CENTER_ID], "Change active spectrum mask's center frequency");
             this._toolTip.SetToolTip(_level3Menu[SAMainWnd.TOOLS_ID][SAMainWnd.REF_LINE_MENU_ID].Controls[SAMainWnd.REF_LINE_LEVEL_ID], "Change active spectrum mask's level offset");
             this._toolTip.SetToolTip(_level3Menu[SAMainWnd.TOOLS_ID][SAMainWnd.REF_LINE_MENU_ID].Controls[SAMainWnd.REF_LINE_SHOW_STATUS_ID], "Show/Hide spectrum mask's Pass/Fail status");
@@ -597,10 +600,8 @@ namespace SpectrumAnalyzerControl
             this._toolTip.SetToolTip(_level2Menu[SYSTEM_ID].Controls[SAMainWnd.REALTIME_ID], "Enable/Disable Realtime Mode");
 
             this._toolTip.SetToolTip(_level3Menu[SYSTEM_ID][SAMainWnd.LEVEL_SETTINGS_ID].Controls[SAMainWnd.LEVEL_OFFSET_ID], "Change Trace Level Offset");
-            // The LEVEL_MAX_ID control is given the "Min" text and LEVEL_MIN_ID the "Max" text;
-            // the index constants are not shown.
-            this._toolTip.SetToolTip(_level3Menu[SYSTEM_ID][SAMainWnd.LEVEL_SETTINGS_ID].Controls[SAMainWnd.LEVEL_MAX_ID], "Change Min Level Value");
-            this._toolTip.SetToolTip(_level3Menu[SYSTEM_ID][SAMainWnd.LEVEL_SETTINGS_ID].Controls[SAMainWnd.LEVEL_MIN_ID], "Change Max Level Value");
+            this._toolTip.SetToolTip(_level3Menu[SYSTEM_ID][SAMainWnd.LEVEL_SETTINGS_ID].Controls[SAMainWnd.LEVEL_MAX_ID], "Change Max Level Value");
+            this._toolTip.SetToolTip(_level3Menu[SYSTEM_ID][SAMainWnd.LEVEL_SETTINGS_ID].Controls[SAMainWnd.LEVEL_MIN_ID], "Change Min Level Value");
             this._toolTip.SetToolTip(_level3Menu[SYSTEM_ID][SAMainWnd.LEVEL_SETTINGS_ID].Controls[SAMainWnd.LNA_ID], "Enable/Disable LNA");
             this._toolTip.SetToolTip(_level3Menu[SYSTEM_ID][SAMainWnd.LEVEL_SETTINGS_ID].Controls[SAMainWnd.ATTENUATION_ID], "Change Attenuation Level Value");
 

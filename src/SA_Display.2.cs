@@ -149,7 +149,7 @@ namespace SpectrumAnalyzerControl
             bool markerPresent = false;
             foreach (SA_Marker am in Markers)
             {
-                if (am.Type != Marker.NONE)
+                if (am.Type != Marker.None)
                 {
                     markerPresent = true;
                     break;
@@ -187,7 +187,7 @@ namespace SpectrumAnalyzerControl
             bool markerPresent = false;
             foreach (SA_Marker am in Markers)
             {
-                if (am.Type != Marker.NONE)
+                if (am.Type != Marker.None)
                 {
                     markerPresent = true;
                     break;

@@ -399,7 +399,7 @@ namespace SpectrumAnalyzerControl
                 Graphics grfx = pea.Graphics;
                 grfx.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 
-                if (_propertyInEdit != SAProperty.NOTHING && _editStart)
+                if (_propertyInEdit != SAProperty.None && _editStart)
                 {
                     setBlinkState();
                 }
@@ -532,7 +532,7 @@ namespace SpectrumAnalyzerControl
                     {
                         SA_Marker tempMarker = Markers[(int)_propertyInEdit - 1];
 
-                        if (tempMarker.Delta && tempMarker.Parent.Type != MarkerType.NOTHING)
+                        if (tempMarker.Delta && tempMarker.Parent.Type != Marker.None)
                         {
                             // A delta marker's typed value is an offset from its parent. Adding
                             // the parent's X position turns it into an absolute frequency before

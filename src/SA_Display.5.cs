@@ -329,7 +329,7 @@ namespace SpectrumAnalyzerControl
                             // A delta marker other than M1 takes the typed value as an offset from
                             // its parent's frequency. For example, parent at 1000000 Hz and typed
                             // offset 250000 gives 1250000 Hz.
-                            if (_propertyInEdit != SAProperty.M1 && marker.Delta && marker.Parent.Type != Marker.NONE)
+                            if (_propertyInEdit != SAProperty.M1 && marker.Delta && marker.Parent.Type != Marker.None)
                             {
                                 markerFreq = (int)(marker.Parent.LocationOnSpectrum.X + markerFreq);
                             }

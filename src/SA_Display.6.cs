@@ -45,7 +45,7 @@ namespace SpectrumAnalyzerControl
                
                 foreach (var item in Markers)
                 {
-                    if (item.Type == Marker.NONE) continue;
+                    if (item.Type == Marker.None) continue;
                     // Markers outside the current start to end range cannot be clicked.
                     if (item.LocationOnSpectrum.X < SA.StartFrequency ||
                          item.LocationOnSpectrum.X > SA.EndFrequency)

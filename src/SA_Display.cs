@@ -10,8 +10,6 @@ using System.Xml.Serialization;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using System.Drawing.Text;
-using FastBitmapNameSpace;
-using BrushHelperNameSpace;
 
 namespace SpectrumAnalyzerControl
 {
@@ -100,7 +98,7 @@ namespace SpectrumAnalyzerControl
         StringFormat _drawRight;
         StringFormat _drawLeft;
 
-        TelnoZa SA;
+        GarverenSpectrumAnalyzer SA;
         SpectrumBuffer _buffer;
         Size currentSize;
 
@@ -163,7 +161,7 @@ namespace SpectrumAnalyzerControl
         /// and string formats are all created before InitializeComponent. The handler is subscribed
         /// before any buffer exists, and SA_PropertyChanged ignores events until then.
         /// </summary>
-        public SA_Display(TelnoZa ElneRix, FontFamily bold, FontFamily condensed, FontFamily semibold)
+        public SA_Display(GarverenSpectrumAnalyzer ElneRix, FontFamily bold, FontFamily condensed, FontFamily semibold)
         {
             _fontBold = bold;
             _fontCondensed = condensed;

@@ -427,7 +427,7 @@ namespace SpectrumAnalyzerControl
             bool markerExist = false;
             foreach (SA_Marker m in Markers)
             {
-                if (m.Type != Marker.OFF)
+                if (m.Type != Marker.None)
                 {
                     markerExist = true;
                     break;
@@ -515,12 +515,12 @@ namespace SpectrumAnalyzerControl
                         int s_avg = 0;
 
                         //calculate sum
-                        foreach (Point[] p in SA.avgStack)
+                        foreach (Point[] sweep in SA.avgStack)
                         {
-                            if (p != null)
+                            if (sweep != null)
                             {
                                 ctr++;
-                                s_avg += p[i].Y;
+                                s_avg += sweep[i].Y;
                             }
 
                         }

@@ -830,9 +830,9 @@ namespace SpectrumAnalyzerControl
             float s2 = _points[_points.Length - 1].X;
             int s11 = (int)_points[0].X;
             int stp = (int)this.FreqStep;
-            // This test uses "<=" at the start and "<" at the end. A first gap exactly one step
-            // wide therefore drops the first point from the count.
-            if ((_points[1].X - _points[0].X) <= stp)
+            // A first point closer than one step to the next is off the grid and left out of the
+            // count, as at the end below.
+            if ((_points[1].X - _points[0].X) < stp)
             {
                 s11 = (int)(_points[1].X);
             }

@@ -5,14 +5,14 @@ namespace SpectrumAnalyzerControl
 {
     public partial class SMMC_Editor : Form
     {
-        private SafSpectrumAnalyzer SA;
+        private GarverenSpectrumAnalyzer SA;
         private SA_Display _saPanel;
 
         /// <summary>
         /// Constructor. Builds the dialog from the running session. InitializeComponent must run
         /// before setText, which sets button text and creates the tool tip.
         /// </summary>
-        public SMMC_Editor(SafSpectrumAnalyzer sa, SA_Display panel)
+        public SMMC_Editor(GarverenSpectrumAnalyzer sa, SA_Display panel)
         {
             SA = sa;
             _saPanel = panel;

@@ -76,6 +76,18 @@ namespace SpectrumAnalyzerControl
     }
 
     /// <summary>
+    /// Resolution bandwidth values in kHz.
+    /// </summary>
+    public enum RBW
+    {
+        RBW_10 = 10,
+        RBW_30 = 30,
+        RBW_100 = 100,
+        RBW_300 = 300,
+        RBW_1000 = 1000
+    }
+
+    /// <summary>
     /// Video bandwidth values.
     /// </summary>
     public enum VBW
@@ -138,7 +150,8 @@ namespace SpectrumAnalyzerControl
         SC_56_70 = 8,
         SC_70_87 = 9,
         SC_24_43_V2 = 10,
-        SC_6_20_V2 = 11
+        SC_6_20_V2 = 11,
+        SC_0_8_V2 = 12
     }
 
     public enum SpectrumFamily

@@ -18,7 +18,7 @@ namespace SpectrumAnalyzerControl
 
         private static string[] MANDATORY_PARAMS = new String[] { "start", "stop", "savemode", "minlevel", "maxlevel" };
 
-        private TelnoZa SA;
+        private GarverenSpectrumAnalyzer SA;
         public SA_Display SAPanel;
         public String fromFile = null;
 
@@ -63,7 +63,7 @@ namespace SpectrumAnalyzerControl
             {"PiB Fails",0}
         };
 
-        public SpectrumMonitor(TelnoZa sa)
+        public SpectrumMonitor(GarverenSpectrumAnalyzer sa)
         {
             this.SA = sa;
         }
@@ -535,7 +535,7 @@ namespace SpectrumAnalyzerControl
                 }
             }
             SA.setStartToEndAndAdjust(start, stop);
-            if (SA.Family != SpectrumFamily.Sub3.ToString() || SA.Family != SpectrumFamily.V2.ToString()) SA.RefOffset = offset;
+            if (SA.Family != SpectrumFamily.Sub3.ToString() && SA.Family != SpectrumFamily.V2.ToString()) SA.RefOffset = offset;
             SA.MinimumPower = minLevel;
             SA.MaximumPower = maxLevel;
 
@@ -849,7 +849,7 @@ namespace SpectrumAnalyzerControl
             return result;
         }
 
-        public static SpectrumMonitor FromSM(TelnoZa sa, List<SA_Marker> markers, int pibFreq, int pibBw)
+        public static SpectrumMonitor FromSM(GarverenSpectrumAnalyzer sa, List<SA_Marker> markers, int pibFreq, int pibBw)
         {
             SpectrumMonitor result = new SpectrumMonitor(sa);
             // Parameters are added in the order they appear in the saved file. Add throws on a
@@ -929,7 +929,7 @@ namespace SpectrumAnalyzerControl
 
 
             result.Parameters.Add("pibfreq", pibFreq > 0 ? sa.getFreqStringMhz(pibFreq, true) : null);
-            result.Parameters.Add("pibbw", pibFreq > 0 ? sa.getFreqStringMhz(pibBw, true) : null);
+            result.Parameters.Add("pibbw", pibBw > 0 ? sa.getFreqStringMhz(pibBw, true) : null);
             // PiB limits and the save options are carried over from the running monitor when there
             // is one. Otherwise defaults are used: mask saving, a 60 s interval, and saving at
             // alert end and images on.
@@ -958,7 +958,7 @@ namespace SpectrumAnalyzerControl
             return result;
         }
 
-        public static SpectrumMonitor FromFile(TelnoZa sa, String file,String contents)
+        public static SpectrumMonitor FromFile(GarverenSpectrumAnalyzer sa, String file,String contents)
         {
             SpectrumMonitor result = new SpectrumMonitor(sa);
 

@@ -16,7 +16,7 @@ namespace SpectrumAnalyzerControl
         private IContainer components = null;
         private ControlPanel _buttonPanel;
         private ComboBox _chDevice;
-        private List<SafSpectrumAnalyzer> _devices = new List<SafSpectrumAnalyzer>();
+        private List<GarverenSpectrumAnalyzer> _devices = new List<GarverenSpectrumAnalyzer>();
         private List<SerialPort> _portCache = new List<SerialPort>();
         private List<SC_FILE_STATUS> _fileCache = new List<SC_FILE_STATUS>();
         private Label label1;
@@ -185,7 +185,7 @@ namespace SpectrumAnalyzerControl
             // Old ports and server connections are released before _devices is replaced, since
             // releasePorts only reaches devices still in that list.
             releasePorts(true);
-            _devices = new List<SafSpectrumAnalyzer>();
+            _devices = new List<GarverenSpectrumAnalyzer>();
 
             _detectThread = new Thread(new ThreadStart(detectDevicesProcess));
             _detectThread.IsBackground = true;
@@ -215,7 +215,7 @@ namespace SpectrumAnalyzerControl
             {
                 // Only server devices with a server object are closed here; serial ports are
                 // handled by the loop above.
-                foreach (SafSpectrumAnalyzer d in _devices)
+                foreach (GarverenSpectrumAnalyzer d in _devices)
                 {
                     if (d.UseServer)
                     {
@@ -253,7 +253,7 @@ namespace SpectrumAnalyzerControl
                 setMaxProgress(2 * 10);
                 addProgress();
                 // RemoteServerType must name a COMServerType member; Enum.Parse throws otherwise.
-                SafSpectrumAnalyzer sa = new SafSpectrumAnalyzer(null, SimpleSettings.AppSettings.SCServerAddress, SimpleSettings.AppSettings.SCServerUsername, SimpleSettings.AppSettings.SCServerPassword, (COMServerType)Enum.Parse(typeof(COMServerType), SimpleSettings.AppSettings.RemoteServerType), SimpleSettings.AppSettings.TelnetPort);
+                GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, SimpleSettings.AppSettings.SCServerAddress, SimpleSettings.AppSettings.SCServerUsername, SimpleSettings.AppSettings.SCServerPassword, (COMServerType)Enum.Parse(typeof(COMServerType), SimpleSettings.AppSettings.RemoteServerType), SimpleSettings.AppSettings.TelnetPort);
                 sa.openDetect();
 
                 if (sa.IsDetected)
@@ -277,7 +277,7 @@ namespace SpectrumAnalyzerControl
             {
 
                 String[] portNames = SerialPort.GetPortNames();
-                SafSpectrumAnalyzer.log("COM Ports found : " + String.Join(",", portNames), false);
+                GarverenSpectrumAnalyzer.log("COM Ports found : " + String.Join(",", portNames), false);
 
                 // Each port advances the bar three times by 10: once on entry, once in whichever
                 // branch it takes, and once at the end. Four ports give a maximum of 120 and end
@@ -287,7 +287,7 @@ namespace SpectrumAnalyzerControl
                 foreach (String port in portNames)
                 {
                     addProgress();
-                    SafSpectrumAnalyzer sa = new SafSpectrumAnalyzer(port, null, null, null, COMServerType.Olimex, 23);
+                    GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(port, null, null, null, COMServerType.Olimex, 23);
                     // The port is cached before openDetect so it is still released when detection
                     // throws.
                     _portCache.Add(sa.Port);
@@ -341,7 +341,7 @@ namespace SpectrumAnalyzerControl
                                 }
                                 catch (Exception ex)
                                 {
-                                    SafSpectrumAnalyzer.log("Failed to sync spectrum files. Error : " + ex.Message, false);
+                                    GarverenSpectrumAnalyzer.log("Failed to sync spectrum files. Error : " + ex.Message, false);
                                 }
                             }
                         }

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+
+namespace SpectrumAnalyzerControl
+{
+    public partial class GarverenSpectrumAnalyzer
+    {
+        /// <summary>
+        /// Monitoring step for each sweep while a configuration is applied: checks the sweep against
+        /// the mask and the power in band, saves the trace (.scc, and an image) on an alert and at its
+        /// end no more often than the save interval, and keeps the HTML reports in ResultsDir.
+        /// </summary>
+        partial void monitorSweep()
+        {
+            SpectrumMonitor mon = monitor;
+            // A configuration counts from the end of applyToSA, which builds the report tables.
+            if (mon == null || mon.ResultSummary.Columns.Count == 0 || ImportedMode || spectrumPoints == null) return;
+            try
+            {
+                Point[] sweep = HoldMode == ValueHoldMode.MaxHold || HoldMode == ValueHoldMode.MinMaxHold ? maxHoldSpectrumPoints : spectrumPoints;
+                bool maskFail = mon.CheckMask && RefLine != null && RefLine.CompiledPoints != null && RefLine.CompiledPoints.Length > 0
+                    && !RefLine.isPassing(sweep, (int)FrequencyStep);
+                // The display measures the power in band while it draws; -1 means not measured.
+                float pib = mon.SAPanel != null && mon.SAPanel.PM ? mon.SAPanel.PiBValue : -1;
+                bool pibFail = mon.PibTarget != null && pib != -1 && Math.Abs(pib - (int)mon.PibTarget) > (int)mon.PibDelta;
+
+                mon.Statistics["Sweeps"] = (int)mon.Statistics["Sweeps"] + 1;
+                if (maskFail) mon.Statistics["Mask Fails"] = (int)mon.Statistics["Mask Fails"] + 1;
+                if (pibFail) mon.Statistics["PiB Fails"] = (int)mon.Statistics["PiB Fails"] + 1;
+
+                bool failed = mon.SaveMode == "pib" ? pibFail : mon.SaveMode == "mask" ? maskFail : maskFail || pibFail;
+                bool save = failed || mon.SaveMode == "all" || (mon.LastSweepFailed && mon.SaveAtAlertEnd);
+                mon.LastSweepFailed = failed;
+
+                DateTime now = DateTime.Now;
+                if (save && (now - mon.LastSave).TotalSeconds >= mon.SaveInterval)
+                {
+                    string dir = mon.ResultsDir + "\\" + now.ToString(SpectrumMonitor.DIR_FORMAT);
+                    Directory.CreateDirectory(dir);
+                    string file = dir + "\\" + AppRes.DevicePreffix + "_" + now.ToString(SpectrumMonitor.SCC_FORMAT);
+
+                    float markerFreq = float.NaN, pibFreq = float.NaN, pibBw = float.NaN;
+                    if (mon.SAPanel != null && mon.SAPanel.Markers[0].Type != Marker.None)
+                        markerFreq = mon.SAPanel.Markers[0].LocationOnSpectrum.X;
+                    if (mon.SAPanel != null && mon.SAPanel.PM)
+                    {
+                        pibFreq = mon.SAPanel.PMFreq;
+                        pibBw = mon.SAPanel.PMBw;
+                    }
+                    writeSccFile(file + ".scc", markerFreq, pibFreq, pibBw);
+                    string saved = file + ".scc";
+                    if (mon.SaveImages && mon.SAPanel != null)
+                    {
+                        // The display renders the image off this thread once it has taken the sweep,
+                        // as the window's own image save does.
+                        SA_Display panel = mon.SAPanel;
+                        string jpg = saved = file + ".jpg";
+                        new Thread(() =>
+                        {
+                            Thread.Sleep(200);
+                            try
+                            {
+                                using (Bitmap image = panel.getSpectrumImageForFile(now.ToString(FORMAT_DATE_TIME), double.NaN, double.NaN, double.NaN))
+                                    image.Save(jpg, ImageFormat.Jpeg);
+                            }
+                            catch (Exception e) { log("Monitoring image error : " + e.Message); }
+                        }) { IsBackground = true }.Start();
+                    }
+
+                    if (mon.LastSave.Date != now.Date) mon.Statistics["Files Saved Today"] = 0;
+                    mon.Statistics["Files Saved"] = (int)mon.Statistics["Files Saved"] + 1;
+                    mon.Statistics["Files Saved Today"] = (int)mon.Statistics["Files Saved Today"] + 1;
+                    mon.LastSave = now;
+
+                    // Frequency and delta pairs of the worst mask violations, then the PiB miss.
+                    List<string> violations = new List<string>();
+                    if (maskFail)
+                        foreach (DataRow row in RefLine.getMaskViolations(sweep, FrequencyStep).Select("", "Delta DESC"))
+                            if (violations.Count < mon.MaxViolations * 2)
+                                violations.AddRange(new string[] { ((float)row["Freq"] / 1000f).ToString("0.000", CultureInfo.InvariantCulture), row["Delta"].ToString() });
+                    if (pibFail && violations.Count < mon.MaxViolations * 2)
+                        violations.AddRange(new string[] { (mon.SAPanel.PMFreq / 1000f).ToString("0.000", CultureInfo.InvariantCulture), ((int)(pib - (int)mon.PibTarget)).ToString() });
+                    mon.pushResult(now, violations, saved, !failed);
+                }
+                mon.pushSummary();
+            }
+            catch (Exception e)
+            {
+                log("Monitoring error : " + e.Message);
+            }
+        }
+    }
+}

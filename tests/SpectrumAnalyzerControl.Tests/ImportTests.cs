@@ -1,0 +1,193 @@
+using System;
+using System.Drawing;
+using System.IO;
+using SpectrumAnalyzerControl;
+using Xunit;
+
+namespace SpectrumAnalyzerControl.Tests
+{
+    /// <summary>
+    /// The .scc reader (importFromFile) against the project's own writers, and GPX geotagging.
+    /// </summary>
+    public class ImportTests
+    {
+        static GarverenSpectrumAnalyzer newSA()
+        {
+            return new GarverenSpectrumAnalyzer(null, null, null, null, COMServerType.Olimex, 23);
+        }
+
+        static Point[] trace(int start, int step, int count, int level)
+        {
+            Point[] p = new Point[count];
+            for (int i = 0; i < count; i++) p[i] = new Point(start + i * step, level - (i * 7) % 23);
+            return p;
+        }
+
+        static SCC_IMPORT read(byte[] data)
+        {
+            return newSA().importFromFile("t.scc", data, DateTime.Now, "t.scc", false);
+        }
+
+        // Imports hold the level without the file's offset; the analyzer adds it back on screen.
+        static void assertLevels(Point[] written, int offset, Point[] read)
+        {
+            Assert.Equal(written.Length, read.Length);
+            for (int i = 0; i < written.Length; i++)
+                Assert.Equal(new Point(written[i].X, written[i].Y - offset), read[i]);
+        }
+
+        [Fact]
+        public void V1LayoutReadsBack()
+        {
+            Point[] p = trace(24000000, 500, 41, -60);
+            SCC_IMPORT w = new SCC_IMPORT("a", SpectrumFamily.V1, 500, RBW.RBW_300, VBW.VBW_100, 0, 0, 0, "", DateTime.Now,
+                p, 3, -1, 1, 0, DateTime.Now, null, float.NaN, float.NaN, SCCImportTrace.Normal, SC_Device.SC_24_40, Detector.MAX, -110, -30);
+            SCC_IMPORT r = read(w.exportToFile(24003000, 24010000, 2000, 24020000));
+
+            Assert.Equal(SpectrumFamily.V1, r.Family);
+            Assert.Equal(SCCImportTrace.Normal, r.TraceType);
+            assertLevels(p, 3, r.Points);
+            Assert.Equal(3, r.Offset);
+            Assert.Equal(24003000, r.MarkerFrequency);
+            Assert.Equal(24010000, r.PiBFreq);
+            Assert.Equal(2000, r.PiBBw);
+            Assert.Equal(-110, r.MinL);
+            Assert.Equal(-30, r.MaxL);
+            Assert.True(Math.Abs((r.SccTime - DateTime.Now).TotalMinutes) < 2);
+        }
+
+        [Fact]
+        public void EbandLayoutReadsBackMaxHold()
+        {
+            Point[] p = trace(71000000, 2500, 21, -70);
+            SCC_IMPORT w = new SCC_IMPORT("b", SpectrumFamily.Eband, 2500, RBW.RBW_300, VBW.VBW_100, 0, 0, 0, "", DateTime.Now,
+                p, p, p, -2, 57, 0, DateTime.Now, null, float.NaN, float.NaN, SC_Device.SC_70_87, Detector.MAX, SCCImportTrace.MaxHold, -120, -20);
+            SCC_IMPORT r = read(w.exportToFileEband(float.NaN, 71020000, 10000));
+
+            Assert.Equal(SpectrumFamily.Eband, r.Family);
+            Assert.Equal(SCCImportTrace.MaxHold, r.TraceType);
+            Assert.Equal(57, r.DrawNumber);
+            assertLevels(p, -2, r.MaxHoldPoints);
+            Assert.Equal(71020000, r.PiBFreq);
+            Assert.Equal(10000, r.PiBBw);
+        }
+
+        [Fact]
+        public void Sub3LayoutReadsBackEveryPointAndSettings()
+        {
+            Point[] p = trace(433000, 100, 51, -80);
+            SCC_IMPORT w = new SCC_IMPORT("c", SpectrumFamily.Sub3, 100, RBW.RBW_30, VBW.VBW_10, 9, 4, 1, "", DateTime.Now,
+                p, 2, -1, 1, 0, DateTime.Now, null, float.NaN, float.NaN, SCCImportTrace.Normal, SC_Device.SC_0_3_3, Detector.MIN, -110, -30);
+            SCC_IMPORT r = read(w.exportToFileSub3(433500, float.NaN, float.NaN, 438000));
+
+            Assert.Equal(SpectrumFamily.Sub3, r.Family);
+            assertLevels(p, 2, r.Points);
+            Assert.Equal(100, r.FreqStep);
+            Assert.Equal(RBW.RBW_30, r.RBW);
+            Assert.Equal(VBW.VBW_10, r.VBW);
+            Assert.Equal(9, r.Attenuation);
+            Assert.Equal(4, r.Gain);
+            Assert.Equal(1, r.LNa);
+            Assert.Equal(Detector.MIN, r.Det);
+            Assert.Equal(433500, r.MarkerFrequency);
+            Assert.True(float.IsNaN(r.PiBFreq));
+        }
+
+        [Fact]
+        public void V2LayoutReadsBackHoldsAndMask()
+        {
+            Point[] p = trace(2400000, 200, 31, -75);
+            Point[] max = trace(2400000, 200, 31, -60), min = trace(2400000, 200, 31, -95);
+            Point[] mask = trace(2401000, 200, 10, -40);
+            SCC_IMPORT w = new SCC_IMPORT("d", SpectrumFamily.V2, 200, RBW.RBW_1000, VBW.VBW_3, 0, 0, 0, "", DateTime.Now,
+                p, max, min, 0, 12, 0, DateTime.Now, mask, float.NaN, float.NaN, SC_Device.SC_2_8_V2, Detector.AVG, SCCImportTrace.MinMaxHold, -120, -20);
+            SCC_IMPORT r = read(w.exportToFileV2(float.NaN, float.NaN, float.NaN, 2406000));
+
+            Assert.Equal(SpectrumFamily.V2, r.Family);
+            Assert.Equal(SCCImportTrace.MinMaxHold, r.TraceType);
+            assertLevels(p, 0, r.Points);
+            assertLevels(max, 0, r.MaxHoldPoints);
+            assertLevels(min, 0, r.MinHoldPoints);
+            Assert.Equal(RBW.RBW_1000, r.RBW);
+            Assert.Equal(mask, r.MaskPoints);
+            Assert.NotNull(r.RefLine);
+        }
+
+        [Fact]
+        public void DataThatIsNoSccOrFailsItsCrcGivesNull()
+        {
+            Point[] p = trace(2400000, 200, 31, -75);
+            SCC_IMPORT w = new SCC_IMPORT("e", SpectrumFamily.V2, 200, RBW.RBW_300, VBW.VBW_100, 0, 0, 0, "", DateTime.Now,
+                p, 0, -1, 1, 0, DateTime.Now, null, float.NaN, float.NaN, SCCImportTrace.Normal, SC_Device.SC_2_8_V2, Detector.AVG, -120, -20);
+            byte[] data = w.exportToFileV2(float.NaN, float.NaN, float.NaN, 2406000);
+            Assert.NotNull(read(data));
+            data[20] ^= 1;
+            Assert.Null(read(data));
+            Assert.Null(read(new byte[300]));
+
+            GarverenSpectrumAnalyzer sa = newSA();
+            Assert.Null(sa.importFromFile("x.scc", new byte[] { 1, 2, 3 }, DateTime.Now, "x.scc", true));
+            Assert.Equal(0, sa.TotalImportCount);
+        }
+
+        [Fact]
+        public void ImportsStepWrapAndRemove()
+        {
+            GarverenSpectrumAnalyzer sa = newSA();
+            foreach (int start in new[] { 433000, 868000, 2400000 })
+            {
+                SCC_IMPORT w = new SCC_IMPORT("f", SpectrumFamily.Sub3, 100, RBW.RBW_300, VBW.VBW_100, 0, 0, 0, "", DateTime.Now,
+                    trace(start, 100, 51, -80), 5, -1, 1, 0, DateTime.Now, null, float.NaN, float.NaN, SCCImportTrace.Normal, SC_Device.SC_0_3_3, Detector.MAX, -110, -30);
+                Assert.NotNull(sa.importFromFile(start + ".scc", w.exportToFileSub3(float.NaN, float.NaN, float.NaN, start + 5000), DateTime.Now, "", true));
+            }
+            Assert.True(sa.ImportedMode);
+            Assert.Equal(-1, sa.ActiveImportId);
+            sa.changeActiveFile(1);
+            sa.changeActiveFile(sa.ImportedFiles.Count - sa.ActiveImportId - 1);
+            Assert.Equal(2, sa.ActiveImportId);
+            // The analyzer shows the active file with its offset back on the levels.
+            Assert.Equal(2400000, sa.StartFrequency);
+            Assert.Equal(sa.ActiveImport.Points[3].Y + 5, sa.spectrumPoints[3].Y);
+            Assert.Equal(5, sa.RefOffset);
+            sa.changeActiveFile(1);
+            Assert.Equal(0, sa.ActiveImportId);
+            sa.removeActiveImport();
+            sa.changeActiveFile(-1);
+            Assert.Equal(2, sa.TotalImportCount);
+            Assert.Equal("2400000.scc", sa.ActiveImport.FileName);
+        }
+
+        [Fact]
+        public void GeotagTakesTheTrackPositionAtCaptureTimePlusOffset()
+        {
+            string gpx = Path.GetTempFileName();
+            File.WriteAllText(gpx, "<?xml version=\"1.0\"?><gpx version=\"1.1\" xmlns=\"http://www.topografix.com/GPX/1/1\"><trk><trkseg>" +
+                "<trkpt lat=\"45.0\" lon=\"14.0\"><ele>100</ele><time>2024-05-01T10:00:00Z</time></trkpt>" +
+                "<trkpt lat=\"46.0\" lon=\"15.0\"><ele>200</ele><time>2024-05-01T10:10:00Z</time></trkpt></trkseg></trk></gpx>");
+            GarverenSpectrumAnalyzer sa = newSA();
+            Assert.Equal(2, sa.loadGpx(gpx));
+            File.Delete(gpx);
+
+            DateTime t = new DateTime(2024, 5, 1, 10, 5, 0, DateTimeKind.Utc).ToLocalTime();
+            SCC_IMPORT[] s = new SCC_IMPORT[3];
+            for (int i = 0; i < 3; i++)
+            {
+                s[i] = new SCC_IMPORT("g" + i + t.Ticks, SpectrumFamily.Sub3, 100, RBW.RBW_300, VBW.VBW_100, 0, 0, 0, "", t, trace(433000, 100, 5, -80),
+                    0, -1, 1, 0, i == 2 ? t.AddHours(1) : t, null, float.NaN, float.NaN, SCCImportTrace.Normal, SC_Device.SC_0_3_3, Detector.MAX, -110, -30);
+                sa.ImportedFiles.Add(s[i]);
+            }
+            s[1].DontUpdateGeotag = true;
+
+            sa.geotagImports(TimeSpan.Zero);
+            Assert.Equal(45.5, s[0].Latitude, 6);
+            Assert.Equal(14.5, s[0].Longitude, 6);
+            Assert.Equal(150, s[0].Altitude, 6);
+            Assert.False(s[1].IsGeotagged);
+            Assert.False(s[2].IsGeotagged);
+
+            sa.geotagImports(new TimeSpan(0, 5, 0));
+            Assert.Equal(46, s[0].Latitude, 6);
+            Assert.Equal(200, s[0].Altitude, 6);
+        }
+    }
+}

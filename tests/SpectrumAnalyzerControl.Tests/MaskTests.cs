@@ -1,0 +1,77 @@
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using SpectrumAnalyzerControl;
+using Xunit;
+
+namespace SpectrumAnalyzerControl.Tests
+{
+    public class MaskTests
+    {
+        // A symmetric relative mask: 0 dB over +-1 MHz, falling to -40 dB at +-3 MHz.
+        internal static SCRefLine Relative(string fullPath = "")
+        {
+            return new SCRefLine("m", true, new[] { new Point(-3000, -40), new Point(-1000, 0), new Point(1000, 0), new Point(3000, -40) },
+                0, fullPath, 20, SC_Device.SC_0_3_3);
+        }
+
+        // Offline Sub3 analyzer on 950..1050 MHz (20 kHz steps) with the mask on at 1 GHz, -50 dBm.
+        internal static GarverenSpectrumAnalyzer WithMask()
+        {
+            var sa = new GarverenSpectrumAnalyzer(null, null, null, null, COMServerType.Olimex, 23);
+            sa.setStartToEndAndAdjust(950000, 1050000);
+            sa.setMask(Relative());
+            sa.setMask(true);
+            sa.setMask(1000000, -50);
+            return sa;
+        }
+
+        // The sweep's points at a floor of -100 dBm, with one carrier.
+        internal static Point[] Sweep(GarverenSpectrumAnalyzer sa, int carrierKHz, int carrierDbm)
+        {
+            return sa.spectrumPoints.Select(p => new Point(p.X, p.X == carrierKHz ? carrierDbm : -100)).ToArray();
+        }
+
+        static bool Passes(GarverenSpectrumAnalyzer sa, int carrierKHz, int carrierDbm)
+        {
+            return sa.RefLine.isPassing(Sweep(sa, carrierKHz, carrierDbm), (int)sa.FrequencyStep);
+        }
+
+        // SHOW STATUS: a carrier fails the mask only above it; between two mask points the limit
+        // is the straight line joining them (-70 dBm at 998 MHz).
+        [Fact]
+        public void SweepFailsOnlyWhereACarrierCrossesTheCompiledMask()
+        {
+            var sa = WithMask();
+            Assert.True(Passes(sa, 1000000, -55));
+            Assert.False(Passes(sa, 1000000, -45));
+            Assert.True(Passes(sa, 998000, -75));
+            Assert.False(Passes(sa, 998000, -65));
+            Assert.False(Passes(sa, 1002000, -65));
+            Assert.True(Passes(sa, 1010000, -30));   // outside the mask
+        }
+
+        // Save then load through the dialog-free paths: same points, same kind, and the loaded
+        // mask knows its file (SpectrumMonitor.FromSM writes it as maskfile).
+        [Fact]
+        public void SavedMaskLoadsBackWithItsPath()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "mask_rt_" + System.Guid.NewGuid().ToString("N") + ".txt");
+            try
+            {
+                Relative().saveReferenceLine(path);
+                Assert.StartsWith("MaskRelative=True\r\nMaskPoints\r\n-3000\t-40\r\n", File.ReadAllText(path));
+
+                var sa = new GarverenSpectrumAnalyzer(null, null, null, null, COMServerType.Olimex, 23);
+                SCRefLine loaded = SCRefLine.LoadRefLine(sa, path);
+                Assert.True(loaded.IsRelative);
+                Assert.Equal(Relative().BasePoints, loaded.BasePoints);
+                Assert.Equal(path, loaded.FullPath);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
