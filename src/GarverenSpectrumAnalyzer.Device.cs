@@ -15,8 +15,8 @@ namespace SpectrumAnalyzerControl
     /// </summary>
     public partial class GarverenSpectrumAnalyzer
     {
-        public static int COMMAND_TIMEOUT = 2000;
-        public static int DETECT_TIMEOUT = 1000;
+        private const int COMMAND_TIMEOUT = 2000;
+        private const int DETECT_TIMEOUT = 1000;
 
         public SerialPort Port;
         public ComServer server;
@@ -27,7 +27,7 @@ namespace SpectrumAnalyzerControl
 
         private bool _isDetected;
         private bool _realtime;
-        private bool _upgrading;
+        private volatile bool _upgrading;
         /// <summary>
         /// The running realtime thread; a thread that is no longer this one ends.
         /// </summary>

@@ -514,7 +514,7 @@ namespace SpectrumAnalyzerControl
                     else return refLine;
                 }
 
-                string[] splitFile = filePath.Split('\\');
+                string[] splitFile = filePath.Split('\\', '/');
                 List<Point> points = new List<Point>();
                 string name = "";
                 bool relative = false;

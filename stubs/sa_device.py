@@ -67,7 +67,7 @@ class Device:
         self.drive = os.path.join(os.path.abspath(a.drive), "")
         for sub in ("CURVES", "FIRMWARE"):
             os.makedirs(self.drive + sub, exist_ok=True)
-        step = 500 if a.family in ("V1", "Eband") else max(1, (a.max - a.min) // 1000)
+        step = {"V1": 500, "Eband": 2500}.get(a.family, max(1, (a.max - a.min) // 1000))
         self.s = dict(start=a.min, stop=a.max, step=step, rbw=300, vbw=100, att=0, gain=0,
                       lna=0, det=0, mode=0, sid=0, offset=0)
         span = a.max - a.min
@@ -295,7 +295,10 @@ def open_pty(dev, n):
         os.remove(link)
     master, slave = pty.openpty()
     tty.setraw(slave)  # no echo, no line editing: the stand-in would read its own replies otherwise
-    os.symlink(os.ttyname(slave), link)
+    try:
+        os.symlink(os.ttyname(slave), link)
+    except OSError as e:
+        sys.exit("cannot link %s: %s (needs write access to /dev)" % (link, e))
     atexit.register(lambda: os.path.islink(link) and os.remove(link))
 
     def out(text):

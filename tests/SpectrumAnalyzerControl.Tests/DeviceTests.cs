@@ -121,7 +121,7 @@ namespace SpectrumAnalyzerControl.Tests
         [Fact]
         public void OlimexServer_LogsInThroughMinicomAndSweeps()
         {
-            int port = StandIn("--mode olimex --user op --password secret");
+            int port = StandIn("--mode olimex --user op --password secret --min 100000 --max 200000");
             GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "op", "secret", COMServerType.Olimex, port);
 
             sa.open();
