@@ -322,6 +322,11 @@ namespace SpectrumAnalyzerControl
                         }
                     }
 
+                    // points past the last mask point, up to the whole-MHz end, keep its level
+                    for (int pts = 1; pts < calc.Count; pts++)
+                        if (calc[pts].Y == -999)
+                            calc[pts] = new Point(calc[pts].X, calc[pts - 1].Y);
+
                     if (calc[calc.Count - 1].X != helpMaxFreq) // for the case, when last two points are in the same spectrum sweep point
                         calc[calc.Count - 1] = new Point(helpMaxFreq, calc[calc.Count - 2].Y);
            

@@ -6,6 +6,7 @@ using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
 
 namespace SpectrumAnalyzerControl
 {
@@ -19,10 +20,22 @@ namespace SpectrumAnalyzerControl
         partial void monitorSweep()
         {
             SpectrumMonitor mon = monitor;
-            // A configuration counts from the end of applyToSA, which builds the report tables.
-            if (mon == null || mon.ResultSummary.Columns.Count == 0 || ImportedMode || spectrumPoints == null) return;
+            if (mon == null || ImportedMode || spectrumPoints == null) return;
             try
             {
+                // applyToSA builds the report tables last. It stops early when it (re)connects the
+                // device; the first sweep of that connection applies the rest on the window's thread.
+                if (mon.ResultSummary.Columns.Count == 0)
+                {
+                    if (mon.SAPanel != null && mon.SAPanel.IsHandleCreated)
+                        mon.SAPanel.BeginInvoke((MethodInvoker)delegate
+                        {
+                            if (monitor == mon && mon.ResultSummary.Columns.Count == 0)
+                                mon.applyToSA(mon.SAPanel);
+                        });
+                    return;
+                }
+
                 Point[] sweep = HoldMode == ValueHoldMode.MaxHold || HoldMode == ValueHoldMode.MinMaxHold ? maxHoldSpectrumPoints : spectrumPoints;
                 bool maskFail = mon.CheckMask && RefLine != null && RefLine.CompiledPoints != null && RefLine.CompiledPoints.Length > 0
                     && !RefLine.isPassing(sweep, (int)FrequencyStep);
@@ -36,10 +49,12 @@ namespace SpectrumAnalyzerControl
 
                 bool failed = mon.SaveMode == "pib" ? pibFail : mon.SaveMode == "mask" ? maskFail : maskFail || pibFail;
                 bool save = failed || mon.SaveMode == "all" || (mon.LastSweepFailed && mon.SaveAtAlertEnd);
-                mon.LastSweepFailed = failed;
-
                 DateTime now = DateTime.Now;
-                if (save && (now - mon.LastSave).TotalSeconds >= mon.SaveInterval)
+                bool due = (now - mon.LastSave).TotalSeconds >= mon.SaveInterval;
+                // An alert's end that the interval holds back is saved with the first sweep after it.
+                mon.LastSweepFailed = failed || (mon.LastSweepFailed && mon.SaveAtAlertEnd && !due);
+
+                if (save && due)
                 {
                     string dir = mon.ResultsDir + "\\" + now.ToString(SpectrumMonitor.DIR_FORMAT);
                     Directory.CreateDirectory(dir);
@@ -66,8 +81,10 @@ namespace SpectrumAnalyzerControl
                             Thread.Sleep(200);
                             try
                             {
+                                // Through a FileStream: Bitmap.Save(path) hands the path to the native library unmapped.
                                 using (Bitmap image = panel.getSpectrumImageForFile(now.ToString(FORMAT_DATE_TIME), double.NaN, double.NaN, double.NaN))
-                                    image.Save(jpg, ImageFormat.Jpeg);
+                                using (FileStream fs = File.Create(jpg))
+                                    image.Save(fs, ImageFormat.Jpeg);
                             }
                             catch (Exception e) { log("Monitoring image error : " + e.Message); }
                         }) { IsBackground = true }.Start();

@@ -628,7 +628,8 @@ namespace SpectrumAnalyzerControl
                 // written as the metafile stream.
                 if (fullPath.Substring(fullPath.Length - 4, 4).ToLower() == ".jpg")
                 {
-                    _bitmapImage.Save(fullPath, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    // Through a stream, so the QuickSave path's backslashes pass MONO_IOMAP.
+                    using (FileStream jpg = new FileStream(fullPath, FileMode.Create)) _bitmapImage.Save(jpg, System.Drawing.Imaging.ImageFormat.Jpeg);
                 }
                 else
                 {

@@ -539,6 +539,7 @@ namespace SpectrumAnalyzerControl
                     // Runs once after all files are loaded. For example, 3 imported files with
                     // ActiveImportId 0 give changeActiveFile(2).
                     SA.changeActiveFile(SA.ImportedFiles.Count - SA.ActiveImportId - 1);
+                    markerFromScc();
                 }
                 setImportInfo();
                 // All imports are geotagged again with a zero time offset. An existing overlay is

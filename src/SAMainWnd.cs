@@ -214,9 +214,9 @@ namespace SpectrumAnalyzerControl
                                             );
             }
             SA.AutoDetect = SimpleSettings.AppSettings.AutoDetect;
-            // The device is opened only when no file is given, so starting the app with a file
-            // does not open a live connection.
-            if (loadFile == null) { SA.open(); }
+            // The device is opened when no file is given, or for a monitoring configuration, which
+            // runs on live sweeps; starting the app with traces does not open a live connection.
+            if (loadFile == null || loadFile.Contains("." + SpectrumMonitor.FILE_EXTENSION)) { SA.open(); }
 
             // The display is created and added before InitializeComponent, so it is in Controls
             // before the designer panels. The menu panels are added later and sit on top of it.

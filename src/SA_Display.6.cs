@@ -610,43 +610,52 @@ namespace SpectrumAnalyzerControl
                 // either leaves the image untagged, and altitude is then ignored too.
                 if (!Double.IsNaN(lat) && !Double.IsNaN(lng))
                 {
-                    byte[] latbytes = SMR.ExifGpsLocation(lat);
-                    byte[] lngbytes = SMR.ExifGpsLocation(lng);
-                    // PropertyItem has no public constructor in System.Drawing, so an item is
-                    // borrowed from the logo image and rewritten for each GPS tag. SetPropertyItem
-                    // stores the item's values at the time of the call, so reusing the same object
-                    // for the next tag is fine. If the logo carries no property items, this index
-                    // throws and the catch returns null.
-                    var pi = AppRes.CompanyLogo.PropertyItems[0];
-                    // Tags 1 to 6 are the EXIF GPS tags: latitude ref, latitude, longitude ref,
-                    // longitude, altitude ref and altitude. Type 2 is ASCII, 5 is unsigned
-                    // rational and 1 is byte.
-                    pi.Id = 1; pi.Type = 2; pi.Len = 2;
-                    pi.Value = Encoding.ASCII.GetBytes(SMR.getLatitudeDescriptor(lat));
-                    fileImg.SetPropertyItem(pi);
-                    // gps lat
-                    pi.Id = 2; pi.Type = 5; pi.Len = latbytes.Length;
-                    pi.Value = latbytes;
-                    fileImg.SetPropertyItem(pi);
-                    //lng des
-                    pi.Id = 3; pi.Type = 2; pi.Len = 2;
-                    pi.Value = Encoding.ASCII.GetBytes(SMR.getLongitudeDescriptor(lng));
-                    fileImg.SetPropertyItem(pi);
-                    // gps lng
-                    pi.Id = 4; pi.Type = 5; pi.Len = lngbytes.Length;
-                    pi.Value = lngbytes;
-                    fileImg.SetPropertyItem(pi);
-                    //alt ref
-                    pi.Id = 5; pi.Type = 1; pi.Len = 1;
-                    pi.Value = new byte[] { alt > 0d ? (byte)0 : (byte)1 };
-                    fileImg.SetPropertyItem(pi);
-                    //alt
-                    var numList = new List<byte>();
-                    numList.AddRange(BitConverter.GetBytes((UInt32)Math.Round(Math.Abs(alt))));
-                    numList.AddRange(BitConverter.GetBytes((UInt32)1));
-                    pi.Id = 6; pi.Type = 5; pi.Len = 8;
-                    pi.Value = numList.ToArray();
-                    fileImg.SetPropertyItem(pi);
+                    try
+                    {
+                        byte[] latbytes = SMR.ExifGpsLocation(lat);
+                        byte[] lngbytes = SMR.ExifGpsLocation(lng);
+                        // PropertyItem has no public constructor in System.Drawing, so an item is
+                        // borrowed from the logo image and rewritten for each GPS tag. SetPropertyItem
+                        // stores the item's values at the time of the call, so reusing the same object
+                        // for the next tag is fine. If the logo carries no property items, this index
+                        // throws and the image is returned untagged.
+                        var pi = AppRes.CompanyLogo.PropertyItems[0];
+                        // Tags 1 to 6 are the EXIF GPS tags: latitude ref, latitude, longitude ref,
+                        // longitude, altitude ref and altitude. Type 2 is ASCII, 5 is unsigned
+                        // rational and 1 is byte.
+                        pi.Id = 1; pi.Type = 2; pi.Len = 2;
+                        pi.Value = Encoding.ASCII.GetBytes(SMR.getLatitudeDescriptor(lat));
+                        fileImg.SetPropertyItem(pi);
+                        // gps lat
+                        pi.Id = 2; pi.Type = 5; pi.Len = latbytes.Length;
+                        pi.Value = latbytes;
+                        fileImg.SetPropertyItem(pi);
+                        //lng des
+                        pi.Id = 3; pi.Type = 2; pi.Len = 2;
+                        pi.Value = Encoding.ASCII.GetBytes(SMR.getLongitudeDescriptor(lng));
+                        fileImg.SetPropertyItem(pi);
+                        // gps lng
+                        pi.Id = 4; pi.Type = 5; pi.Len = lngbytes.Length;
+                        pi.Value = lngbytes;
+                        fileImg.SetPropertyItem(pi);
+                        //alt ref
+                        pi.Id = 5; pi.Type = 1; pi.Len = 1;
+                        pi.Value = new byte[] { alt > 0d ? (byte)0 : (byte)1 };
+                        fileImg.SetPropertyItem(pi);
+                        //alt
+                        var numList = new List<byte>();
+                        numList.AddRange(BitConverter.GetBytes((UInt32)Math.Round(Math.Abs(alt))));
+                        numList.AddRange(BitConverter.GetBytes((UInt32)1));
+                        pi.Id = 6; pi.Type = 5; pi.Len = 8;
+                        pi.Value = numList.ToArray();
+                        fileImg.SetPropertyItem(pi);
+                    }
+                    catch (Exception ge)
+                    {
+                        // Mono's libgdiplus takes no property items on a drawn bitmap (PropertyNotSupported);
+                        // the image is kept without the GPS tags.
+                        log("GPS tags not stored in the image: " + ge.Message);
+                    }
                 }
                 return fileImg;
             }

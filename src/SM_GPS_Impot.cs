@@ -79,8 +79,18 @@ namespace SpectrumAnalyzerControl
 
         private void geotag()
         {
-            SA.geotagImports(new TimeSpan((int)_nHours.Value, (int)_nMinutes.Value, (int)_nSeconds.Value));
+            SA.geotagImports(new TimeSpan(value(_nHours), value(_nMinutes), value(_nSeconds)));
             listImports();
+        }
+
+        /// <summary>
+        /// The number typed in the box; Mono's NumericUpDown.Value misses typing not yet validated.
+        /// </summary>
+        private static int value(NumericUpDown n)
+        {
+            decimal v;
+            if (decimal.TryParse(n.Text, out v)) n.Value = Math.Max(n.Minimum, Math.Min(n.Maximum, v));
+            return (int)n.Value;
         }
 
         private void listImports()

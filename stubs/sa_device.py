@@ -339,11 +339,11 @@ def main():
     p.add_argument("--drive", default=os.path.join(tempfile.gettempdir(), "sa_device_drive"),
                    help="device storage folder with CURVES/ and FIRMWARE/ (created; default %(default)s)")
     p.add_argument("--family", default="V1", choices=("V1", "Eband", "Sub3", "V2"), help="default V1")
-    p.add_argument("--product", default="SC-0.1-2.7", help="product code (default %(default)s)")
+    p.add_argument("--product", default="SC-6-12", help="product code (default %(default)s)")
     p.add_argument("--serial", default="10000001", help="serial number (default %(default)s)")
     p.add_argument("--version", default="1.0.0", help="firmware version (default %(default)s)")
-    p.add_argument("--min", type=int, default=100000, help="min frequency kHz (default %(default)s)")
-    p.add_argument("--max", type=int, default=2700000, help="max frequency kHz (default %(default)s)")
+    p.add_argument("--min", type=int, default=6000000, help="min frequency kHz (default %(default)s)")
+    p.add_argument("--max", type=int, default=12000000, help="max frequency kHz (default %(default)s)")
     p.add_argument("--noise", type=float, default=-90, help="noise floor dBm at RBW 100 kHz (default %(default)s)")
     p.add_argument("--carrier", type=carrier, action="append", metavar="KHZ:DBM",
                    help="a carrier, repeatable (default: -40 dBm at 30%% and -60 dBm at 70%% of the range)")

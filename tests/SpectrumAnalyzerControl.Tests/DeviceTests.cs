@@ -92,26 +92,26 @@ namespace SpectrumAnalyzerControl.Tests
         [Fact]
         public void MikrotikBridge_DetectsStreamsAndSendsTheRange()
         {
-            int port = StandIn("--mode mikrotik --carrier 900000:-40 --carrier 2000000:-60");
+            int port = StandIn("--mode mikrotik --carrier 8000000:-40 --carrier 10000000:-60");
             GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "admin", "admin", COMServerType.Mikrotik, port);
 
             sa.openDetect();
             Assert.True(sa.IsDetected);
-            Assert.Equal("SC-0.1-2.7", sa.ProductCode);
+            Assert.Equal("SC-6-12", sa.ProductCode);
             Assert.Equal("10000001", sa.SerialNumber);
             Assert.Equal("V1", sa.Family);
-            Assert.Equal(100000f, sa.StartFrequency);
-            Assert.Equal(2700000f, sa.EndFrequency);
+            Assert.Equal(6000000f, sa.StartFrequency);
+            Assert.Equal(12000000f, sa.EndFrequency);
             Assert.Equal(Path.Combine(_dir, "drive") + "/", sa.Drive);
 
             sa.open();
             Assert.True(sa.Realtime);
-            Assert.Equal(900000, Strongest(NextSweep(sa, p => true)).X);
+            Assert.Equal(8000000, Strongest(NextSweep(sa, p => true)).X);
 
-            sa.setStartToEndAndAdjust(1900000, 2100000);
-            Point[] narrow = NextSweep(sa, p => p[0].X == 1900000);
-            Assert.Equal(2100000, narrow.Last().X);
-            Assert.Equal(2000000, Strongest(narrow).X);
+            sa.setStartToEndAndAdjust(9900000, 10100000);
+            Point[] narrow = NextSweep(sa, p => p[0].X == 9900000);
+            Assert.Equal(10100000, narrow.Last().X);
+            Assert.Equal(10000000, Strongest(narrow).X);
             Assert.InRange(Strongest(narrow).Y, -63, -57);
 
             sa.close();

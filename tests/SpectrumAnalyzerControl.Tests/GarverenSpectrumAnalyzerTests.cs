@@ -154,10 +154,10 @@ namespace SpectrumAnalyzerControl.Tests
             Assert.Equal(1, sa.HoldSampleCount);
         }
 
-        // The display shows (sum of avgStack + spectrumPoints) / (count + 1): that must be the
-        // mean of the last SampleCount sweeps.
+        // The display shows "Average " + avgStack.Count and the trace (sum of avgStack +
+        // spectrumPoints) / (count + 1): the SampleCount sweeps before the current one, with it.
         [Fact]
-        public void DisplayedAverageIsTheMeanOfTheLastSampleCountSweeps()
+        public void AverageFoldsTheSampleCountSweepsBeforeTheCurrentOne()
         {
             var sa = Offline();
             int points = 0;
@@ -169,7 +169,8 @@ namespace SpectrumAnalyzerControl.Tests
 
             int[] shown = Enumerable.Range(0, 2).Select(i =>
                 (sa.avgStack.Sum(p => p[i].Y) + sa.spectrumPoints[i].Y) / (sa.avgStack.Count + 1)).ToArray();
-            Assert.Equal(new[] { -45, -90 }, shown);    // sweeps 3..6
+            Assert.Equal(sa.SampleCount, sa.avgStack.Count);
+            Assert.Equal(new[] { -40, -80 }, shown);    // sweeps 2..6
 
             sa.processSweep(Sweep(-10, -10, -10));      // another grid: nothing of the old one is mixed in
             Assert.Empty(sa.avgStack);

@@ -51,6 +51,18 @@ namespace SpectrumAnalyzerControl.Tests
             Assert.True(Passes(sa, 1010000, -30));   // outside the mask
         }
 
+        // MASK CENTER off the whole-MHz grid: an asymmetric mask keeps its last level up to the
+        // MHz end it is compiled to, so a quiet sweep still passes.
+        [Fact]
+        public void AsymmetricMaskOffTheMegahertzGridPassesAQuietSweep()
+        {
+            var sa = WithMask();
+            sa.setMask(new SCRefLine("a", true, new[] { new Point(-1000, 0), new Point(1000, 0), new Point(2000, -20) }, 0, "", 20, SC_Device.SC_0_3_3));
+            sa.setMask(1000360, -50);
+            Assert.True(Passes(sa, 1000000, -55));
+            Assert.False(Passes(sa, 1000000, -45));
+        }
+
         // Save then load through the dialog-free paths: same points, same kind, and the loaded
         // mask knows its file (SpectrumMonitor.FromSM writes it as maskfile).
         [Fact]

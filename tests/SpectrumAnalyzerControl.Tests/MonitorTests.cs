@@ -74,7 +74,8 @@ namespace SpectrumAnalyzerControl.Tests
             Assert.Equal(2, files("*MONITORING_*.html"));   // the summary beside the details
         }
 
-        // minsaveinterval: within it neither a second alert sweep nor the alert's end saves.
+        // minsaveinterval: within it neither a second alert sweep nor the alert's end saves; the
+        // end is saved by the first sweep after it, once.
         [Fact]
         public void SavesNoMoreOftenThanTheInterval()
         {
@@ -82,11 +83,13 @@ namespace SpectrumAnalyzerControl.Tests
             sweep(true);
             sweep(true);
             sweep(false);
+            sweep(false);
             Assert.Equal(2, stat("Mask Fails"));
             Assert.Equal(1, stat("Files Saved"));
 
             _mon.LastSave = DateTime.Now.AddSeconds(-61);
-            sweep(true);
+            sweep(false);
+            sweep(false);
             Assert.Equal(2, stat("Files Saved"));
         }
     }
