@@ -204,16 +204,17 @@ namespace SpectrumAnalyzerControl {
                 // of "NaN".
                 if (!Double.IsNaN(SA.ActiveImport.Latitude) && !Double.IsNaN(SA.ActiveImport.Longitude)) {
                     // Invariant culture keeps the decimal point fixed regardless of the system
-                    // locale.
-                    site.setFieldValue(ReportObjectField.Latitude.ToString(), SA.ActiveImport.Latitude.ToString(CultureInfo.InvariantCulture));
-                    site.setFieldValue(ReportObjectField.Longitude.ToString(), SA.ActiveImport.Longitude.ToString(CultureInfo.InvariantCulture));
+                    // locale; "R" keeps every digit, so the report editor reads back the same
+                    // value and does not take it for a manual change.
+                    site.setFieldValue(ReportObjectField.Latitude.ToString(), SA.ActiveImport.Latitude.ToString("R", CultureInfo.InvariantCulture));
+                    site.setFieldValue(ReportObjectField.Longitude.ToString(), SA.ActiveImport.Longitude.ToString("R", CultureInfo.InvariantCulture));
                 } else {
                     site.setFieldValue(ReportObjectField.Latitude.ToString(), "");
                     site.setFieldValue(ReportObjectField.Longitude.ToString(), "");
                 }
 
                 if (!Double.IsNaN(SA.ActiveImport.Altitude)) {
-                    site.setFieldValue(ReportObjectField.Altitude.ToString(), SA.ActiveImport.Altitude.ToString(CultureInfo.InvariantCulture));
+                    site.setFieldValue(ReportObjectField.Altitude.ToString(), SA.ActiveImport.Altitude.ToString("R", CultureInfo.InvariantCulture));
                 } else {
                     site.setFieldValue(ReportObjectField.Altitude.ToString(), "");
                 }

@@ -703,8 +703,8 @@ namespace SpectrumAnalyzerControl
             }
             retVal=SA.importFromFile(new FileInfo(file).Name, b, System.IO.File.GetLastWriteTime(file), file, true)!=null;
             // The GUI reset runs for the first file of a batch, or whenever exactly one import
-            // exists.
-            if (init || SA.TotalImportCount == 1)
+            // exists, once the file was read (a file that is no capture leaves no active import).
+            if (retVal && (init || SA.TotalImportCount == 1))
             {
                 _spectrumPanel.resetMarkers(_markerCount);
                 _spectrumPanel.PM = false;

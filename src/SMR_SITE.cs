@@ -126,7 +126,7 @@ namespace SpectrumAnalyzerControl
         public Image Image { get { return _image; } set { _image = value; NotifyPropertyChanged("Image"); } }
         public SMR Report { get { return _report;} }
         public string BaseName { get { return _baseName; } }
-        public bool ManualGPS { get { return _manualCoordinates; } set { _manualCoordinates = false; } }
+        public bool ManualGPS { get { return _manualCoordinates; } set { _manualCoordinates = value; } }
         public SCC_IMPORT SCCImport { get { return _sccImport; } }
         #endregion
     }

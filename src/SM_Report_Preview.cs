@@ -181,7 +181,14 @@ namespace SpectrumAnalyzerControl
 
         void _bPrint_MouseClick(object sender, MouseEventArgs e)
         {
-            _webBrowser.ShowPrintDialog();
+            try
+            {
+                // Mono's WebBrowser has no printing (NotImplementedException).
+                _webBrowser.ShowPrintDialog();
+            }
+            catch (Exception)
+            {
+            }
         }
 
         private void SM_Report_Preview_FormClosing(object sender, FormClosingEventArgs e)

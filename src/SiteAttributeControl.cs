@@ -51,10 +51,10 @@ namespace SpectrumAnalyzerControl
 
         /// <summary>
         /// A new delegate for the same method and target unsubscribes the handler added in the
-        /// constructor.
+        /// constructor. List-mode rows have no site and nothing to unsubscribe.
         /// </summary>
         public void release()
-        { _site.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(_site_PropertyChanged); }
+        { if (_site != null) _site.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(_site_PropertyChanged); }
 
         private void setTooltips()
         {

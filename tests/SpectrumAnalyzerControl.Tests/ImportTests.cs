@@ -189,5 +189,48 @@ namespace SpectrumAnalyzerControl.Tests
             Assert.Equal(46, s[0].Latitude, 6);
             Assert.Equal(200, s[0].Altitude, 6);
         }
+
+        // A position edited in the report form is cached and wins over the track on the file's
+        // next import; one the track gave is not cached.
+        [Fact]
+        public void EditedPositionComesBackOnTheNextImport()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "gpscache" + Guid.NewGuid().ToString("N"));
+            string oldDir = SAMainWnd.WORKING_DIR;
+            string gpx = Path.GetTempFileName();
+            File.WriteAllText(gpx, "<gpx><trk><trkseg><trkpt lat=\"45\" lon=\"14\"><time>2024-05-01T10:00:00Z</time></trkpt>" +
+                "<trkpt lat=\"46\" lon=\"15\"><time>2024-05-01T10:10:00Z</time></trkpt></trkseg></trk></gpx>");
+            DateTime t = new DateTime(2024, 5, 1, 10, 5, 0, DateTimeKind.Utc).ToLocalTime();
+            Func<string, SCC_IMPORT> capture = name => new SCC_IMPORT(name, SpectrumFamily.Sub3, 100, RBW.RBW_300, VBW.VBW_100, 0, 0, 0, "", t,
+                trace(433000, 100, 5, -80), 0, -1, 1, 0, t, null, float.NaN, float.NaN, SCCImportTrace.Normal, SC_Device.SC_0_3_3, Detector.MAX, -110, -30);
+            SAMainWnd.WORKING_DIR = dir;
+            try
+            {
+                GarverenSpectrumAnalyzer sa = newSA();
+                sa.loadGpx(gpx);
+                SCC_IMPORT edited = capture("edited.scc"), tracked = capture("tracked.scc");
+                sa.ImportedFiles.Add(edited);
+                sa.ImportedFiles.Add(tracked);
+                sa.geotagImports(TimeSpan.Zero);
+                edited.Latitude = 10;
+                sa.updateGPSCache();
+
+                GarverenSpectrumAnalyzer next = newSA();
+                SCC_IMPORT again = capture("edited.scc"), other = capture("tracked.scc");
+                next.ImportedFiles.Add(again);
+                next.ImportedFiles.Add(other);
+                next.geotagImports(new TimeSpan(0, 5, 0));
+                Assert.Equal(10, again.Latitude, 6);
+                Assert.False(other.IsGeotagged);
+            }
+            finally
+            {
+                SAMainWnd.WORKING_DIR = oldDir;
+                File.Delete(gpx);
+                // Without MONO_IOMAP the backslash path names a file beside the folder.
+                File.Delete(dir + "\\" + GarverenSpectrumAnalyzer.GPS_CACHE_FILE);
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            }
+        }
     }
 }
