@@ -68,7 +68,7 @@ public class MainWindowTests
     }
 
     [Fact]
-    public void NumpadTypesTheCenterFrequencyAndEnterAppliesIt()
+    public void NumpadTypesTheCenterFrequencyAndEnterOrTheUnitAppliesIt()
     {
         SAMainWnd w = openWindow();
         try
@@ -86,6 +86,14 @@ public class MainWindowTests
             }
             click(field<Control>(w, "_bEnter"));
             Assert.Equal(1200000f, w.SA.CenterFrequency);
+
+            // the unit button applies the typed value as well
+            foreach (string key in new string[] { "btn_1", "btn_3", "btn_0", "btn_0" })
+            {
+                mouseClick(field<Control>(w, key));
+            }
+            click(field<Control>(w, "btn_mhz"));
+            Assert.Equal(1300000f, w.SA.CenterFrequency);
         }
         finally
         {
