@@ -134,15 +134,11 @@ namespace SpectrumAnalyzerControl
 
         public string sendCmd(string cmd)
         {
-            try
-            {
-                return command(cmd.Trim(), COMMAND_TIMEOUT);
-            }
-            catch (Exception e)
-            {
-                log("sendCmd failed: " + e.Message);
-                return "";
-            }
+            string reply = command(cmd.Trim(), COMMAND_TIMEOUT);
+            // A device that isn't streaming leaves no connection banner (over imported traces).
+            if (!_realtime)
+                SAError = "";
+            return reply;
         }
 
         /// <summary>
@@ -184,6 +180,8 @@ namespace SpectrumAnalyzerControl
             // A new device, or a range the device can't sweep, starts from its full range.
             if (newDevice || StartFrequency < min || EndFrequency > max)
                 setStartToEndAndAdjust(min, max);
+            if (newDevice)
+                ResolutionBandwidth = defaultRbw();
             _sentSettings = new Dictionary<string, int>();
             _isDetected = true;
             successfullRead = DateTime.Now;
@@ -280,6 +278,7 @@ namespace SpectrumAnalyzerControl
             if (defaults)
             {
                 RbwAuto = true;
+                ResolutionBandwidth = defaultRbw();
                 VbwAuto = true;
                 Attenuation = 0;
                 Gain = 0;
@@ -289,6 +288,14 @@ namespace SpectrumAnalyzerControl
                 HoldMode = ValueHoldMode.None;
                 SweepMode = SweepMode.Continuous;
             }
+        }
+
+        /// <summary>
+        /// The RBW the menu selects for the device (setDefaultGuiState): 300 for a 0.3-3 GHz Sub3, else 1000.
+        /// </summary>
+        private int defaultRbw()
+        {
+            return Family == SpectrumFamily.Sub3.ToString() && MinimalFrequency >= 300000 && MaximumFrequency <= 3000000 ? 300 : 1000;
         }
 
         public void startSCRealtimeThread()

@@ -111,12 +111,6 @@ namespace SpectrumAnalyzerControl
             HoldMode = scc.TraceType == SCCImportTrace.MaxHold ? ValueHoldMode.MaxHold :
                 scc.TraceType == SCCImportTrace.MinMaxHold ? ValueHoldMode.MinMaxHold : ValueHoldMode.None;
             SampleCount = scc.TraceType == SCCImportTrace.Average ? scc.MaxDrawNumber : 1;
-            lock (_traceLock)
-            {
-                spectrumPoints = withOffset(points, scc.Offset);
-                maxHoldSpectrumPoints = withOffset(scc.MaxHoldPoints ?? points, scc.Offset);
-                minHoldSpectrumPoints = withOffset(scc.MinHoldPoints ?? points, scc.Offset);
-            }
             applyRange(points[0].X, points[points.Length - 1].X, "StartFrequency");
 
             RefOffset = scc.Offset;
@@ -144,12 +138,26 @@ namespace SpectrumAnalyzerControl
             NotifyPropertyChanged("Points");
         }
 
-        private static Point[] withOffset(Point[] points, int offset)
+        /// <summary>
+        /// The traces shown: the import's points inside the range, with its offset added back.
+        /// </summary>
+        private void showImportRange(SCC_IMPORT scc)
         {
-            Point[] shifted = new Point[points.Length];
-            for (int i = 0; i < points.Length; i++)
-                shifted[i] = new Point(points[i].X, points[i].Y + offset);
-            return shifted;
+            lock (_traceLock)
+            {
+                spectrumPoints = inRangeWithOffset(scc.Points, scc.Offset);
+                maxHoldSpectrumPoints = inRangeWithOffset(scc.MaxHoldPoints ?? scc.Points, scc.Offset);
+                minHoldSpectrumPoints = inRangeWithOffset(scc.MinHoldPoints ?? scc.Points, scc.Offset);
+            }
+        }
+
+        private Point[] inRangeWithOffset(Point[] points, int offset)
+        {
+            List<Point> shifted = new List<Point>();
+            foreach (Point p in points)
+                if (p.X >= _start && p.X <= _end)
+                    shifted.Add(new Point(p.X, p.Y + offset));
+            return shifted.ToArray();
         }
 
         /// <summary>
@@ -205,6 +213,8 @@ namespace SpectrumAnalyzerControl
             {
                 ImportedFiles.Add(scc);
                 ImportedMode = true;
+                // The menus read the family before the file is shown.
+                parameters[SAParam.Family] = scc.Family.ToString();
             }
             return scc;
         }

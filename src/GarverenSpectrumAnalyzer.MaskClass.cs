@@ -348,10 +348,15 @@ namespace SpectrumAnalyzerControl
                          Point newPoint = new Point(p.X + deltaX, p.Y + (!_relative ? 0 : deltaY));
                          if (newPoint.Y == -999)
                              GarverenSpectrumAnalyzer.log("point.Y default value : " + newPoint.Y, false);
-                         calc.Add(newPoint);
                          displ.Add(newPoint);
                      }
                  }
+                 // one compiled point a sweep step between each pair of shifted points, the last included
+                 for (int a = 1; a < _basePoints.Length; a++)
+                     fillPoints(_basePoints[a - 1].X + deltaX, _basePoints[a].X + deltaX, _basePoints[a - 1].Y, _basePoints[a].Y, calc, start, end, step);
+                 Point last = new Point(_basePoints[_basePoints.Length - 1].X + deltaX, _basePoints[_basePoints.Length - 1].Y);
+                 if (last.X >= start && last.X <= end)
+                     calc.Add(last);
             }
 
             _compiledPoints = calc.ToArray();

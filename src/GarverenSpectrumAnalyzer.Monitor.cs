@@ -39,8 +39,9 @@ namespace SpectrumAnalyzerControl
                 Point[] sweep = HoldMode == ValueHoldMode.MaxHold || HoldMode == ValueHoldMode.MinMaxHold ? maxHoldSpectrumPoints : spectrumPoints;
                 bool maskFail = mon.CheckMask && RefLine != null && RefLine.CompiledPoints != null && RefLine.CompiledPoints.Length > 0
                     && !RefLine.isPassing(sweep, (int)FrequencyStep);
-                // The display measures the power in band while it draws; -1 means not measured.
-                float pib = mon.SAPanel != null && mon.SAPanel.PM ? mon.SAPanel.PiBValue : -1;
+                // The display measures the power in band while it draws the sweep before this one;
+                // -1 means not measured, and before the first monitored sweep it measured none.
+                float pib = mon.SAPanel != null && mon.SAPanel.PM && (int)mon.Statistics["Sweeps"] > 0 ? mon.SAPanel.PiBValue : -1;
                 bool pibFail = mon.PibTarget != null && pib != -1 && Math.Abs(pib - (int)mon.PibTarget) > (int)mon.PibDelta;
 
                 mon.Statistics["Sweeps"] = (int)mon.Statistics["Sweeps"] + 1;
@@ -105,6 +106,7 @@ namespace SpectrumAnalyzerControl
                         violations.AddRange(new string[] { (mon.SAPanel.PMFreq / 1000f).ToString("0.000", CultureInfo.InvariantCulture), ((int)(pib - (int)mon.PibTarget)).ToString() });
                     mon.pushResult(now, violations, saved, !failed);
                 }
+                Directory.CreateDirectory(mon.ResultsDir);
                 mon.pushSummary();
             }
             catch (Exception e)

@@ -375,7 +375,7 @@ namespace SpectrumAnalyzerControl
             // string.
             try
             {
-                foreach (string s in _fullPath.Split('\\'))
+                foreach (string s in _fullPath.Split('\\', '/'))
                 {
                     if (s.Contains(AppRes.DevicePreffix))
                     {

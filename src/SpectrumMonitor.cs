@@ -242,8 +242,8 @@ namespace SpectrumAnalyzerControl
                     }
                     else
                     {
-                        System.Windows.Forms.MessageBox.Show("Monitoring Configuration file ERROR!\r\nSelected PORT is not available", "Monitoring Configuration Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         SA.monitor = null;
+                        System.Windows.Forms.MessageBox.Show("Monitoring Configuration file ERROR!\r\nSelected PORT is not available", "Monitoring Configuration Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         SA.reset(true, true);
                         return;
                     }
@@ -285,8 +285,8 @@ namespace SpectrumAnalyzerControl
             // the device minimum is not negative.
             if (start < SA.MinimalFrequency || stop > SA.MaximumFrequency)
             {
-                System.Windows.Forms.MessageBox.Show("Monitoring Configuration file ERROR!\r\nEntered frequency is in an invalid format and/or does not fit the current device frequency range.", "Monitoring Configuration Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 SA.monitor = null;
+                System.Windows.Forms.MessageBox.Show("Monitoring Configuration file ERROR!\r\nEntered frequency is in an invalid format and/or does not fit the current device frequency range.", "Monitoring Configuration Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 SA.reset(true, true);
                 return;
             }
@@ -409,7 +409,7 @@ namespace SpectrumAnalyzerControl
 
 
                     // Settings that passed validation have already been pushed to the device
-                    // before the error is shown. The monitor is then detached and the device
+                    // before the error is shown. The monitor is detached first, and the device
                     // reset.
                     if (errors.Count > 0)
                     {
@@ -418,16 +418,16 @@ namespace SpectrumAnalyzerControl
                         {
                             mess += (i + 1) + ") " + errors[i] + "\n";
                         }
-                        System.Windows.Forms.MessageBox.Show("Monitoring Configuration file ERROR!\r\nWrong value inserted for parameter: \n" + mess, "Monitoring Configuration Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         SA.monitor = null;
+                        System.Windows.Forms.MessageBox.Show("Monitoring Configuration file ERROR!\r\nWrong value inserted for parameter: \n" + mess, "Monitoring Configuration Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         SA.reset(true, true);
                         return;
                     }
                 }
                 catch (Exception)
                 {
-                    System.Windows.Forms.MessageBox.Show("Monitoring Configuration file ERROR!\r\nWrong configuration values", "Monitoring Configuration Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                     SA.monitor = null;
+                    System.Windows.Forms.MessageBox.Show("Monitoring Configuration file ERROR!\r\nWrong configuration values", "Monitoring Configuration Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                     SA.reset(true, true);
                     return;
                 }
@@ -520,16 +520,16 @@ namespace SpectrumAnalyzerControl
                         {
                             mess += (i + 1) + ") " + errors[i] + "\n";
                         }
-                        System.Windows.Forms.MessageBox.Show("Monitoring Configuration file ERROR!\r\nWrong value inserted for parameter: \n" + mess, "Monitoring Configuration Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         SA.monitor = null;
+                        System.Windows.Forms.MessageBox.Show("Monitoring Configuration file ERROR!\r\nWrong value inserted for parameter: \n" + mess, "Monitoring Configuration Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         SA.reset(true, true);
                         return;
                     }
                 }
                 catch (Exception)
                 {
-                    System.Windows.Forms.MessageBox.Show("Monitoring Configuration file ERROR!\r\nWrong configuration values", "Monitoring Configuration Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                     SA.monitor = null;
+                    System.Windows.Forms.MessageBox.Show("Monitoring Configuration file ERROR!\r\nWrong configuration values", "Monitoring Configuration Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                     SA.reset(true, true);
                     return;
                 }
@@ -573,8 +573,8 @@ namespace SpectrumAnalyzerControl
                 {
                     if (key < SA.MinimalFrequency || key > SA.MaximumFrequency)
                     {
-                        System.Windows.Forms.MessageBox.Show("Monitoring Configuration file ERROR!\r\nEntered frequency is in an invalid format and/or does not fit the current device frequency range.", "Monitoring Configuration Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         SA.monitor = null;
+                        System.Windows.Forms.MessageBox.Show("Monitoring Configuration file ERROR!\r\nEntered frequency is in an invalid format and/or does not fit the current device frequency range.", "Monitoring Configuration Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         SA.reset(true, true);
                         return;
                     }

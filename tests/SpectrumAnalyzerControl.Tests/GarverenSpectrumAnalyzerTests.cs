@@ -210,12 +210,12 @@ namespace SpectrumAnalyzerControl.Tests
             var points = new[] { new Point(1000000, -60), new Point(1010000, -40), new Point(1020000, -60) };
             sa.setMask(new SCRefLine("m", false, points, -40, "", 500, SC_Device.SC_0_3_3));
             Assert.Equal("Mask", raised);
-            Assert.Equal(points, sa.RefLine.CompiledPoints);
+            Assert.Equal(points, sa.RefLine.DisplayPoints);
 
             sa.setMask(true);
             Assert.True(sa.RefLine.Visible);
             sa.setMask(1110000, 0);
-            Assert.Equal(points.Select(p => new Point(p.X + 100000, p.Y)), sa.RefLine.CompiledPoints);
+            Assert.Equal(points.Select(p => new Point(p.X + 100000, p.Y)), sa.RefLine.DisplayPoints);
             sa.setMask(false);
             Assert.False(sa.RefLine.Visible);
         }

@@ -113,6 +113,34 @@ namespace SpectrumAnalyzerControl.Tests
             Assert.NotNull(r.RefLine);
         }
 
+        // SAVE SCC of an imported V2 trace walks the file's own points; a zoom shows the file's
+        // points inside the range only.
+        [Fact]
+        public void ImportedV2SavesItsOwnPointsAndZoomShowsThoseInRange()
+        {
+            Point[] p = trace(5800000, 500, 201, -70);
+            SCC_IMPORT w = new SCC_IMPORT("f", SpectrumFamily.V2, 500, RBW.RBW_1000, VBW.VBW_100, 0, 0, 0, "", DateTime.Now,
+                p, 0, -1, 1, 0, DateTime.Now, null, float.NaN, float.NaN, SCCImportTrace.Normal, SC_Device.SC_2_8_V2, Detector.AVG, -120, -20);
+            GarverenSpectrumAnalyzer sa = newSA();
+            sa.importFromFile("f.scc", w.exportToFileV2(float.NaN, float.NaN, float.NaN, 5900000), DateTime.Now, "f.scc", true);
+            sa.changeActiveFile(1);
+            string file = Path.GetTempFileName();
+            try
+            {
+                Assert.True(sa.writeSccFile(file, float.NaN, float.NaN, float.NaN));
+                assertLevels(p, 0, read(File.ReadAllBytes(file)).Points);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+
+            sa.setStartToEndAndAdjust(5840000, 5860000);
+            Assert.Equal(41, sa.spectrumPoints.Length);
+            Assert.Equal(p[80], sa.spectrumPoints[0]);
+            Assert.Equal(5860000, sa.maxHoldSpectrumPoints[40].X);
+        }
+
         [Fact]
         public void DataThatIsNoSccOrFailsItsCrcGivesNull()
         {

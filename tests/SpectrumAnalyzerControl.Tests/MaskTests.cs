@@ -51,6 +51,25 @@ namespace SpectrumAnalyzerControl.Tests
             Assert.True(Passes(sa, 1010000, -30));   // outside the mask
         }
 
+        // An absolute mask is compiled to one point a sweep step, the straight line between its
+        // points (-49 dBm at 1004 MHz); MASK CENTER moves it off the carrier.
+        [Fact]
+        public void AbsoluteMaskFailsWhereACarrierCrossesItAndMovesWithItsCenter()
+        {
+            var sa = new GarverenSpectrumAnalyzer(null, null, null, null, COMServerType.Olimex, 23);
+            sa.setStartToEndAndAdjust(960000, 1160000);
+            sa.setMask(new SCRefLine("abs", false, new[] { new Point(1000000, -50), new Point(1020000, -45), new Point(1040000, -50) },
+                -45, "", 40, SC_Device.SC_0_3_3));
+            Assert.False(Passes(sa, 1020000, -40));
+            Assert.True(Passes(sa, 1020000, -46));
+            Assert.False(Passes(sa, 1004000, -48));
+            Assert.True(Passes(sa, 1004000, -50));
+
+            sa.setMask(1100000, 0);
+            Assert.True(Passes(sa, 1020000, -40));
+            Assert.False(Passes(sa, 1100000, -40));
+        }
+
         // MASK CENTER off the whole-MHz grid: an asymmetric mask keeps its last level up to the
         // MHz end it is compiled to, so a quiet sweep still passes.
         [Fact]

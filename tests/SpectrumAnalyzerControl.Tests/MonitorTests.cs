@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using SpectrumAnalyzerControl;
 using Xunit;
 
@@ -91,6 +95,40 @@ namespace SpectrumAnalyzerControl.Tests
             sweep(false);
             sweep(false);
             Assert.Equal(2, stat("Files Saved"));
+        }
+
+        // A configuration that stops on an error box shows it once, however many sweeps come
+        // while it is open, and is then no longer applied.
+        [Fact]
+        public void ConfigurationWithABadValueShowsOneErrorBoxAndIsDropped()
+        {
+            string smmc = Path.Combine(_dir, "bad.smmc");
+            File.WriteAllText(smmc, "start=1000\nstop=1100\nminlevel=-120\nmaxlevel=-20\nsavemode=mask\nrbw=77\ndet=max\n");
+            SAMainWnd w = new SAMainWnd("\"" + Path.Combine(_dir, "none.scc") + "\"");
+            w.Show();
+            SA_Display panel = (SA_Display)typeof(SAMainWnd).GetField("_spectrumPanel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(w);
+            HashSet<Form> boxes = new HashSet<Form>();
+            int ticks = 0;
+            Timer t = new Timer { Interval = 50 };
+            t.Tick += delegate
+            {
+                boxes.UnionWith(Application.OpenForms.Cast<Form>().Where(f => f != w));
+                w.SA.processSweep(w.SA.spectrumPoints);
+                if (++ticks > 10)
+                    foreach (Form f in boxes) f.Close();
+            };
+            try
+            {
+                t.Start();
+                SpectrumMonitor.FromFile(w.SA, smmc, null).applyToSA(panel);
+            }
+            finally
+            {
+                t.Stop();
+                w.Dispose();
+            }
+            Assert.Single(boxes);
+            Assert.Null(w.SA.monitor);
         }
     }
 }
