@@ -442,16 +442,9 @@ namespace SpectrumAnalyzerControl
         public List<string> getFwFiles()
         {
             List<string> files = new List<string>();
-            try
-            {
-                if (Drive != null && Directory.Exists(Drive + "FIRMWARE"))
-                    foreach (string f in Directory.GetFiles(Drive + "FIRMWARE", "*.fw"))
-                        files.Add(Path.GetFileName(f));
-            }
-            catch (Exception e)
-            {
-                log("Listing firmware files failed: " + e.Message);
-            }
+            if (Drive != null && Directory.Exists(Drive + "FIRMWARE"))
+                foreach (string f in Directory.GetFiles(Drive + "FIRMWARE", "*.fw"))
+                    files.Add(Path.GetFileName(f));
             return files;
         }
 

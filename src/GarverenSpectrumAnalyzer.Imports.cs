@@ -18,7 +18,7 @@ namespace SpectrumAnalyzerControl
         /// File in SAMainWnd.WORKING_DIR holding the positions edited in the report form, one
         /// "name|time&lt;TAB&gt;lat&lt;TAB&gt;lng&lt;TAB&gt;alt" line per file.
         /// </summary>
-        public static string GPS_CACHE_FILE = "gps_cache.txt";
+        private static string GPS_CACHE_FILE = "gps_cache.txt";
 
         private int _activeImportId = -1;
         private Dictionary<string, double[]> _gpsCache;

@@ -629,7 +629,10 @@ namespace SpectrumAnalyzerControl
                 if (fullPath.Substring(fullPath.Length - 4, 4).ToLower() == ".jpg")
                 {
                     // Through a stream, so the QuickSave path's backslashes pass MONO_IOMAP.
-                    using (FileStream jpg = new FileStream(fullPath, FileMode.Create)) _bitmapImage.Save(jpg, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    using (FileStream jpg = new FileStream(fullPath, FileMode.Create))
+                    {
+                        _bitmapImage.Save(jpg, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    }
                 }
                 else
                 {

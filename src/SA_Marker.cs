@@ -11,7 +11,6 @@ namespace SpectrumAnalyzerControl
     public class SA_Marker
     {
         private int _index;
-        private string _name;
         private SA_Marker _parent;
         private Marker _type = Marker.None;
         private bool _delta;
@@ -21,18 +20,12 @@ namespace SpectrumAnalyzerControl
         public SA_Marker(int index, string name, SA_Marker parent)
         {
             _index = index;
-            _name = name;
             _parent = parent;
         }
 
         public int Index
         {
             get { return _index; }
-        }
-
-        public string Name
-        {
-            get { return _name; }
         }
 
         public SA_Marker Parent

@@ -712,15 +712,24 @@ namespace SpectrumAnalyzerControl
                     // next line.
                     // Images go through a FileStream: Image.Save(path) hands the backslash path to
                     // libgdiplus directly, past the runtime's MONO_IOMAP.
-                    using (FileStream fs = new FileStream(htmlDir + "\\" + site.BaseName + ".jpg", FileMode.Create)) site.Image.Save(fs, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    using (FileStream fs = new FileStream(htmlDir + "\\" + site.BaseName + ".jpg", FileMode.Create))
+                    {
+                        site.Image.Save(fs, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    }
                     siteData += "[\"Image\", \"\", \""+ jsString(site.BaseName + ".jpg") + "\"],\r\n";
                     // Trim removes the last "\r\n" so that TrimEnd can drop the final comma before
                     // the array is closed.
                     siteData = siteData.Trim().TrimEnd(',') + "]));\r\n";
                     sites.Append(siteData);
                 }
-                using (FileStream fs = new FileStream(htmlDir + "\\safMarkerIdle.png", FileMode.Create)) Properties.Resources.safMarkerIdle.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
-                using (FileStream fs = new FileStream(htmlDir + "\\safMarkerSelected.png", FileMode.Create)) Properties.Resources.safMarkerSelected.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
+                using (FileStream fs = new FileStream(htmlDir + "\\safMarkerIdle.png", FileMode.Create))
+                {
+                    Properties.Resources.safMarkerIdle.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
+                }
+                using (FileStream fs = new FileStream(htmlDir + "\\safMarkerSelected.png", FileMode.Create))
+                {
+                    Properties.Resources.safMarkerSelected.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
+                }
                 htmlMapData = htmlMapData.Replace("{" + HtmlObj.SM_MAPS_SITES + "}", sites.ToString());
                 File.WriteAllText(path, htmlMapData, Encoding.UTF8);
             }
@@ -754,11 +763,17 @@ namespace SpectrumAnalyzerControl
                 if (_logo == null || _hideLogo)
                 {
                     Bitmap emptyImage = new Bitmap(100, 100);
-                    using (FileStream fs = new FileStream(htmlDir + "\\logo.png", FileMode.Create)) emptyImage.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
+                    using (FileStream fs = new FileStream(htmlDir + "\\logo.png", FileMode.Create))
+                    {
+                        emptyImage.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
+                    }
                 }
                 else if (_logo != null)
                 {
-                    using (FileStream fs = new FileStream(htmlDir + "\\logo.png", FileMode.Create)) _logo.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
+                    using (FileStream fs = new FileStream(htmlDir + "\\logo.png", FileMode.Create))
+                    {
+                        _logo.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
+                    }
                 }
                 string hs = Properties.Resources.reportHTML_Header;
                 string hsa = "";
@@ -833,7 +848,10 @@ namespace SpectrumAnalyzerControl
                     }
                     if (site.Image != null)
                     {
-                        using (FileStream fs = new FileStream(htmlDir + "\\" + site.BaseName + "_img.png", FileMode.Create)) site.Image.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
+                        using (FileStream fs = new FileStream(htmlDir + "\\" + site.BaseName + "_img.png", FileMode.Create))
+                        {
+                            site.Image.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
+                        }
                         siteTemplate = siteTemplate.Replace(HtmlObj.SM_SITE_IMAGE.ToString(), WebUtility.HtmlEncode(site.BaseName + "_img.png"));
                         // The last site drops its page break so the report does not end on a blank
                         // page. This applies only when that site has an image.

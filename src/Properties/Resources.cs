@@ -29,43 +29,184 @@ namespace SpectrumAnalyzerControl.Properties
             }
         }
 
-        internal static Icon Tempo_Icon => new Icon(open("Tempo_Icon.ico"));
+        internal static Icon Tempo_Icon
+        {
+            get { return new Icon(open("Tempo_Icon.ico")); }
+        }
 
-        internal static Bitmap Tempo_Icon_Small => image("Tempo_Icon_Small");
-        internal static Bitmap Tempo_Icon_Large => image("Tempo_Icon_Large");
-        internal static Bitmap btn_empty_hover => image("btn_empty_hover");
-        internal static Bitmap btn_empty_idle => image("btn_empty_idle");
-        internal static Bitmap btn_empty_down => image("btn_empty_down");
-        internal static Bitmap btn_empty_selected => image("btn_empty_selected");
-        internal static Bitmap btn_m1_color => image("btn_m1_color");
-        internal static Bitmap btn_m2_color => image("btn_m2_color");
-        internal static Bitmap btn_m3_color => image("btn_m3_color");
-        internal static Bitmap btn_m4_color => image("btn_m4_color");
-        internal static Bitmap btn_m5_color => image("btn_m5_color");
-        internal static Bitmap btn_m6_color => image("btn_m6_color");
-        internal static Bitmap btn_m7_color => image("btn_m7_color");
-        internal static Bitmap btn_m8_color => image("btn_m8_color");
-        internal static Bitmap btn_m9_color => image("btn_m9_color");
-        internal static Bitmap btn_m10_color => image("btn_m10_color");
-        internal static Bitmap btn_markernone_icon_normal => image("btn_markernone_icon_normal");
-        internal static Bitmap btn_markernone_icon_selected => image("btn_markernone_icon_selected");
-        internal static Bitmap btn_delta_icon_normal => image("btn_delta_icon_normal");
-        internal static Bitmap btn_delta_icon_selected => image("btn_delta_icon_selected");
-        internal static Bitmap btn_plus_icon_normal => image("btn_plus_icon_normal");
-        internal static Bitmap btn_plus_icon_selected => image("btn_plus_icon_selected");
-        internal static Bitmap btn_up_icon_normal => image("btn_up_icon_normal");
-        internal static Bitmap btn_up_icon_selected => image("btn_up_icon_selected");
-        internal static Bitmap btn_down_icon_normal => image("btn_down_icon_normal");
-        internal static Bitmap btn_down_icon_selected => image("btn_down_icon_selected");
-        internal static Bitmap safMarkerIdle => image("safMarkerIdle");
-        internal static Bitmap safMarkerSelected => image("safMarkerSelected");
+        internal static Bitmap Tempo_Icon_Small
+        {
+            get { return image("Tempo_Icon_Small"); }
+        }
 
-        internal static string googleMapsHTML_Tempo => html("googleMapsHTML_Tempo");
-        internal static string reportHTML => html("reportHTML");
-        internal static string reportHTML_Header => html("reportHTML_Header");
-        internal static string reportHTML_Site => html("reportHTML_Site");
-        internal static string reportHTML_SiteAttr => html("reportHTML_SiteAttr");
-        internal static string MonitoringDetailsReport => html("MonitoringDetailsReport");
-        internal static string monitoringSummaryReport => html("monitoringSummaryReport");
+        internal static Bitmap Tempo_Icon_Large
+        {
+            get { return image("Tempo_Icon_Large"); }
+        }
+
+        internal static Bitmap btn_empty_hover
+        {
+            get { return image("btn_empty_hover"); }
+        }
+
+        internal static Bitmap btn_empty_idle
+        {
+            get { return image("btn_empty_idle"); }
+        }
+
+        internal static Bitmap btn_empty_down
+        {
+            get { return image("btn_empty_down"); }
+        }
+
+        internal static Bitmap btn_empty_selected
+        {
+            get { return image("btn_empty_selected"); }
+        }
+
+        internal static Bitmap btn_m1_color
+        {
+            get { return image("btn_m1_color"); }
+        }
+
+        internal static Bitmap btn_m2_color
+        {
+            get { return image("btn_m2_color"); }
+        }
+
+        internal static Bitmap btn_m3_color
+        {
+            get { return image("btn_m3_color"); }
+        }
+
+        internal static Bitmap btn_m4_color
+        {
+            get { return image("btn_m4_color"); }
+        }
+
+        internal static Bitmap btn_m5_color
+        {
+            get { return image("btn_m5_color"); }
+        }
+
+        internal static Bitmap btn_m6_color
+        {
+            get { return image("btn_m6_color"); }
+        }
+
+        internal static Bitmap btn_m7_color
+        {
+            get { return image("btn_m7_color"); }
+        }
+
+        internal static Bitmap btn_m8_color
+        {
+            get { return image("btn_m8_color"); }
+        }
+
+        internal static Bitmap btn_m9_color
+        {
+            get { return image("btn_m9_color"); }
+        }
+
+        internal static Bitmap btn_m10_color
+        {
+            get { return image("btn_m10_color"); }
+        }
+
+        internal static Bitmap btn_markernone_icon_normal
+        {
+            get { return image("btn_markernone_icon_normal"); }
+        }
+
+        internal static Bitmap btn_markernone_icon_selected
+        {
+            get { return image("btn_markernone_icon_selected"); }
+        }
+
+        internal static Bitmap btn_delta_icon_normal
+        {
+            get { return image("btn_delta_icon_normal"); }
+        }
+
+        internal static Bitmap btn_delta_icon_selected
+        {
+            get { return image("btn_delta_icon_selected"); }
+        }
+
+        internal static Bitmap btn_plus_icon_normal
+        {
+            get { return image("btn_plus_icon_normal"); }
+        }
+
+        internal static Bitmap btn_plus_icon_selected
+        {
+            get { return image("btn_plus_icon_selected"); }
+        }
+
+        internal static Bitmap btn_up_icon_normal
+        {
+            get { return image("btn_up_icon_normal"); }
+        }
+
+        internal static Bitmap btn_up_icon_selected
+        {
+            get { return image("btn_up_icon_selected"); }
+        }
+
+        internal static Bitmap btn_down_icon_normal
+        {
+            get { return image("btn_down_icon_normal"); }
+        }
+
+        internal static Bitmap btn_down_icon_selected
+        {
+            get { return image("btn_down_icon_selected"); }
+        }
+
+        internal static Bitmap safMarkerIdle
+        {
+            get { return image("safMarkerIdle"); }
+        }
+
+        internal static Bitmap safMarkerSelected
+        {
+            get { return image("safMarkerSelected"); }
+        }
+
+        internal static string googleMapsHTML_Tempo
+        {
+            get { return html("googleMapsHTML_Tempo"); }
+        }
+
+        internal static string reportHTML
+        {
+            get { return html("reportHTML"); }
+        }
+
+        internal static string reportHTML_Header
+        {
+            get { return html("reportHTML_Header"); }
+        }
+
+        internal static string reportHTML_Site
+        {
+            get { return html("reportHTML_Site"); }
+        }
+
+        internal static string reportHTML_SiteAttr
+        {
+            get { return html("reportHTML_SiteAttr"); }
+        }
+
+        internal static string MonitoringDetailsReport
+        {
+            get { return html("MonitoringDetailsReport"); }
+        }
+
+        internal static string monitoringSummaryReport
+        {
+            get { return html("monitoringSummaryReport"); }
+        }
     }
 }

@@ -256,7 +256,7 @@ namespace SpectrumAnalyzerControl.Tests
                 SAMainWnd.WORKING_DIR = oldDir;
                 File.Delete(gpx);
                 // Without MONO_IOMAP the backslash path names a file beside the folder.
-                File.Delete(dir + "\\" + GarverenSpectrumAnalyzer.GPS_CACHE_FILE);
+                File.Delete(dir + "\\gps_cache.txt");
                 if (Directory.Exists(dir)) Directory.Delete(dir, true);
             }
         }
