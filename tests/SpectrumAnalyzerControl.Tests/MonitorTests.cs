@@ -112,9 +112,10 @@ namespace SpectrumAnalyzerControl.Tests
             Timer t = new Timer { Interval = 50 };
             t.Tick += delegate
             {
-                boxes.UnionWith(Application.OpenForms.Cast<Form>().Where(f => f != w));
-                w.SA.processSweep(w.SA.spectrumPoints);
-                if (++ticks > 10)
+                boxes.UnionWith(Application.OpenForms.Cast<Form>().Where(f => f.Text == "Monitoring Configuration Error"));
+                if (++ticks <= 5)
+                    w.SA.processSweep(w.SA.spectrumPoints);
+                else
                     foreach (Form f in boxes) f.Close();
             };
             try
