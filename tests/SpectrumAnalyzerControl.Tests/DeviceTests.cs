@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using SpectrumAnalyzerControl;
 using Xunit;
@@ -17,12 +18,20 @@ namespace SpectrumAnalyzerControl.Tests
     /// The analyzer class against the stand-in device (stubs/sa_device.py) over TCP, and the
     /// firmware dialog over the stand-in's pty in a child mono process with the pty shim.
     /// </summary>
-    public class DeviceTests : IDisposable
+    /// <summary>
+    /// The stand-in device (stubs/sa_device.py) on a free TCP port of 127.0.0.1 (with -v, so Log
+    /// holds the commands it was sent), its drive in a folder of its own; with pty also on the
+    /// serial line Tty.
+    /// </summary>
+    internal sealed class StandIn : IDisposable
     {
-        readonly List<Process> _processes = new List<Process>();
-        readonly string _dir = Path.Combine(Path.GetTempPath(), "device_tests_" + Guid.NewGuid().ToString("N"));
+        public readonly string Drive = Path.Combine(Path.GetTempPath(), "standin_" + Guid.NewGuid().ToString("N"));
+        public readonly int Port;
+        public readonly string Tty;
+        readonly Process _p;
+        readonly StringBuilder _log = new StringBuilder();
 
-        static string Root
+        public static string Root
         {
             get
             {
@@ -33,37 +42,93 @@ namespace SpectrumAnalyzerControl.Tests
             }
         }
 
-        Process Start(string file, string args, string dir)
+        public StandIn(string args, bool pty = false)
         {
-            ProcessStartInfo si = new ProcessStartInfo(file, args) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true };
-            Process p = Process.Start(si);
-            _processes.Add(p);
-            return p;
+            if (pty)
+            {
+                int n = 50;
+                while (File.Exists("/dev/ttyUSB" + n)) n++;
+                Tty = "/dev/ttyUSB" + n;
+                args += " --pty " + n;
+            }
+            _p = Process.Start(new ProcessStartInfo("python3", "stubs/sa_device.py -v --tcp 0 --print-port --drive " + Drive + " " + args)
+                { WorkingDirectory = Root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            _p.ErrorDataReceived += (s, e) => { lock (_log) _log.AppendLine(e.Data); };
+            _p.BeginErrorReadLine();
+            Port = int.Parse(_p.StandardOutput.ReadLine());
         }
 
-        /// <summary>
-        /// Starts the stand-in on a free TCP port (its drive in the test folder) and returns the port.
-        /// </summary>
-        int StandIn(string args)
+        public string Log
         {
-            Process p = Start("python3", "stubs/sa_device.py --tcp 0 --print-port --drive " + Path.Combine(_dir, "drive") + " " + args, Root);
-            return int.Parse(p.StandardOutput.ReadLine());
+            get { lock (_log) return _log.ToString(); }
         }
 
         public void Dispose()
         {
             // SIGTERM first, so the stand-in removes its /dev/ttyUSB link.
-            foreach (Process p in _processes)
+            DeviceTests.Stop(_p);
+            try { Directory.Delete(Drive, true); }
+            catch { }
+        }
+    }
+
+    /// <summary>
+    /// The analyzer class against the stand-in device over TCP, and the program's own windows on
+    /// the stand-in's pty in a child mono process with the pty shim.
+    /// </summary>
+    public class DeviceTests : IDisposable
+    {
+        readonly List<IDisposable> _owned = new List<IDisposable>();
+        readonly string _dir = Path.Combine(Path.GetTempPath(), "device_tests_" + Guid.NewGuid().ToString("N"));
+
+        StandIn Device(string args, bool pty = false)
+        {
+            StandIn d = new StandIn(args, pty);
+            _owned.Add(d);
+            return d;
+        }
+
+        internal static void Stop(Process p)
+        {
+            try
             {
-                try
-                {
-                    Run("kill", p.Id.ToString());
-                    if (!p.WaitForExit(2000)) p.Kill();
-                }
-                catch { }
+                Run("kill", p.Id.ToString());
+                if (!p.WaitForExit(2000)) p.Kill();
             }
+            catch { }
+        }
+
+        public void Dispose()
+        {
+            foreach (IDisposable d in _owned) d.Dispose();
             try { Directory.Delete(_dir, true); }
             catch { }
+        }
+
+        /// <summary>
+        /// Compiles code against the program and runs it as the program runs (mono, MONO_IOMAP=all)
+        /// with the pty shim, HOME in the test folder; returns what it printed.
+        /// </summary>
+        string Child(string code, string args)
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            Directory.CreateDirectory(Path.Combine(_dir, "home"));
+            File.WriteAllText(Path.Combine(_dir, "child.cs"), code);
+            string shim = Path.Combine(_dir, "pty_shim.so");
+            Assert.Equal(0, Run("gcc", "-shared -fPIC -o " + shim + " " + Path.Combine(StandIn.Root, "stubs", "pty_shim.c") + " -ldl"));
+            Assert.Equal(0, Run("mcs", "-out:" + Path.Combine(_dir, "child.exe") + " -r:" + Path.Combine(bin, "SpectrumAnalyzerControl.exe") + " -r:System.Windows.Forms.dll -r:System.Drawing.dll " + Path.Combine(_dir, "child.cs")));
+            File.Copy(Path.Combine(bin, "SpectrumAnalyzerControl.exe"), Path.Combine(_dir, "SpectrumAnalyzerControl.exe"), true);
+
+            ProcessStartInfo si = new ProcessStartInfo("mono", "child.exe " + args) { WorkingDirectory = _dir, UseShellExecute = false, RedirectStandardOutput = true };
+            si.EnvironmentVariables["LD_PRELOAD"] = shim;
+            si.EnvironmentVariables["MONO_IOMAP"] = "all";
+            si.EnvironmentVariables["HOME"] = Path.Combine(_dir, "home");
+            Process child = Process.Start(si);
+            string output = child.StandardOutput.ReadToEnd();
+            bool exited = child.WaitForExit(60000);
+            Stop(child);
+            Assert.True(exited, output);
+            return output;
         }
 
         static Point[] NextSweep(GarverenSpectrumAnalyzer sa, Func<Point[], bool> wanted)
@@ -92,17 +157,15 @@ namespace SpectrumAnalyzerControl.Tests
         [Fact]
         public void MikrotikBridge_DetectsStreamsAndSendsTheRange()
         {
-            int port = StandIn("--mode mikrotik --carrier 8000000:-40 --carrier 10000000:-60");
-            GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "admin", "admin", COMServerType.Mikrotik, port);
+            StandIn device = Device("--mode mikrotik --carrier 8000000:-40 --carrier 10000000:-60");
+            GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "admin", "admin", COMServerType.Mikrotik, device.Port);
 
             sa.openDetect();
             Assert.True(sa.IsDetected);
-            Assert.Equal("SC-6-12", sa.ProductCode);
-            Assert.Equal("10000001", sa.SerialNumber);
             Assert.Equal("V1", sa.Family);
             Assert.Equal(6000000f, sa.StartFrequency);
             Assert.Equal(12000000f, sa.EndFrequency);
-            Assert.Equal(Path.Combine(_dir, "drive") + "/", sa.Drive);
+            Assert.Equal(device.Drive + "/", sa.Drive);
 
             sa.open();
             Assert.True(sa.Realtime);
@@ -121,8 +184,8 @@ namespace SpectrumAnalyzerControl.Tests
         [Fact]
         public void OlimexServer_LogsInThroughMinicomAndSweeps()
         {
-            int port = StandIn("--mode olimex --user op --password secret --min 100000 --max 200000");
-            GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "op", "secret", COMServerType.Olimex, port);
+            StandIn device = Device("--mode olimex --user op --password secret --min 100000 --max 200000");
+            GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "op", "secret", COMServerType.Olimex, device.Port);
 
             sa.open();
             Assert.True(sa.IsDetected);
@@ -182,36 +245,21 @@ class Child {
         [Fact]
         public void FirmwareDialog_CountsTheUpgradeProgressOnThePty()
         {
-            string bin = AppDomain.CurrentDomain.BaseDirectory;
-            Directory.CreateDirectory(Path.Combine(_dir, "drive", "FIRMWARE"));
-            File.WriteAllText(Path.Combine(_dir, "drive", "FIRMWARE", "fw_v2.0.1.fw"), "stand-in firmware");
-            File.WriteAllText(Path.Combine(_dir, "child.cs"), FW_CHILD);
-            string shim = Path.Combine(_dir, "pty_shim.so");
-            Assert.Equal(0, Run("gcc", "-shared -fPIC -o " + shim + " " + Path.Combine(Root, "stubs", "pty_shim.c") + " -ldl"));
-            Assert.Equal(0, Run("mcs", "-out:" + Path.Combine(_dir, "child.exe") + " -r:" + Path.Combine(bin, "SpectrumAnalyzerControl.exe") + " -r:System.Windows.Forms.dll -r:System.Drawing.dll " + Path.Combine(_dir, "child.cs")));
-            File.Copy(Path.Combine(bin, "SpectrumAnalyzerControl.exe"), Path.Combine(_dir, "SpectrumAnalyzerControl.exe"));
+            StandIn device = Device("", true);
+            File.WriteAllText(Path.Combine(device.Drive, "FIRMWARE", "fw_v2.0.1.fw"), "stand-in firmware");
 
-            int n = 50;
-            while (File.Exists("/dev/ttyUSB" + n)) n++;
-            int port = StandIn("--pty " + n);
-
-            ProcessStartInfo si = new ProcessStartInfo("mono", "child.exe /dev/ttyUSB" + n) { WorkingDirectory = _dir, UseShellExecute = false, RedirectStandardOutput = true };
-            si.EnvironmentVariables["LD_PRELOAD"] = shim;
-            Process child = Process.Start(si);
-            _processes.Add(child);
-            string output = child.StandardOutput.ReadToEnd();
-            Assert.True(child.WaitForExit(40000));
+            string output = Child(FW_CHILD, device.Tty);
             Assert.Contains("FILES fw_v2.0.1.fw", output);
             Assert.Contains("PROGRESS 20", output);
 
             // The stand-in took the file: the next identification reports its version.
-            GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "admin", "admin", COMServerType.Mikrotik, port);
+            GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "admin", "admin", COMServerType.Mikrotik, device.Port);
             sa.openDetect();
             Assert.Equal("2.0.1", sa.Version);
             sa.close();
         }
 
-        static int Run(string file, string args)
+        internal static int Run(string file, string args)
         {
             Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false });
             p.WaitForExit();

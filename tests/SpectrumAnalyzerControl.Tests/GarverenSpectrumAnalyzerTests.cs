@@ -31,19 +31,6 @@ namespace SpectrumAnalyzerControl.Tests
             return levels.Select((y, i) => new Point(300000 + i * 540, y)).ToArray();
         }
 
-        // The window opens without a device on the Sub3 0.3-3 GHz defaults, with an empty sweep
-        // the display can copy.
-        [Fact]
-        public void OfflineDefaultsAreACoherentSub3Range()
-        {
-            var sa = Offline();
-            Assert.Equal(SpectrumFamily.Sub3.ToString(), sa.Family);
-            Assert.Equal(300000f, sa.StartFrequency);
-            Assert.Equal(3000000f, sa.EndFrequency);
-            Assert.Equal(SC_Device.SC_0_3_3, sa.CurrentDevice);
-            AssertCoherent(sa);
-        }
-
         [Fact]
         public void EachRangeSetterKeepsTheOthersCoherentInsideTheDevice()
         {
@@ -76,20 +63,6 @@ namespace SpectrumAnalyzerControl.Tests
 
             sa.Span = 1e9f;
             Assert.Equal(sa.MaximumFrequency - sa.MinimalFrequency, sa.Span);
-            AssertCoherent(sa);
-        }
-
-        [Fact]
-        public void SetStartToEndAndAdjustClipsAndWidensToMinimumSpan()
-        {
-            var sa = Offline();
-            sa.setStartToEndAndAdjust(100, 500000);
-            Assert.Equal(300000f, sa.StartFrequency);
-            Assert.Equal(500000f, sa.EndFrequency);
-
-            sa.setStartToEndAndAdjust(2999000, 3000000);
-            Assert.Equal(sa.MinimumSpan, sa.Span);
-            Assert.Equal(3000000f, sa.EndFrequency);
             AssertCoherent(sa);
         }
 

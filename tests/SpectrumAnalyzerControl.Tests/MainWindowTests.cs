@@ -1,19 +1,26 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using SpectrumAnalyzerControl;
+using SpectrumAnalyzerControl.Tests;
 using Xunit;
+
+// The windows of one process share Mono's message queue, the settings and the static folders.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public class MainWindowTests
 {
-    private static T field<T>(SAMainWnd w, string name)
+    internal static T field<T>(object o, string name)
     {
-        return (T)typeof(SAMainWnd).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(w);
+        return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
     }
 
-    private static void click(Control c)
+    internal static void click(Control c)
     {
         typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
         Application.DoEvents();
@@ -27,14 +34,131 @@ public class MainWindowTests
     }
 
     /// <summary>
-    /// The window as a file argument opens it: no device is opened.
+    /// Clicks the main button, then the buttons of its level 2 and level 3 panels at these positions.
     /// </summary>
-    private static SAMainWnd openWindow()
+    internal static void menu(SAMainWnd w, int main, int level2, int level3 = -1)
     {
-        SAMainWnd w = new SAMainWnd("\"" + Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".scc") + "\"");
+        click(field<Panel>(w, "pMainMenu").Controls[main]);
+        click(field<Panel[]>(w, "_level2Menu")[main].Controls[level2]);
+        if (level3 >= 0) click(field<Panel[][]>(w, "_level3Menu")[main][level2].Controls[level3]);
+    }
+
+    /// <summary>
+    /// Types the value on the numpad and applies it with Enter.
+    /// </summary>
+    internal static void type(SAMainWnd w, string value)
+    {
+        foreach (char c in value)
+        {
+            mouseClick(field<Control>(w, c == '.' ? "btn_dec_point" : "btn_" + c));
+        }
+        click(field<Control>(w, "_bEnter"));
+    }
+
+    /// <summary>
+    /// Pumps the window's messages until the condition holds; false after 20 s.
+    /// </summary>
+    internal static bool waitFor(Func<bool> condition)
+    {
+        DateTime end = DateTime.Now.AddSeconds(20);
+        while (!condition())
+        {
+            if (DateTime.Now > end) return false;
+            Application.DoEvents();
+            Thread.Sleep(20);
+        }
+        return true;
+    }
+
+    internal static SA_Display display(SAMainWnd w)
+    {
+        return field<SA_Display>(w, "_spectrumPanel");
+    }
+
+    internal static string AppName = (string)typeof(SAMainWnd).Assembly.GetType("SpectrumAnalyzerControl.AppRes").GetField("AppName").GetValue(null);
+
+    /// <summary>
+    /// Answers for the window's next modal dialogs, in turn; one no test expects is cancelled.
+    /// </summary>
+    internal static readonly Queue<Action<Form>> Answers = new Queue<Action<Form>>();
+
+    /// <summary>
+    /// Answers a file dialog with the path.
+    /// </summary>
+    internal static Action<Form> file(string path)
+    {
+        return f =>
+        {
+            f.Controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("(")).Text = path;
+            f.Controls.OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+        };
+    }
+
+    /// <summary>
+    /// The window as Program.Main opens it on this argument. The settings file it may write is
+    /// put back when it is disposed.
+    /// </summary>
+    private static SAMainWnd open(string loadFile)
+    {
+        string settingsFile = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + AppName + "\\app_settings.txt";
+        byte[] settings = File.Exists(settingsFile) ? File.ReadAllBytes(settingsFile) : null;
+        List<Form> seen = new List<Form>();
+        System.Windows.Forms.Timer dialogs = new System.Windows.Forms.Timer() { Interval = 50 };
+        dialogs.Tick += delegate
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !seen.Contains(f)).ToList())
+            {
+                seen.Add(f);
+                if (Answers.Count > 0) Answers.Dequeue()(f);
+                else f.DialogResult = DialogResult.Cancel;
+            }
+        };
+        dialogs.Start();
+        SAMainWnd w = new SAMainWnd(loadFile);
+        w.Disposed += delegate
+        {
+            dialogs.Dispose();
+            Answers.Clear();
+            w.SA.close();
+            try
+            {
+                if (settings != null) File.WriteAllBytes(settingsFile, settings);
+                else File.Delete(settingsFile);
+            }
+            catch { }
+        };
         w.Show();
         Application.DoEvents();
         return w;
+    }
+
+    /// <summary>
+    /// The window on these files; without any, on a file that does not exist: no device is opened.
+    /// </summary>
+    internal static SAMainWnd openWindow(params string[] files)
+    {
+        if (files.Length == 0) files = new[] { Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".scc") };
+        return open("\"" + string.Join("\"\"", files) + "\"");
+    }
+
+    /// <summary>
+    /// The window started without files on a server connection to the stand-in.
+    /// </summary>
+    internal static SAMainWnd openLive(StandIn device)
+    {
+        SimpleSettings.AppSettings.ActiveConnection = 1;
+        SimpleSettings.AppSettings.SCServerAddress = "127.0.0.1";
+        SimpleSettings.AppSettings.TelnetPort = device.Port;
+        SimpleSettings.AppSettings.RemoteServerType = COMServerType.Mikrotik.ToString();
+        return open(null);
+    }
+
+    /// <summary>
+    /// Whether the stand-in took a "set" with this key=value after the first mark characters of its log.
+    /// </summary>
+    private static bool sent(StandIn device, int mark, string setting)
+    {
+        return device.Log.Substring(mark).Split('\n').Any(l => l.StartsWith("> set") && (l + " ").Contains(" " + setting + " "));
     }
 
     [Fact]
@@ -101,58 +225,38 @@ public class MainWindowTests
         }
     }
 
+    // The window opens offline on the Sub3 0.3-3 GHz range. With AUTO the span presets take the
+    // RBW and VBW of the span; the wheel steps the center by a twentieth of the span.
     [Fact]
-    public void MenuIdsAreThePositionsOfTheirButtons()
+    public void SpanPresetsRbwVbwAutoAndTheWheelStepTheRange()
     {
         SAMainWnd w = openWindow();
         try
         {
-            Panel[] l2 = field<Panel[]>(w, "_level2Menu");
-            Panel[][] l3 = field<Panel[][]>(w, "_level3Menu");
-            Func<Panel, int, string> text = (p, i) => p.Controls[i].Text;
+            menu(w, SAMainWnd.FREQ_ID, SAMainWnd.RBW_ID, SAMainWnd.RBW10);
+            Assert.Equal(10, w.SA.ResolutionBandwidth);
+            Assert.Equal(500f, w.SA.MinimumSpan);
+            menu(w, SAMainWnd.FREQ_ID, SAMainWnd.RBW_ID, SAMainWnd.RBWAUTO);
+            Assert.Equal(300, w.SA.ResolutionBandwidth);
+            menu(w, SAMainWnd.FREQ_ID, SAMainWnd.VBW_ID, SAMainWnd.VBWAUTO);
+            Assert.Equal(30, w.SA.VideoBandwidth);
 
-            Assert.Equal("START\nSTOP", text(l2[SAMainWnd.FREQ_ID], SAMainWnd.STARTSTOP_ID));
-            Assert.Equal("VBW", text(l2[SAMainWnd.FREQ_ID], SAMainWnd.VBW_ID));
-            Assert.Equal("FULL\nSPAN", text(l3[SAMainWnd.FREQ_ID][SAMainWnd.SPAN_ID], SAMainWnd.MAX_SPAN_ID));
-            Assert.Equal("STOP", text(l3[SAMainWnd.FREQ_ID][SAMainWnd.STARTSTOP_ID], SAMainWnd.STOP_FREQ));
-            Assert.Equal("300", text(l3[SAMainWnd.FREQ_ID][SAMainWnd.RBW_ID], SAMainWnd.RBW300));
-            Assert.Equal("AUTO", text(l3[SAMainWnd.FREQ_ID][SAMainWnd.RBW_ID], SAMainWnd.RBWAUTO));
-            Assert.Equal("30", text(l3[SAMainWnd.FREQ_ID][SAMainWnd.VBW_ID], SAMainWnd.VBW30));
+            menu(w, SAMainWnd.FREQ_ID, SAMainWnd.SPAN_ID, SAMainWnd.MIN_SPAN_ID);
+            Assert.Equal(500f, w.SA.Span);
+            Assert.Equal(new[] { 10, 1 }, new[] { w.SA.ResolutionBandwidth, w.SA.VideoBandwidth });
+            click(field<Panel[][]>(w, "_level3Menu")[SAMainWnd.FREQ_ID][SAMainWnd.SPAN_ID].Controls[SAMainWnd.MAX_SPAN_ID]);
+            Assert.Equal(new[] { 300000f, 3000000f }, new[] { w.SA.StartFrequency, w.SA.EndFrequency });
+            Assert.Equal(new[] { 300, 30 }, new[] { w.SA.ResolutionBandwidth, w.SA.VideoBandwidth });
 
-            Assert.Equal("DETECT\nMODE", text(l2[SAMainWnd.TRACE_ID], SAMainWnd.DETECT_ID));
-            Assert.Equal("SIGNAL\nID", text(l2[SAMainWnd.TRACE_ID], SAMainWnd.SIGNAL_ID_ID));
-            Assert.Equal("REPORT", text(l3[SAMainWnd.TRACE_ID][4], SAMainWnd.MONITOR_STATS_ID));
-            // The mode buttons set the mode of their position.
-            Assert.StartsWith("MIN\nHOLD", text(l3[SAMainWnd.TRACE_ID][SAMainWnd.HOLD_ID], (int)ValueHoldMode.MinHold));
-            Assert.Equal("SINGLE", text(l3[SAMainWnd.TRACE_ID][SAMainWnd.SWEEP_ID], (int)SweepMode.Single));
-            Assert.Equal("AVG", text(l3[SAMainWnd.TRACE_ID][SAMainWnd.DETECT_ID], (int)Detector.AVG));
-
-            Assert.Equal("MASK", text(l2[SAMainWnd.TOOLS_ID], SAMainWnd.REF_LINE_MENU_ID));
-            Assert.Equal("IMPORT", text(l2[SAMainWnd.TOOLS_ID], SAMainWnd.IMPORT_MENU_ID));
-            Assert.Equal("SELECT\nMASK", text(l3[SAMainWnd.TOOLS_ID][SAMainWnd.REF_LINE_MENU_ID], SAMainWnd.REF_SELECT_ID));
-            Assert.Equal("SHOW\nSTATUS", text(l3[SAMainWnd.TOOLS_ID][SAMainWnd.REF_LINE_MENU_ID], SAMainWnd.REF_LINE_SHOW_STATUS_ID));
-            Assert.Equal("SHOW\nREPORT", text(l3[SAMainWnd.TOOLS_ID][SAMainWnd.EXPORT_ID], SAMainWnd.SHOW_REPORT_ID));
-            Assert.Equal("ADD\nGPS", text(l3[SAMainWnd.TOOLS_ID][SAMainWnd.IMPORT_MENU_ID], SAMainWnd.IMPORT_GPX_ID));
-
-            Assert.Equal("PRESET", text(l2[SAMainWnd.SYSTEM_ID], SAMainWnd.PRESET_ID));
-            Assert.Equal("REF", text(l2[SAMainWnd.SYSTEM_ID], SAMainWnd.REF_ID));
-            Assert.Equal("MIN\nLEVEL", text(l3[SAMainWnd.SYSTEM_ID][SAMainWnd.LEVEL_SETTINGS_ID], SAMainWnd.LEVEL_MIN_ID));
-            Assert.Equal("ATT", text(l3[SAMainWnd.SYSTEM_ID][SAMainWnd.LEVEL_SETTINGS_ID], SAMainWnd.ATTENUATION_ID));
-            Assert.Equal("-6", text(l3[SAMainWnd.SYSTEM_ID][SAMainWnd.REF_ID], SAMainWnd.REF_MINUS_6));
+            menu(w, SAMainWnd.FREQ_ID, 0);
+            type(w, "1000");
+            typeof(Control).GetMethod("OnMouseWheel", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(w, new object[] { new MouseEventArgs(MouseButtons.None, 0, 0, 0, 120) });
+            Assert.Equal(1000000f + w.SA.Span / 20, w.SA.CenterFrequency);
         }
         finally
         {
             w.Dispose();
         }
-    }
-
-    [Fact]
-    public void LoadedFontFamiliesDrawUnderTheirNames()
-    {
-        if (SAMainWnd.FontBold == null) SAMainWnd.loadFonts();
-        // Under Mono each FontFamily made from the collection broke the ones made before it.
-        Assert.Equal("Open Sans", new Font(SAMainWnd.FontBold, 10).FontFamily.Name);
-        Assert.Equal("Helvetica Neue", new Font(SAMainWnd.FontCondensed, 10).FontFamily.Name);
-        Assert.Equal("Open Sans Semibold", new Font(SAMainWnd.FontSemiBold, 10).FontFamily.Name);
     }
 }

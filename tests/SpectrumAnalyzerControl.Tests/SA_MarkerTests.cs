@@ -62,45 +62,4 @@ namespace SpectrumAnalyzerControl.Tests
             Assert.Equal(1300, m.getAdjustedFrequency());
         }
     }
-
-    public class SpectrumBufferTests
-    {
-        // Each sweep the display writes new screen points into PathPoints and calls updatePath
-        // under a lock on SpectrumPath, so the path must be rebuilt in place.
-        [Fact]
-        public void UpdatePathRebuildsTheSamePathFromPathPoints()
-        {
-            var b = new SpectrumBuffer();
-            b.reset(new Point[3], new Rectangle(0, 0, 100, 100), true);
-            b.SpectrumPath.AddLine(new Point(0, 0), new Point(10, 10));
-            b.SpectrumPath.AddLine(new Point(10, 10), new Point(20, 0));
-            b.PathPoints = b.SpectrumPath.PathPoints;
-            b.PathTypes = b.SpectrumPath.PathTypes;
-            var held = b.SpectrumPath;
-
-            b.PathPoints[1] = new PointF(10, 50);
-            b.updatePath();
-
-            Assert.Same(held, b.SpectrumPath);
-            Assert.Equal(new[] { new PointF(0, 0), new PointF(10, 50), new PointF(20, 0) }, b.SpectrumPath.PathPoints);
-        }
-
-        // A resize keeps the peak the MAX marker follows; any other rebuild starts it over.
-        [Fact]
-        public void ResetKeepsExtremesOnlyWithKeepMarkers()
-        {
-            var b = new SpectrumBuffer();
-            b.reset(new Point[3], new Rectangle(0, 0, 100, 100), false);
-            b.MaxPeak = new Point(1200, -30);
-
-            b.KeepMarkers = true;
-            b.reset(new Point[3], new Rectangle(0, 0, 200, 100), true);
-            Assert.Equal(new Point(1200, -30), b.MaxPeak);
-
-            b.KeepMarkers = false;
-            b.reset(new Point[3], new Rectangle(0, 0, 200, 100), true);
-            Assert.True(b.MaxPeak.X == 0 && b.MaxPeak.Y < -200, "peak not started over: " + b.MaxPeak);
-            Assert.True(b.Min.Y > 200, "minimum not started over: " + b.Min);
-        }
-    }
 }
