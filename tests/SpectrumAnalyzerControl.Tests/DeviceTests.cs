@@ -9,6 +9,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using SpectrumAnalyzerControl;
 using Xunit;
 
@@ -257,6 +258,111 @@ class Child {
             sa.openDetect();
             Assert.Equal("2.0.1", sa.Version);
             sa.close();
+        }
+
+        /// <summary>
+        /// The startup dialog until its detection ends; then Import Local New (button 2) and
+        /// Import Local All (3) each print the files of the main window they open.
+        /// </summary>
+        const string STARTUP_CHILD = @"
+using System; using System.Linq; using System.Reflection; using System.Windows.Forms; using SpectrumAnalyzerControl;
+class Child {
+    static object F(object o, string n) { return o.GetType().GetField(n, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o); }
+    static void Import(StartupDialog d, int button) {
+        typeof(Control).GetMethod(""OnClick"", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(((Control)F(d, ""_buttonPanel"")).Controls[button], new object[] { EventArgs.Empty });
+        SAMainWnd w = Application.OpenForms.OfType<SAMainWnd>().Last();
+        Console.WriteLine(button + "" "" + string.Join("","", w.SA.ImportedFiles.Select(f => f.FileName).OrderBy(n => n)));
+        w.Dispose();
+    }
+    [STAThread] static void Main() {
+        var d = new StartupDialog();
+        var t = new Timer() { Interval = 100 };
+        t.Tick += delegate {
+            if (((System.Threading.Thread)F(d, ""_detectThread"")).IsAlive) return;
+            t.Stop();
+            Import(d, 2);
+            Import(d, 3);
+            Environment.Exit(0);
+        };
+        d.Shown += delegate { t.Start(); };
+        Application.Run(d);
+    }
+}";
+
+        // The local cache of the device (SA_<serial>_<product> in the program's folder) holds a
+        // file; the device's CURVES two others, which detection copies in as new.
+        [Fact]
+        public void StartupDialog_DetectsTheDeviceAndImportsTheNewOrAllFilesOfItsCurves()
+        {
+            StandIn device = Device("--serial 42 --product SC-X", true);
+            string cache = Path.Combine(_dir, "home", MainWindowTests.AppName, "SA_42_SC-X");
+            Directory.CreateDirectory(cache);
+            ImportTests.writeScc(Path.Combine(cache, "old.scc"), SpectrumFamily.V1, ImportTests.trace(6000000, 500, 41, -70));
+            ImportTests.writeScc(Path.Combine(device.Drive, "CURVES", "a.scc"), SpectrumFamily.V1, ImportTests.trace(6000000, 500, 41, -60));
+            ImportTests.writeScc(Path.Combine(device.Drive, "CURVES", "b.scc"), SpectrumFamily.V1, ImportTests.trace(7000000, 500, 41, -60));
+
+            string output = Child(STARTUP_CHILD, "");
+            Assert.Contains("2 a.scc,b.scc\n", output);
+            Assert.Contains("3 a.scc,b.scc,old.scc\n", output);
+        }
+
+        /// <summary>
+        /// The main window on the serial port of the settings; prints the strongest point of the
+        /// display once a sweep shows the carrier (or after 30 s).
+        /// </summary>
+        const string SERIAL_CHILD = @"
+using System; using System.Drawing; using System.Linq; using System.Reflection; using System.Windows.Forms; using SpectrumAnalyzerControl;
+class Child {
+    [STAThread] static void Main(string[] a) {
+        SimpleSettings.AppSettings.ActiveConnection = 0;
+        SimpleSettings.AppSettings.Port = a[0];
+        SimpleSettings.AppSettings.AutoDetect = false;
+        var w = new SAMainWnd(null);
+        var display = (SA_Display)typeof(SAMainWnd).GetField(""_spectrumPanel"", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(w);
+        var t = new Timer() { Interval = 100 };
+        DateTime end = DateTime.Now.AddSeconds(30);
+        t.Tick += delegate {
+            Point top = display.Buffer == null ? Point.Empty : display.Buffer.Points.OrderByDescending(p => p.Y).First();
+            if (top.Y < -60 && DateTime.Now < end) return;
+            Console.WriteLine(""PEAK "" + top.X + "" "" + top.Y);
+            Environment.Exit(0);
+        };
+        w.Shown += delegate { t.Start(); };
+        Application.Run(w);
+    }
+}";
+
+        [Fact]
+        public void SerialLine_LiveSweepsReachTheDisplay()
+        {
+            StandIn device = Device("--carrier 8000000:-40", true);
+            string output = Child(SERIAL_CHILD, device.Tty);
+            Assert.Matches(@"PEAK 8000000 -(39|4[0-3])\b", output);
+        }
+
+        // OPTIONS: the server saved in the dialog differs from the window's (another port), so the
+        // window connects to it and shows that device's range.
+        [Fact]
+        public void Options_SavesTheConnectionAndReconnectsWhenItDiffers()
+        {
+            StandIn first = Device("--carrier 8000000:-40"), other = Device("--family Sub3 --min 300000 --max 3000000");
+            SAMainWnd w = MainWindowTests.openLive(first);
+            try
+            {
+                Assert.Equal(12000000f, w.SA.MaximumFrequency);
+                MainWindowTests.Answers.Enqueue(f =>
+                {
+                    MainWindowTests.field<NumericUpDown>(f, "_nTelnetPort").Value = other.Port;
+                    f.Controls.OfType<Button>().First(b => b.Text == "Save").PerformClick();
+                });
+                MainWindowTests.menu(w, SAMainWnd.SYSTEM_ID, SAMainWnd.OPTIONS_ID);
+                Assert.Equal(other.Port, SimpleSettings.AppSettings.TelnetPort);
+                Assert.True(MainWindowTests.waitFor(() => w.SA.IsDetected && w.SA.MaximumFrequency == 3000000f), "the window stayed on the old server");
+            }
+            finally
+            {
+                w.Dispose();
+            }
         }
 
         internal static int Run(string file, string args)

@@ -16,11 +16,23 @@ namespace SpectrumAnalyzerControl.Tests
             return new GarverenSpectrumAnalyzer(null, null, null, null, COMServerType.Olimex, 23);
         }
 
-        static Point[] trace(int start, int step, int count, int level)
+        internal static Point[] trace(int start, int step, int count, int level)
         {
             Point[] p = new Point[count];
             for (int i = 0; i < count; i++) p[i] = new Point(start + i * step, level - (i * 7) % 23);
             return p;
+        }
+
+        /// <summary>
+        /// Writes the points as a .scc of the family with the project's own writer, captured at time.
+        /// </summary>
+        internal static void writeScc(string path, SpectrumFamily family, Point[] points, DateTime time = default(DateTime))
+        {
+            if (time == default(DateTime)) time = DateTime.Now;
+            SC_Device device = family == SpectrumFamily.V1 ? SC_Device.SC_6_12 : family == SpectrumFamily.V2 ? SC_Device.SC_2_8_V2 : SC_Device.SC_0_3_3;
+            SCC_IMPORT s = new SCC_IMPORT(Path.GetFileName(path), family, points[1].X - points[0].X, RBW.RBW_300, VBW.VBW_100, 0, 0, 0, "", time,
+                points, 0, -1, 1, 0, time, null, float.NaN, float.NaN, SCCImportTrace.Normal, device, Detector.MAX, -110, -30);
+            File.WriteAllBytes(path, s.exportToFile(float.NaN, float.NaN, float.NaN, points[points.Length - 1].X));
         }
 
         static SCC_IMPORT read(byte[] data)
