@@ -1,6 +1,9 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using SpectrumAnalyzerControl;
 using Xunit;
 
@@ -9,8 +12,15 @@ namespace SpectrumAnalyzerControl.Tests
     /// <summary>
     /// The .scc reader (importFromFile) against the project's own writers, and GPX geotagging.
     /// </summary>
-    public class ImportTests
+    public class ImportTests : IDisposable
     {
+        readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "import_tests_" + Guid.NewGuid().ToString("N"))).FullName;
+
+        public void Dispose()
+        {
+            Directory.Delete(_dir, true);
+        }
+
         static GarverenSpectrumAnalyzer newSA()
         {
             return new GarverenSpectrumAnalyzer(null, null, null, null, COMServerType.Olimex, 23);
@@ -24,11 +34,12 @@ namespace SpectrumAnalyzerControl.Tests
         }
 
         /// <summary>
-        /// Writes the points as a .scc of the family with the project's own writer, captured at time.
+        /// Writes the points as a .scc of the family with the project's own writer (which stamps the
+        /// time of writing).
         /// </summary>
-        internal static void writeScc(string path, SpectrumFamily family, Point[] points, DateTime time = default(DateTime))
+        internal static void writeScc(string path, SpectrumFamily family, Point[] points)
         {
-            if (time == default(DateTime)) time = DateTime.Now;
+            DateTime time = DateTime.Now;
             SC_Device device = family == SpectrumFamily.V1 ? SC_Device.SC_6_12 : family == SpectrumFamily.V2 ? SC_Device.SC_2_8_V2 : SC_Device.SC_0_3_3;
             SCC_IMPORT s = new SCC_IMPORT(Path.GetFileName(path), family, points[1].X - points[0].X, RBW.RBW_300, VBW.VBW_100, 0, 0, 0, "", time,
                 points, 0, -1, 1, 0, time, null, float.NaN, float.NaN, SCCImportTrace.Normal, device, Detector.MAX, -110, -30);
@@ -242,6 +253,113 @@ namespace SpectrumAnalyzerControl.Tests
                 // Without MONO_IOMAP the backslash path names a file beside the folder.
                 File.Delete(dir + "\\" + GarverenSpectrumAnalyzer.GPS_CACHE_FILE);
                 if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            }
+        }
+    
+        // Opened on three files (loadScc each, the first one shown); the import bar steps through
+        // them, wrapping, and removes the one shown; OVERLAY then folds the two left into their mean.
+        [Fact]
+        public void ImportBarStepsRemovesAndOverlaysTheImports()
+        {
+            string[] files = new[] { -80, -70, -60 }.Select((level, i) =>
+            {
+                string f = Path.Combine(_dir, "f" + i + ".scc");
+                writeScc(f, SpectrumFamily.Sub3, trace(433000, 100, 51, 0).Select(p => new Point(p.X, level)).ToArray());
+                return f;
+            }).ToArray();
+            SAMainWnd w = MainWindowTests.openWindow(files);
+            try
+            {
+                Func<string> shown = () => MainWindowTests.field<Label>(w, "_lImportedFileCounter").Text + " " + w.SA.ActiveImport.FileName + " " + w.SA.spectrumPoints[0].Y;
+                Assert.Equal("File 1 of 3 f0.scc -80", shown());
+                MainWindowTests.click(MainWindowTests.field<Control>(w, "_bPreviousFile"));
+                Assert.Equal("File 3 of 3 f2.scc -60", shown());
+                MainWindowTests.click(MainWindowTests.field<Control>(w, "_bNextFile"));
+                MainWindowTests.click(MainWindowTests.field<Control>(w, "_bNextFile"));
+                Assert.Equal("File 2 of 3 f1.scc -70", shown());
+                MainWindowTests.click(MainWindowTests.field<Control>(w, "_bRemoveImport"));
+                Assert.Equal("File 1 of 2 f0.scc -80", shown());
+
+                MainWindowTests.menu(w, SAMainWnd.TOOLS_ID, SAMainWnd.OVERLAY_ID);
+                Assert.Equal(2, w.SA.Overlay.CurveCount);
+                Assert.Equal(51, w.SA.Overlay.Overlay.Count);
+                Assert.All(w.SA.Overlay.Overlay, p => Assert.Equal(-70, p.Point.Y));
+            }
+            finally
+            {
+                w.Dispose();
+            }
+        }
+
+        // EXPORT: SAVE SCC writes the import shown as a file that reads back with the same points;
+        // a .csv name writes its frequencies (MHz) and levels.
+        [Theory]
+        [InlineData(SpectrumFamily.V1, 6000000, 500)]
+        [InlineData(SpectrumFamily.V2, 2400000, 200)]
+        public void ExportMenuSavesSccThatReadsBackAndCsv(SpectrumFamily family, int start, int step)
+        {
+            Point[] points = trace(start, step, 41, -60);
+            writeScc(Path.Combine(_dir, "in.scc"), family, points);
+            SAMainWnd w = MainWindowTests.openWindow(Path.Combine(_dir, "in.scc"));
+            try
+            {
+                MainWindowTests.Answers.Enqueue(MainWindowTests.file(Path.Combine(_dir, "out.scc")));
+                MainWindowTests.menu(w, SAMainWnd.TOOLS_ID, SAMainWnd.EXPORT_ID, SAMainWnd.SAVESCC_ID);
+                MainWindowTests.Answers.Enqueue(MainWindowTests.file(Path.Combine(_dir, "out.csv")));
+                MainWindowTests.menu(w, SAMainWnd.TOOLS_ID, SAMainWnd.EXPORT_ID, SAMainWnd.SAVESCC_ID);
+
+                SCC_IMPORT back = read(File.ReadAllBytes(Path.Combine(_dir, "out.scc")));
+                Assert.NotNull(back);
+                Assert.Equal(points, back.Points);
+                string[] csv = File.ReadAllLines(Path.Combine(_dir, "out.csv"));
+                Assert.EndsWith(string.Join(",", points.Select(p => (p.X / 1000f).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture))), csv[1]);
+                Assert.StartsWith("\"in.scc\"", csv[2]);
+                Assert.EndsWith("\"normal\"," + string.Join(",", points.Select(p => p.Y)), csv[2]);
+            }
+            finally
+            {
+                w.Dispose();
+            }
+        }
+
+        // A GPX track (at one place while the file was written) dropped on the window geotags the
+        // import through the GPS dialog it opens; the GPS badge then opens the map at that position.
+        // Mono runs a URL that names an executable file on PATH, so the test puts one at the
+        // address the badge must open.
+        [Fact]
+        public void GpsBadgeOpensTheMapAtTheTrackPositionOfTheImport()
+        {
+            writeScc(Path.Combine(_dir, "g.scc"), SpectrumFamily.Sub3, trace(433000, 100, 51, -80));
+            Func<int, string> point = minutes => "<trkpt lat=\"45.5\" lon=\"14.5\"><time>" + DateTime.UtcNow.AddMinutes(minutes).ToString("yyyy-MM-ddTHH:mm:ssZ") + "</time></trkpt>";
+            File.WriteAllText(Path.Combine(_dir, "t.gpx"), "<gpx><trk><trkseg>" + point(-10) + point(10) + "</trkseg></trk></gpx>");
+            string map = Path.Combine(_dir, "bin", "http:", "maps.google.com", "maps?q=45.5,14.5");
+            Directory.CreateDirectory(Path.GetDirectoryName(map));
+            File.WriteAllText(map, "#!/bin/sh\ntouch " + _dir + "/opened\n");
+            DeviceTests.Run("chmod", "+x " + map);
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(_dir, "bin") + ":" + path);
+            SAMainWnd w = MainWindowTests.openWindow(Path.Combine(_dir, "g.scc"));
+            try
+            {
+                MainWindowTests.Answers.Enqueue(f => f.DialogResult = DialogResult.OK);
+                DragEventArgs drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { Path.Combine(_dir, "t.gpx") }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+                typeof(Form).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(w, new object[] { drop });
+                Assert.Equal(45.5, w.SA.ActiveImport.Latitude, 6);
+
+                SA_Display d = MainWindowTests.display(w);
+                Assert.True(MainWindowTests.waitFor(() => d.Buffer != null && !d.Buffer.SpectrumArea.IsEmpty));
+                Rectangle r = d.Buffer.SpectrumArea;
+                int x = r.X + r.Width / 2 + 80;
+                x += (r.X + r.Width - x - 10 - MainWindowTests.field<int>(d, "_freqInfoRectWidth") - 60) / 2;
+                MouseEventArgs badge = new MouseEventArgs(MouseButtons.Left, 1, x + 30, r.Y - 27, 0);
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(d, new object[] { badge });
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(d, new object[] { badge });
+                Assert.True(MainWindowTests.waitFor(() => File.Exists(Path.Combine(_dir, "opened"))), "no map opened at 45.5,14.5");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                w.Dispose();
             }
         }
     }

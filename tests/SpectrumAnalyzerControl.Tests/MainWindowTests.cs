@@ -144,13 +144,18 @@ public class MainWindowTests
     /// <summary>
     /// The window started without files on a server connection to the stand-in.
     /// </summary>
-    internal static SAMainWnd openLive(StandIn device)
+    internal static SAMainWnd openLive(StandIn device, string file = null)
     {
         SimpleSettings.AppSettings.ActiveConnection = 1;
         SimpleSettings.AppSettings.SCServerAddress = "127.0.0.1";
         SimpleSettings.AppSettings.TelnetPort = device.Port;
         SimpleSettings.AppSettings.RemoteServerType = COMServerType.Mikrotik.ToString();
-        return open(null);
+        return open(file == null ? null : "\"" + file + "\"");
+    }
+
+    internal static Panel[][] level3(SAMainWnd w)
+    {
+        return field<Panel[][]>(w, "_level3Menu");
     }
 
     /// <summary>
@@ -257,6 +262,130 @@ public class MainWindowTests
         finally
         {
             w.Dispose();
+        }
+    }
+
+    // The Trace menu on live sweeps: AVG 4 averages four sweeps; MAX HOLD replaces the average
+    // and holds each point's maximum; the detector and the STOP sweep mode reach the device.
+    [Fact]
+    public void TraceMenuAveragesHoldsAndSetsDetectorAndSweepModeOnTheDevice()
+    {
+        using (StandIn device = new StandIn("--family Sub3 --min 300000 --max 3000000 --carrier 1000000:-40"))
+        {
+            SAMainWnd w = openLive(device);
+            try
+            {
+                menu(w, SAMainWnd.TRACE_ID, SAMainWnd.AVG_ID, 1);
+                Assert.True(waitFor(() => w.SA.avgStack.Count == 4), "no average of 4 sweeps");
+                menu(w, SAMainWnd.TRACE_ID, SAMainWnd.HOLD_ID, (int)ValueHoldMode.MaxHold);
+                Assert.Equal(1, w.SA.SampleCount);
+                menu(w, SAMainWnd.TRACE_ID, SAMainWnd.DETECT_ID, (int)Detector.MIN);
+                Assert.True(waitFor(() => sent(device, 0, "det=1") && w.SA.HoldSampleCount > 3), "no MIN detector or hold");
+                menu(w, SAMainWnd.TRACE_ID, SAMainWnd.SWEEP_ID, (int)SweepMode.Stop);
+                Assert.True(waitFor(() => sent(device, 0, "mode=2")), "the device sweeps on");
+                Assert.All(w.SA.maxHoldSpectrumPoints.Zip(w.SA.spectrumPoints, (max, p) => max.Y - p.Y), d => Assert.True(d >= 0));
+                Assert.Contains(w.SA.maxHoldSpectrumPoints.Zip(w.SA.spectrumPoints, (max, p) => max.Y - p.Y), d => d > 0);
+            }
+            finally
+            {
+                w.Dispose();
+            }
+        }
+    }
+
+    // SYSTEM: offset, LNA, attenuation and REF reach the device, PRESET (confirmed) takes them back;
+    // OFFLINE imports a file (the dialog asks which) and REALTIME returns to the device.
+    [Fact]
+    public void LevelsPresetAndOfflineRealtimeToggleThroughTheSystemMenu()
+    {
+        string scc = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".scc");
+        ImportTests.writeScc(scc, SpectrumFamily.Sub3, ImportTests.trace(433000, 100, 51, -80));
+        using (StandIn device = new StandIn("--family Sub3 --min 300000 --max 3000000"))
+        {
+            SAMainWnd w = openLive(device);
+            try
+            {
+                Panel levels = level3(w)[SAMainWnd.SYSTEM_ID][SAMainWnd.LEVEL_SETTINGS_ID];
+                menu(w, SAMainWnd.SYSTEM_ID, SAMainWnd.LEVEL_SETTINGS_ID, SAMainWnd.LEVEL_OFFSET_ID);
+                type(w, "5");
+                click(levels.Controls[SAMainWnd.LNA_ID]);
+                click(levels.Controls[SAMainWnd.ATTENUATION_ID]);
+                type(w, "10");
+                menu(w, SAMainWnd.SYSTEM_ID, SAMainWnd.REF_ID, SAMainWnd.REF_PLUS_6);
+                Assert.True(waitFor(() => new[] { "offset=5", "lna=1", "att=10", "gain=-6" }.All(x => sent(device, 0, x))), device.Log);
+
+                int mark = device.Log.Length;
+                Answers.Enqueue(f => f.DialogResult = DialogResult.Yes);
+                menu(w, SAMainWnd.SYSTEM_ID, SAMainWnd.PRESET_ID);
+                Assert.True(waitFor(() => new[] { "lna=0", "att=0", "gain=0" }.All(x => sent(device, mark, x))), device.Log.Substring(mark));
+
+                Control realtime = field<Panel[]>(w, "_level2Menu")[SAMainWnd.SYSTEM_ID].Controls[SAMainWnd.REALTIME_ID];
+                Answers.Enqueue(file(scc));
+                click(realtime);
+                Assert.True(w.SA.ImportedMode);
+                Assert.Equal(433000f, w.SA.StartFrequency);
+                Assert.Equal("REALTIME", realtime.Text);
+                click(realtime);
+                Assert.True(w.SA.Realtime && !w.SA.ImportedMode);
+                Assert.Equal("OFFLINE", realtime.Text);
+            }
+            finally
+            {
+                w.Dispose();
+                File.Delete(scc);
+            }
+        }
+    }
+
+    // POWER IN BAND on a flat -60 dBm import (RBW 300 kHz): ON, 2 MHz typed as its bandwidth, gives
+    // -60 + 10 log(2000 / 300) = -52 dBm.
+    [Fact]
+    public void PowerInBandToolMeasuresTheBandTyped()
+    {
+        string scc = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".scc");
+        ImportTests.writeScc(scc, SpectrumFamily.Sub3, ImportTests.trace(430000, 100, 101, 0).Select(p => new Point(p.X, -60)).ToArray());
+        SAMainWnd w = openWindow(scc);
+        try
+        {
+            menu(w, SAMainWnd.TOOLS_ID, SAMainWnd.PIB_ID, 0);
+            type(w, "2");
+            Assert.Equal(2000, display(w).PMBw);
+            Assert.True(waitFor(() => display(w).PiBValue == -52), "PiB " + display(w).PiBValue);
+        }
+        finally
+        {
+            w.Dispose();
+            File.Delete(scc);
+        }
+    }
+
+    // The DEV button shows only with dev.cfg in the working folder; it opens the event log, which
+    // then takes the analyzer's log lines.
+    [Fact]
+    public void DevButtonOnlyWithDevCfgOpensTheEventLog()
+    {
+        string workingDir = SAMainWnd.WORKING_DIR;
+        SAMainWnd.WORKING_DIR = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        string devCfg = SAMainWnd.WORKING_DIR + "\\" + SAMainWnd.DEV_CFG_FILE;
+        SAMainWnd plain = openWindow(), dev = null;
+        try
+        {
+            Assert.False(field<Button>(plain, "_bDevMenu").Visible);
+            File.WriteAllText(devCfg, "");
+            dev = openWindow();
+            Assert.True(field<Button>(dev, "_bDevMenu").Visible);
+            click(field<Button>(dev, "_bDevMenu"));
+            dev.SA.log("probe line");
+            Assert.True(waitFor(() => field<TextBox>(GarverenSpectrumAnalyzer.EventLog, "_tbLog").Text.Contains("probe line")));
+        }
+        finally
+        {
+            SAMainWnd.WORKING_DIR = workingDir;
+            File.Delete(devCfg);
+            GarverenSpectrumAnalyzer.EventLog.Dispose();
+            foreach (Form f in Application.OpenForms.OfType<DevDlg>().ToList()) f.Dispose();
+            plain.Dispose();
+            if (dev != null) dev.Dispose();
         }
     }
 }

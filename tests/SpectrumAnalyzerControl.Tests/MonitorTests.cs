@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using SpectrumAnalyzerControl;
 using Xunit;
 
@@ -91,6 +92,38 @@ namespace SpectrumAnalyzerControl.Tests
             sweep(false);
             sweep(false);
             Assert.Equal(2, stat("Files Saved"));
+        }
+    
+        // A .smmc as the program's argument: the window opens the device, and FromFile and
+        // applyToSA set the range, RBW, markers and the mask of its maskfile (beside the .smmc).
+        [Fact]
+        public void SmmcArgumentSetsRangeRbwMarkersAndMask()
+        {
+            string smmc = Path.Combine(_dir, "m.smmc"), mask = _dir + "\\mask.txt";
+            MaskTests.Relative().saveReferenceLine(mask);
+            File.WriteAllText(smmc, "start=900 MHz\nstop=1100 MHz\nsavemode=pib\nminlevel=-110\nmaxlevel=-10\nsaveimage=0\n" +
+                "rbw=100\nvbw=10\natt=0\ngain=0\nlna=0\ndet=max\nM1=1000 MHz\nM2=Max\nmaskfile=mask.txt\nmaskfreq=1000 MHz\nmasklevel=-50\n");
+            using (StandIn device = new StandIn("--family Sub3 --min 300000 --max 3000000"))
+            {
+                SAMainWnd w = MainWindowTests.openLive(device, smmc);
+                try
+                {
+                    Assert.Equal(new[] { 900000f, 1100000f }, new[] { w.SA.StartFrequency, w.SA.EndFrequency });
+                    Assert.Equal(100, w.SA.ResolutionBandwidth);
+                    System.Collections.Generic.List<SA_Marker> m = MainWindowTests.display(w).Markers;
+                    Assert.Equal(new[] { Marker.FREQ, Marker.MAX, Marker.None }, m.Take(3).Select(x => x.Type).ToArray());
+                    Assert.Equal(1000000, m[0].LocationOnSpectrum.X);
+                    Assert.True(w.SA.RefLine.Visible);
+                    Assert.Equal(MaskTests.Relative().BasePoints, w.SA.RefLine.BasePoints);
+                    Assert.Equal(-50, w.SA.RefLine.CompiledPoints.Max(p => p.Y));
+                    Assert.True(w.SA.monitor.CheckMask);
+                }
+                finally
+                {
+                    w.Dispose();
+                    File.Delete(mask);
+                }
+            }
         }
     }
 }

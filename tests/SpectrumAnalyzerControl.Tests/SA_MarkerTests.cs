@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
+using System.Linq;
 using SpectrumAnalyzerControl;
 using Xunit;
 
@@ -60,6 +64,37 @@ namespace SpectrumAnalyzerControl.Tests
             parent.set(Marker.None);
             Assert.Equal(Point.Empty, parent.LocationOnSpectrum);
             Assert.Equal(1300, m.getAdjustedFrequency());
+        }
+    
+        // The marker menu on an imported trace: MAX and MIN follow its extremes, FREQ takes the
+        // typed frequency, and a delta marker reads its offset from marker A.
+        [Fact]
+        public void MarkerMenuPlacesMaxMinFreqAndDeltaOnTheTrace()
+        {
+            string scc = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".scc");
+            ImportTests.writeScc(scc, SpectrumFamily.Sub3, ImportTests.trace(433000, 100, 51, 0)
+                .Select(p => new Point(p.X, p.X == 435000 ? -30 : p.X == 437000 ? -100 : -80)).ToArray());
+            SAMainWnd w = MainWindowTests.openWindow(scc);
+            try
+            {
+                List<SA_Marker> m = MainWindowTests.display(w).Markers;
+                MainWindowTests.menu(w, SAMainWnd.MARKER_ID, 0, 1);              // A: MIN
+                Assert.True(MainWindowTests.waitFor(() => m[0].LocationOnSpectrum == new Point(437000, -100)), "MIN at " + m[0].LocationOnSpectrum);
+                MainWindowTests.click(MainWindowTests.level3(w)[SAMainWnd.MARKER_ID][0].Controls[0]);   // A: MAX
+                Assert.True(MainWindowTests.waitFor(() => m[0].LocationOnSpectrum == new Point(435000, -30)), "MAX at " + m[0].LocationOnSpectrum);
+
+                MainWindowTests.menu(w, SAMainWnd.MARKER_ID, 1, 2);              // B: FREQ
+                MainWindowTests.type(w, "434.5");
+                Assert.True(MainWindowTests.waitFor(() => m[1].LocationOnSpectrum == new Point(434500, -80)), "FREQ at " + m[1].LocationOnSpectrum);
+                MainWindowTests.click(MainWindowTests.level3(w)[SAMainWnd.MARKER_ID][1].Controls[3]);   // B: delta
+                Assert.True(m[1].Delta);
+                Assert.Equal(-500, m[1].getAdjustedFrequency());
+            }
+            finally
+            {
+                w.Dispose();
+                File.Delete(scc);
+            }
         }
     }
 }
