@@ -74,8 +74,8 @@ namespace SpectrumAnalyzerControl.Tests
     }
 
     /// <summary>
-    /// The analyzer class against the stand-in device over TCP, and the program's own windows on
-    /// the stand-in's pty in a child mono process with the pty shim.
+    /// The analyzer class against the stand-in device over TCP; the program's own windows on the
+    /// stand-in's pty, and the developer menu, in a child mono process as the program runs.
     /// </summary>
     public class DeviceTests : IDisposable
     {
@@ -363,6 +363,44 @@ class Child {
             {
                 w.Dispose();
             }
+        }
+
+        /// <summary>
+        /// The main window on a file that does not exist; prints whether the DEV button shows and,
+        /// when it does, whether the event log it opens takes a line the analyzer logs.
+        /// </summary>
+        const string DEV_CHILD = @"
+using System; using System.Reflection; using System.Windows.Forms; using SpectrumAnalyzerControl;
+class Child {
+    static object F(object o, string n) { return o.GetType().GetField(n, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o); }
+    [STAThread] static void Main() {
+        var w = new SAMainWnd(""\""none.scc\"""");
+        w.Shown += delegate {
+            var dev = (Button)F(w, ""_bDevMenu"");
+            Console.WriteLine(""DEV "" + dev.Visible);
+            if (dev.Visible) {
+                typeof(Control).GetMethod(""OnClick"", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dev, new object[] { EventArgs.Empty });
+                w.SA.log(""probe line"");
+                for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(50); }
+                Console.WriteLine(""LOG "" + ((TextBox)F(GarverenSpectrumAnalyzer.EventLog, ""_tbLog"")).Text.Contains(""probe line""));
+            }
+            Environment.Exit(0);
+        };
+        Application.Run(w);
+    }
+}";
+
+        // In its own process: in one, windows left by other tests would flood the event log with
+        // the errors of their display threads.
+        [Fact]
+        public void DevButtonOnlyWithDevCfgOpensTheEventLogOfTheAnalyzersLines()
+        {
+            Directory.CreateDirectory(Path.Combine(_dir, "home", MainWindowTests.AppName));
+            Assert.Contains("DEV False", Child(DEV_CHILD, ""));
+            File.WriteAllText(Path.Combine(_dir, "home", MainWindowTests.AppName, SAMainWnd.DEV_CFG_FILE), "");
+            string output = Child(DEV_CHILD, "");
+            Assert.Contains("DEV True", output);
+            Assert.Contains("LOG True", output);
         }
 
         internal static int Run(string file, string args)

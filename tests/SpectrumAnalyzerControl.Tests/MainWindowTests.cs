@@ -358,34 +358,4 @@ public class MainWindowTests
             File.Delete(scc);
         }
     }
-
-    // The DEV button shows only with dev.cfg in the working folder; it opens the event log, which
-    // then takes the analyzer's log lines.
-    [Fact]
-    public void DevButtonOnlyWithDevCfgOpensTheEventLog()
-    {
-        string workingDir = SAMainWnd.WORKING_DIR;
-        SAMainWnd.WORKING_DIR = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        string devCfg = SAMainWnd.WORKING_DIR + "\\" + SAMainWnd.DEV_CFG_FILE;
-        SAMainWnd plain = openWindow(), dev = null;
-        try
-        {
-            Assert.False(field<Button>(plain, "_bDevMenu").Visible);
-            File.WriteAllText(devCfg, "");
-            dev = openWindow();
-            Assert.True(field<Button>(dev, "_bDevMenu").Visible);
-            click(field<Button>(dev, "_bDevMenu"));
-            dev.SA.log("probe line");
-            Assert.True(waitFor(() => field<TextBox>(GarverenSpectrumAnalyzer.EventLog, "_tbLog").Text.Contains("probe line")));
-        }
-        finally
-        {
-            SAMainWnd.WORKING_DIR = workingDir;
-            File.Delete(devCfg);
-            GarverenSpectrumAnalyzer.EventLog.Dispose();
-            foreach (Form f in Application.OpenForms.OfType<DevDlg>().ToList()) f.Dispose();
-            plain.Dispose();
-            if (dev != null) dev.Dispose();
-        }
-    }
 }
