@@ -16,10 +16,6 @@ using Xunit;
 namespace SpectrumAnalyzerControl.Tests
 {
     /// <summary>
-    /// The analyzer class against the stand-in device (stubs/sa_device.py) over TCP, and the
-    /// firmware dialog over the stand-in's pty in a child mono process with the pty shim.
-    /// </summary>
-    /// <summary>
     /// The stand-in device (stubs/sa_device.py) on a free TCP port of 127.0.0.1 (with -v, so Log
     /// holds the commands it was sent), its drive in a folder of its own; with pty also on the
     /// serial line Tty.
@@ -125,9 +121,9 @@ namespace SpectrumAnalyzerControl.Tests
             si.EnvironmentVariables["MONO_IOMAP"] = "all";
             si.EnvironmentVariables["HOME"] = Path.Combine(_dir, "home");
             Process child = Process.Start(si);
-            string output = child.StandardOutput.ReadToEnd();
             bool exited = child.WaitForExit(60000);
             Stop(child);
+            string output = child.StandardOutput.ReadToEnd();
             Assert.True(exited, output);
             return output;
         }

@@ -142,7 +142,7 @@ public class MainWindowTests
     }
 
     /// <summary>
-    /// The window started without files on a server connection to the stand-in.
+    /// The window on a server connection to the stand-in, started without files or on one.
     /// </summary>
     internal static SAMainWnd openLive(StandIn device, string file = null)
     {
