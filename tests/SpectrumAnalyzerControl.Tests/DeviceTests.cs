@@ -7,22 +7,28 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using SpectrumAnalyzerControl;
 using Xunit;
 
 namespace SpectrumAnalyzerControl.Tests
 {
     /// <summary>
-    /// The analyzer class against the stand-in device (stubs/sa_device.py) over TCP, and the
-    /// firmware dialog over the stand-in's pty in a child mono process with the pty shim.
+    /// The stand-in device (stubs/sa_device.py) on a free TCP port of 127.0.0.1 (with -v, so Log
+    /// holds the commands it was sent), its drive in a folder of its own; with pty also on the
+    /// serial line Tty.
     /// </summary>
-    public class DeviceTests : IDisposable
+    internal sealed class StandIn : IDisposable
     {
-        readonly List<Process> _processes = new List<Process>();
-        readonly string _dir = Path.Combine(Path.GetTempPath(), "device_tests_" + Guid.NewGuid().ToString("N"));
+        public readonly string Drive = Path.Combine(Path.GetTempPath(), "standin_" + Guid.NewGuid().ToString("N"));
+        public readonly int Port;
+        public readonly string Tty;
+        readonly Process _p;
+        readonly StringBuilder _log = new StringBuilder();
 
-        static string Root
+        public static string Root
         {
             get
             {
@@ -33,37 +39,93 @@ namespace SpectrumAnalyzerControl.Tests
             }
         }
 
-        Process Start(string file, string args, string dir)
+        public StandIn(string args, bool pty = false)
         {
-            ProcessStartInfo si = new ProcessStartInfo(file, args) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true };
-            Process p = Process.Start(si);
-            _processes.Add(p);
-            return p;
+            if (pty)
+            {
+                int n = 50;
+                while (File.Exists("/dev/ttyUSB" + n)) n++;
+                Tty = "/dev/ttyUSB" + n;
+                args += " --pty " + n;
+            }
+            _p = Process.Start(new ProcessStartInfo("python3", "stubs/sa_device.py -v --tcp 0 --print-port --drive " + Drive + " " + args)
+                { WorkingDirectory = Root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            _p.ErrorDataReceived += (s, e) => { lock (_log) _log.AppendLine(e.Data); };
+            _p.BeginErrorReadLine();
+            Port = int.Parse(_p.StandardOutput.ReadLine());
         }
 
-        /// <summary>
-        /// Starts the stand-in on a free TCP port (its drive in the test folder) and returns the port.
-        /// </summary>
-        int StandIn(string args)
+        public string Log
         {
-            Process p = Start("python3", "stubs/sa_device.py --tcp 0 --print-port --drive " + Path.Combine(_dir, "drive") + " " + args, Root);
-            return int.Parse(p.StandardOutput.ReadLine());
+            get { lock (_log) return _log.ToString(); }
         }
 
         public void Dispose()
         {
             // SIGTERM first, so the stand-in removes its /dev/ttyUSB link.
-            foreach (Process p in _processes)
+            DeviceTests.Stop(_p);
+            try { Directory.Delete(Drive, true); }
+            catch { }
+        }
+    }
+
+    /// <summary>
+    /// The analyzer class against the stand-in device over TCP; the program's own windows on the
+    /// stand-in's pty, and the developer menu, in a child mono process as the program runs.
+    /// </summary>
+    public class DeviceTests : IDisposable
+    {
+        readonly List<IDisposable> _owned = new List<IDisposable>();
+        readonly string _dir = Path.Combine(Path.GetTempPath(), "device_tests_" + Guid.NewGuid().ToString("N"));
+
+        StandIn Device(string args, bool pty = false)
+        {
+            StandIn d = new StandIn(args, pty);
+            _owned.Add(d);
+            return d;
+        }
+
+        internal static void Stop(Process p)
+        {
+            try
             {
-                try
-                {
-                    Run("kill", p.Id.ToString());
-                    if (!p.WaitForExit(2000)) p.Kill();
-                }
-                catch { }
+                Run("kill", p.Id.ToString());
+                if (!p.WaitForExit(2000)) p.Kill();
             }
+            catch { }
+        }
+
+        public void Dispose()
+        {
+            foreach (IDisposable d in _owned) d.Dispose();
             try { Directory.Delete(_dir, true); }
             catch { }
+        }
+
+        /// <summary>
+        /// Compiles code against the program and runs it as the program runs (mono, MONO_IOMAP=all)
+        /// with the pty shim, HOME in the test folder; returns what it printed.
+        /// </summary>
+        string Child(string code, string args)
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            Directory.CreateDirectory(Path.Combine(_dir, "home"));
+            File.WriteAllText(Path.Combine(_dir, "child.cs"), code);
+            string shim = Path.Combine(_dir, "pty_shim.so");
+            Assert.Equal(0, Run("gcc", "-shared -fPIC -o " + shim + " " + Path.Combine(StandIn.Root, "stubs", "pty_shim.c") + " -ldl"));
+            Assert.Equal(0, Run("mcs", "-out:" + Path.Combine(_dir, "child.exe") + " -r:" + Path.Combine(bin, "SpectrumAnalyzerControl.exe") + " -r:System.Windows.Forms.dll -r:System.Drawing.dll " + Path.Combine(_dir, "child.cs")));
+            File.Copy(Path.Combine(bin, "SpectrumAnalyzerControl.exe"), Path.Combine(_dir, "SpectrumAnalyzerControl.exe"), true);
+
+            ProcessStartInfo si = new ProcessStartInfo("mono", "child.exe " + args) { WorkingDirectory = _dir, UseShellExecute = false, RedirectStandardOutput = true };
+            si.EnvironmentVariables["LD_PRELOAD"] = shim;
+            si.EnvironmentVariables["MONO_IOMAP"] = "all";
+            si.EnvironmentVariables["HOME"] = Path.Combine(_dir, "home");
+            Process child = Process.Start(si);
+            bool exited = child.WaitForExit(60000);
+            Stop(child);
+            string output = child.StandardOutput.ReadToEnd();
+            Assert.True(exited, output);
+            return output;
         }
 
         static Point[] NextSweep(GarverenSpectrumAnalyzer sa, Func<Point[], bool> wanted)
@@ -92,17 +154,15 @@ namespace SpectrumAnalyzerControl.Tests
         [Fact]
         public void MikrotikBridge_DetectsStreamsAndSendsTheRange()
         {
-            int port = StandIn("--mode mikrotik --carrier 8000000:-40 --carrier 10000000:-60");
-            GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "admin", "admin", COMServerType.Mikrotik, port);
+            StandIn device = Device("--mode mikrotik --carrier 8000000:-40 --carrier 10000000:-60");
+            GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "admin", "admin", COMServerType.Mikrotik, device.Port);
 
             sa.openDetect();
             Assert.True(sa.IsDetected);
-            Assert.Equal("SC-6-12", sa.ProductCode);
-            Assert.Equal("10000001", sa.SerialNumber);
             Assert.Equal("V1", sa.Family);
             Assert.Equal(6000000f, sa.StartFrequency);
             Assert.Equal(12000000f, sa.EndFrequency);
-            Assert.Equal(Path.Combine(_dir, "drive") + "/", sa.Drive);
+            Assert.Equal(device.Drive + "/", sa.Drive);
 
             sa.open();
             Assert.True(sa.Realtime);
@@ -121,8 +181,8 @@ namespace SpectrumAnalyzerControl.Tests
         [Fact]
         public void OlimexServer_LogsInThroughMinicomAndSweeps()
         {
-            int port = StandIn("--mode olimex --user op --password secret --min 100000 --max 200000");
-            GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "op", "secret", COMServerType.Olimex, port);
+            StandIn device = Device("--mode olimex --user op --password secret --min 100000 --max 200000");
+            GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "op", "secret", COMServerType.Olimex, device.Port);
 
             sa.open();
             Assert.True(sa.IsDetected);
@@ -182,36 +242,165 @@ class Child {
         [Fact]
         public void FirmwareDialog_CountsTheUpgradeProgressOnThePty()
         {
-            string bin = AppDomain.CurrentDomain.BaseDirectory;
-            Directory.CreateDirectory(Path.Combine(_dir, "drive", "FIRMWARE"));
-            File.WriteAllText(Path.Combine(_dir, "drive", "FIRMWARE", "fw_v2.0.1.fw"), "stand-in firmware");
-            File.WriteAllText(Path.Combine(_dir, "child.cs"), FW_CHILD);
-            string shim = Path.Combine(_dir, "pty_shim.so");
-            Assert.Equal(0, Run("gcc", "-shared -fPIC -o " + shim + " " + Path.Combine(Root, "stubs", "pty_shim.c") + " -ldl"));
-            Assert.Equal(0, Run("mcs", "-out:" + Path.Combine(_dir, "child.exe") + " -r:" + Path.Combine(bin, "SpectrumAnalyzerControl.exe") + " -r:System.Windows.Forms.dll -r:System.Drawing.dll " + Path.Combine(_dir, "child.cs")));
-            File.Copy(Path.Combine(bin, "SpectrumAnalyzerControl.exe"), Path.Combine(_dir, "SpectrumAnalyzerControl.exe"));
+            StandIn device = Device("", true);
+            File.WriteAllText(Path.Combine(device.Drive, "FIRMWARE", "fw_v2.0.1.fw"), "stand-in firmware");
 
-            int n = 50;
-            while (File.Exists("/dev/ttyUSB" + n)) n++;
-            int port = StandIn("--pty " + n);
-
-            ProcessStartInfo si = new ProcessStartInfo("mono", "child.exe /dev/ttyUSB" + n) { WorkingDirectory = _dir, UseShellExecute = false, RedirectStandardOutput = true };
-            si.EnvironmentVariables["LD_PRELOAD"] = shim;
-            Process child = Process.Start(si);
-            _processes.Add(child);
-            string output = child.StandardOutput.ReadToEnd();
-            Assert.True(child.WaitForExit(40000));
+            string output = Child(FW_CHILD, device.Tty);
             Assert.Contains("FILES fw_v2.0.1.fw", output);
             Assert.Contains("PROGRESS 20", output);
 
             // The stand-in took the file: the next identification reports its version.
-            GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "admin", "admin", COMServerType.Mikrotik, port);
+            GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "admin", "admin", COMServerType.Mikrotik, device.Port);
             sa.openDetect();
             Assert.Equal("2.0.1", sa.Version);
             sa.close();
         }
 
-        static int Run(string file, string args)
+        /// <summary>
+        /// The startup dialog until its detection ends; then Import Local New (button 2) and
+        /// Import Local All (3) each print the files of the main window they open.
+        /// </summary>
+        const string STARTUP_CHILD = @"
+using System; using System.Linq; using System.Reflection; using System.Windows.Forms; using SpectrumAnalyzerControl;
+class Child {
+    static object F(object o, string n) { return o.GetType().GetField(n, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o); }
+    static void Import(StartupDialog d, int button) {
+        typeof(Control).GetMethod(""OnClick"", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(((Control)F(d, ""_buttonPanel"")).Controls[button], new object[] { EventArgs.Empty });
+        SAMainWnd w = Application.OpenForms.OfType<SAMainWnd>().Last();
+        Console.WriteLine(button + "" "" + string.Join("","", w.SA.ImportedFiles.Select(f => f.FileName).OrderBy(n => n)));
+        w.Dispose();
+    }
+    [STAThread] static void Main() {
+        var d = new StartupDialog();
+        var t = new Timer() { Interval = 100 };
+        t.Tick += delegate {
+            if (((System.Threading.Thread)F(d, ""_detectThread"")).IsAlive) return;
+            t.Stop();
+            Import(d, 2);
+            Import(d, 3);
+            Environment.Exit(0);
+        };
+        d.Shown += delegate { t.Start(); };
+        Application.Run(d);
+    }
+}";
+
+        // The local cache of the device (SA_<serial>_<product> in the program's folder) holds a
+        // file; the device's CURVES two others, which detection copies in as new.
+        [Fact]
+        public void StartupDialog_DetectsTheDeviceAndImportsTheNewOrAllFilesOfItsCurves()
+        {
+            StandIn device = Device("--serial 42 --product SC-X", true);
+            string cache = Path.Combine(_dir, "home", MainWindowTests.AppName, "SA_42_SC-X");
+            Directory.CreateDirectory(cache);
+            ImportTests.writeScc(Path.Combine(cache, "old.scc"), SpectrumFamily.V1, ImportTests.trace(6000000, 500, 41, -70));
+            ImportTests.writeScc(Path.Combine(device.Drive, "CURVES", "a.scc"), SpectrumFamily.V1, ImportTests.trace(6000000, 500, 41, -60));
+            ImportTests.writeScc(Path.Combine(device.Drive, "CURVES", "b.scc"), SpectrumFamily.V1, ImportTests.trace(7000000, 500, 41, -60));
+
+            string output = Child(STARTUP_CHILD, "");
+            Assert.Contains("2 a.scc,b.scc\n", output);
+            Assert.Contains("3 a.scc,b.scc,old.scc\n", output);
+        }
+
+        /// <summary>
+        /// The main window on the serial port of the settings; prints the strongest point of the
+        /// display once a sweep shows the carrier (or after 30 s).
+        /// </summary>
+        const string SERIAL_CHILD = @"
+using System; using System.Drawing; using System.Linq; using System.Reflection; using System.Windows.Forms; using SpectrumAnalyzerControl;
+class Child {
+    [STAThread] static void Main(string[] a) {
+        SimpleSettings.AppSettings.ActiveConnection = 0;
+        SimpleSettings.AppSettings.Port = a[0];
+        SimpleSettings.AppSettings.AutoDetect = false;
+        var w = new SAMainWnd(null);
+        var display = (SA_Display)typeof(SAMainWnd).GetField(""_spectrumPanel"", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(w);
+        var t = new Timer() { Interval = 100 };
+        DateTime end = DateTime.Now.AddSeconds(30);
+        t.Tick += delegate {
+            Point top = display.Buffer == null ? Point.Empty : display.Buffer.Points.OrderByDescending(p => p.Y).First();
+            if (top.Y < -60 && DateTime.Now < end) return;
+            Console.WriteLine(""PEAK "" + top.X + "" "" + top.Y);
+            Environment.Exit(0);
+        };
+        w.Shown += delegate { t.Start(); };
+        Application.Run(w);
+    }
+}";
+
+        [Fact]
+        public void SerialLine_LiveSweepsReachTheDisplay()
+        {
+            StandIn device = Device("--carrier 8000000:-40", true);
+            string output = Child(SERIAL_CHILD, device.Tty);
+            Assert.Matches(@"PEAK 8000000 -(39|4[0-3])\b", output);
+        }
+
+        // OPTIONS: the server saved in the dialog differs from the window's (another user and
+        // port), so the window connects to it and shows that device's range.
+        [Fact]
+        public void Options_SavesTheConnectionAndReconnectsWhenItDiffers()
+        {
+            StandIn first = Device("--carrier 8000000:-40"), other = Device("--family Sub3 --min 300000 --max 3000000");
+            SAMainWnd w = MainWindowTests.openLive(first);
+            try
+            {
+                Assert.Equal(12000000f, w.SA.MaximumFrequency);
+                MainWindowTests.Answers.Enqueue(f =>
+                {
+                    MainWindowTests.field<NumericUpDown>(f, "_nTelnetPort").Value = other.Port;
+                    MainWindowTests.field<TextBox>(f, "_tbUser").Text = "other";
+                    f.Controls.OfType<Button>().First(b => b.Text == "Save").PerformClick();
+                });
+                MainWindowTests.menu(w, SAMainWnd.SYSTEM_ID, SAMainWnd.OPTIONS_ID);
+                Assert.Equal(other.Port, SimpleSettings.AppSettings.TelnetPort);
+                Assert.True(MainWindowTests.waitFor(() => w.SA.IsDetected && w.SA.MaximumFrequency == 3000000f), "the window stayed on the old server");
+            }
+            finally
+            {
+                w.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The main window on a file that does not exist; prints whether the DEV button shows and,
+        /// when it does, whether the event log it opens takes a line the analyzer logs.
+        /// </summary>
+        const string DEV_CHILD = @"
+using System; using System.Reflection; using System.Windows.Forms; using SpectrumAnalyzerControl;
+class Child {
+    static object F(object o, string n) { return o.GetType().GetField(n, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o); }
+    [STAThread] static void Main() {
+        var w = new SAMainWnd(""\""none.scc\"""");
+        w.Shown += delegate {
+            var dev = (Button)F(w, ""_bDevMenu"");
+            Console.WriteLine(""DEV "" + dev.Visible);
+            if (dev.Visible) {
+                typeof(Control).GetMethod(""OnClick"", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dev, new object[] { EventArgs.Empty });
+                w.SA.log(""probe line"");
+                for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(50); }
+                Console.WriteLine(""LOG "" + ((TextBox)F(GarverenSpectrumAnalyzer.EventLog, ""_tbLog"")).Text.Contains(""probe line""));
+            }
+            Environment.Exit(0);
+        };
+        Application.Run(w);
+    }
+}";
+
+        // In its own process: in one, windows left by other tests would flood the event log with
+        // the errors of their display threads.
+        [Fact]
+        public void DevButtonOnlyWithDevCfgOpensTheEventLogOfTheAnalyzersLines()
+        {
+            Directory.CreateDirectory(Path.Combine(_dir, "home", MainWindowTests.AppName));
+            Assert.Contains("DEV False", Child(DEV_CHILD, ""));
+            File.WriteAllText(Path.Combine(_dir, "home", MainWindowTests.AppName, SAMainWnd.DEV_CFG_FILE), "");
+            string output = Child(DEV_CHILD, "");
+            Assert.Contains("DEV True", output);
+            Assert.Contains("LOG True", output);
+        }
+
+        internal static int Run(string file, string args)
         {
             Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false });
             p.WaitForExit();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using SpectrumAnalyzerControl;
 using Xunit;
@@ -97,6 +96,38 @@ namespace SpectrumAnalyzerControl.Tests
             Assert.Equal(2, stat("Files Saved"));
         }
 
+        // A .smmc as the program's argument: the window opens the device, and FromFile and
+        // applyToSA set the range, RBW, markers and the mask of its maskfile (beside the .smmc).
+        [Fact]
+        public void SmmcArgumentSetsRangeRbwMarkersAndMask()
+        {
+            string smmc = Path.Combine(_dir, "m.smmc"), mask = _dir + "\\mask.txt";
+            MaskTests.Relative().saveReferenceLine(mask);
+            File.WriteAllText(smmc, "start=900 MHz\nstop=1100 MHz\nsavemode=pib\nminlevel=-110\nmaxlevel=-10\nsaveimage=0\n" +
+                "rbw=100\nvbw=10\natt=0\ngain=0\nlna=0\ndet=max\nM1=1000 MHz\nM2=Max\nmaskfile=mask.txt\nmaskfreq=1000 MHz\nmasklevel=-50\n");
+            using (StandIn device = new StandIn("--family Sub3 --min 300000 --max 3000000"))
+            {
+                SAMainWnd w = MainWindowTests.openLive(device, smmc);
+                try
+                {
+                    Assert.Equal(new[] { 900000f, 1100000f }, new[] { w.SA.StartFrequency, w.SA.EndFrequency });
+                    Assert.Equal(100, w.SA.ResolutionBandwidth);
+                    List<SA_Marker> m = MainWindowTests.display(w).Markers;
+                    Assert.Equal(new[] { Marker.FREQ, Marker.MAX, Marker.None }, m.Take(3).Select(x => x.Type).ToArray());
+                    Assert.Equal(1000000, m[0].LocationOnSpectrum.X);
+                    Assert.True(w.SA.RefLine.Visible);
+                    Assert.Equal(MaskTests.Relative().BasePoints, w.SA.RefLine.BasePoints);
+                    Assert.Equal(-50, w.SA.RefLine.CompiledPoints.Max(p => p.Y));
+                    Assert.True(w.SA.monitor.CheckMask);
+                }
+                finally
+                {
+                    w.Dispose();
+                    File.Delete(mask);
+                }
+            }
+        }
+
         // A configuration that stops on an error box shows it once, however many sweeps come
         // while it is open, and is then no longer applied.
         [Fact]
@@ -106,7 +137,6 @@ namespace SpectrumAnalyzerControl.Tests
             File.WriteAllText(smmc, "start=1000\nstop=1100\nminlevel=-120\nmaxlevel=-20\nsavemode=mask\nrbw=77\ndet=max\n");
             SAMainWnd w = new SAMainWnd("\"" + Path.Combine(_dir, "none.scc") + "\"");
             w.Show();
-            SA_Display panel = (SA_Display)typeof(SAMainWnd).GetField("_spectrumPanel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(w);
             HashSet<Form> boxes = new HashSet<Form>();
             int ticks = 0;
             Timer t = new Timer { Interval = 50 };
@@ -121,7 +151,7 @@ namespace SpectrumAnalyzerControl.Tests
             try
             {
                 t.Start();
-                SpectrumMonitor.FromFile(w.SA, smmc, null).applyToSA(panel);
+                SpectrumMonitor.FromFile(w.SA, smmc, null).applyToSA(MainWindowTests.display(w));
             }
             finally
             {

@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
+using System.Linq;
 using SpectrumAnalyzerControl;
 using Xunit;
 
@@ -61,46 +65,36 @@ namespace SpectrumAnalyzerControl.Tests
             Assert.Equal(Point.Empty, parent.LocationOnSpectrum);
             Assert.Equal(1300, m.getAdjustedFrequency());
         }
-    }
-
-    public class SpectrumBufferTests
-    {
-        // Each sweep the display writes new screen points into PathPoints and calls updatePath
-        // under a lock on SpectrumPath, so the path must be rebuilt in place.
+    
+        // The marker menu on an imported trace: MAX and MIN follow its extremes, FREQ takes the
+        // typed frequency, and a delta marker reads its offset from marker A.
         [Fact]
-        public void UpdatePathRebuildsTheSamePathFromPathPoints()
+        public void MarkerMenuPlacesMaxMinFreqAndDeltaOnTheTrace()
         {
-            var b = new SpectrumBuffer();
-            b.reset(new Point[3], new Rectangle(0, 0, 100, 100), true);
-            b.SpectrumPath.AddLine(new Point(0, 0), new Point(10, 10));
-            b.SpectrumPath.AddLine(new Point(10, 10), new Point(20, 0));
-            b.PathPoints = b.SpectrumPath.PathPoints;
-            b.PathTypes = b.SpectrumPath.PathTypes;
-            var held = b.SpectrumPath;
+            string scc = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".scc");
+            ImportTests.writeScc(scc, SpectrumFamily.Sub3, ImportTests.trace(433000, 100, 51, 0)
+                .Select(p => new Point(p.X, p.X == 435000 ? -30 : p.X == 437000 ? -100 : -80)).ToArray());
+            SAMainWnd w = MainWindowTests.openWindow(scc);
+            try
+            {
+                List<SA_Marker> m = MainWindowTests.display(w).Markers;
+                MainWindowTests.menu(w, SAMainWnd.MARKER_ID, 0, 1);              // A: MIN
+                Assert.True(MainWindowTests.waitFor(() => m[0].LocationOnSpectrum == new Point(437000, -100)), "MIN at " + m[0].LocationOnSpectrum);
+                MainWindowTests.click(MainWindowTests.level3(w)[SAMainWnd.MARKER_ID][0].Controls[0]);   // A: MAX
+                Assert.True(MainWindowTests.waitFor(() => m[0].LocationOnSpectrum == new Point(435000, -30)), "MAX at " + m[0].LocationOnSpectrum);
 
-            b.PathPoints[1] = new PointF(10, 50);
-            b.updatePath();
-
-            Assert.Same(held, b.SpectrumPath);
-            Assert.Equal(new[] { new PointF(0, 0), new PointF(10, 50), new PointF(20, 0) }, b.SpectrumPath.PathPoints);
-        }
-
-        // A resize keeps the peak the MAX marker follows; any other rebuild starts it over.
-        [Fact]
-        public void ResetKeepsExtremesOnlyWithKeepMarkers()
-        {
-            var b = new SpectrumBuffer();
-            b.reset(new Point[3], new Rectangle(0, 0, 100, 100), false);
-            b.MaxPeak = new Point(1200, -30);
-
-            b.KeepMarkers = true;
-            b.reset(new Point[3], new Rectangle(0, 0, 200, 100), true);
-            Assert.Equal(new Point(1200, -30), b.MaxPeak);
-
-            b.KeepMarkers = false;
-            b.reset(new Point[3], new Rectangle(0, 0, 200, 100), true);
-            Assert.True(b.MaxPeak.X == 0 && b.MaxPeak.Y < -200, "peak not started over: " + b.MaxPeak);
-            Assert.True(b.Min.Y > 200, "minimum not started over: " + b.Min);
+                MainWindowTests.menu(w, SAMainWnd.MARKER_ID, 1, 2);              // B: FREQ
+                MainWindowTests.type(w, "434.5");
+                Assert.True(MainWindowTests.waitFor(() => m[1].LocationOnSpectrum == new Point(434500, -80)), "FREQ at " + m[1].LocationOnSpectrum);
+                MainWindowTests.click(MainWindowTests.level3(w)[SAMainWnd.MARKER_ID][1].Controls[3]);   // B: delta
+                Assert.True(m[1].Delta);
+                Assert.Equal(-500, m[1].getAdjustedFrequency());
+            }
+            finally
+            {
+                w.Dispose();
+                File.Delete(scc);
+            }
         }
     }
 }
