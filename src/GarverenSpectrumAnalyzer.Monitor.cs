@@ -84,8 +84,12 @@ namespace SpectrumAnalyzerControl
                             {
                                 // Through a FileStream: Bitmap.Save(path) hands the path to the native library unmapped.
                                 using (Bitmap image = panel.getSpectrumImageForFile(now.ToString(FORMAT_DATE_TIME), double.NaN, double.NaN, double.NaN))
-                                using (FileStream fs = File.Create(jpg))
-                                    image.Save(fs, ImageFormat.Jpeg);
+                                {
+                                    using (FileStream fs = File.Create(jpg))
+                                    {
+                                        image.Save(fs, ImageFormat.Jpeg);
+                                    }
+                                }
                             }
                             catch (Exception e) { log("Monitoring image error : " + e.Message); }
                         }) { IsBackground = true }.Start();
