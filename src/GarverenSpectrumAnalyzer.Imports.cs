@@ -237,20 +237,8 @@ namespace SpectrumAnalyzerControl
             int mode = d[15];
             SCCImportTrace trace = mode == 1 ? SCCImportTrace.MaxHold : (mode == 3 || mode == 4 || mode == 5 || mode == 8) ? SCCImportTrace.Average : SCCImportTrace.Normal;
             int depth = mode == 3 ? 2 : mode == 4 ? 4 : mode == 5 ? 8 : mode == 8 ? 16 : 0;
-            Point[] points = new Point[count];
-            for (int i = 0; i < count; i++)
-            {
-                points[i] = new Point(start + i * step, (sbyte)d[64 + i] - offset);
-            }
-            Point[] mask = null;
-            if (hasMask)
-            {
-                mask = new Point[d.Length - 64 - len];
-                for (int i = 0; i < mask.Length; i++)
-                {
-                    mask[i] = new Point(u16be(d, 32) * 1000 + i * step, (sbyte)d[64 + len + i]);
-                }
-            }
+            Point[] points = sccTrace(d, 64, count, start, step, 1, -offset);
+            Point[] mask = hasMask ? sccTrace(d, 64 + len, d.Length - 64 - len, u16be(d, 32) * 1000, step, 1, 0) : null;
             float marker = (d[11] & 0x01) != 0 ? u16be(d, 8) * 1000 : -1;
             bool pib = u16be(d, 30) != 0;
             return buildImport(name, SpectrumFamily.V1, step, RBW.RBW_300, VBW.VBW_100, 0, 0, 0, path, modified, points, offset, marker,
@@ -273,20 +261,8 @@ namespace SpectrumAnalyzerControl
             int mode = d[20];
             SCCImportTrace trace = mode == 1 ? SCCImportTrace.MaxHold : (mode >= 3 && mode <= 6) ? SCCImportTrace.Average : SCCImportTrace.Normal;
             int depth = (mode >= 3 && mode <= 6) ? 1 << (mode - 2) : 0;
-            Point[] points = new Point[len];
-            for (int i = 0; i < len; i++)
-            {
-                points[i] = new Point(start + i * step, (sbyte)d[64 + i] - offset);
-            }
-            Point[] mask = null;
-            if (hasMask)
-            {
-                mask = new Point[d.Length - 64 - len];
-                for (int i = 0; i < mask.Length; i++)
-                {
-                    mask[i] = new Point(i32le(d, 40) * 1000 + i * step, (sbyte)d[64 + len + i]);
-                }
-            }
+            Point[] points = sccTrace(d, 64, len, start, step, 1, -offset);
+            Point[] mask = hasMask ? sccTrace(d, 64 + len, d.Length - 64 - len, i32le(d, 40) * 1000, step, 1, 0) : null;
             float marker = d[16] == 1 ? i32le(d, 12) * 1000 : -1;
             bool pib = i32le(d, 36) != 0;
             return buildImport(name, SpectrumFamily.Eband, step, RBW.RBW_300, VBW.VBW_100, 0, 0, 0, path, modified, points, offset, marker,
@@ -320,7 +296,7 @@ namespace SpectrumAnalyzerControl
             // Sub3 takes attenuation and gain out of the main trace of Normal, MinMaxHold and
             // averaged files; the hold traces and every V2 trace hold the level minus the offset.
             int mainShift = (v2 || type == 2) ? 0 : att - gain;
-            Point[] main = scc128Trace(d, 128, len, start, step, mainShift);
+            Point[] main = sccTrace(d, 128, len, start, step, -1, mainShift);
             Point[] maxHold = null, minHold = null;
             SCCImportTrace trace = type == 2 ? SCCImportTrace.MaxHold : type == 3 ? SCCImportTrace.MinMaxHold : (type >= 5 && type <= 8) ? SCCImportTrace.Average : SCCImportTrace.Normal;
             if (type == 2)
@@ -330,8 +306,8 @@ namespace SpectrumAnalyzerControl
             }
             else if (type == 3)
             {
-                maxHold = scc128Trace(d, 128 + len, len, start, step, 0);
-                minHold = scc128Trace(d, 128 + 2 * len, len, start, step, 0);
+                maxHold = sccTrace(d, 128 + len, len, start, step, -1, 0);
+                minHold = sccTrace(d, 128 + 2 * len, len, start, step, -1, 0);
             }
             Point[] mask = null;
             int maskLen = i32le(d, 40);
@@ -366,12 +342,16 @@ namespace SpectrumAnalyzerControl
                 (short)u16le(d, 18), (short)u16le(d, 20));
         }
 
-        private static Point[] scc128Trace(byte[] d, int at, int len, int start, int step, int shift)
+        /// <summary>
+        /// len points on the step grid from the signed level bytes at d[at]: sign * byte + shift
+        /// (the 64-byte formats store the level, the 128-byte formats its negative).
+        /// </summary>
+        private static Point[] sccTrace(byte[] d, int at, int len, int start, int step, int sign, int shift)
         {
             Point[] points = new Point[len];
             for (int i = 0; i < len; i++)
             {
-                points[i] = new Point(start + i * step, -(sbyte)d[at + i] + shift);
+                points[i] = new Point(start + i * step, sign * (sbyte)d[at + i] + shift);
             }
             return points;
         }
