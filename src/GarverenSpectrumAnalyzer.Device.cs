@@ -169,7 +169,8 @@ namespace SpectrumAnalyzerControl
             ProductCode = info["ProductCode"];
             SerialNumber = info.ContainsKey("SerialNumber") ? info["SerialNumber"] : null;
             Version = info.ContainsKey("Version") ? info["Version"] : null;
-            Drive = info.ContainsKey("Drive") ? info["Drive"] : null;
+            // A drive the device reports through the server is not on this machine.
+            Drive = info.ContainsKey("Drive") && !UseServer ? info["Drive"] : null;
             int min = Convert.ToInt32(info["MinFrequency"], CultureInfo.InvariantCulture);
             int max = Convert.ToInt32(info["MaxFrequency"], CultureInfo.InvariantCulture);
             parameters[SAParam.MinFrequency] = min;
@@ -392,6 +393,9 @@ namespace SpectrumAnalyzerControl
             {
                 try
                 {
+                    // No connection banner of the device stays over imported traces.
+                    if (ImportedMode)
+                        SAError = "";
                     if (ImportedMode || _upgrading || !_isDetected)
                     {
                         Thread.Sleep(100);
@@ -419,8 +423,13 @@ namespace SpectrumAnalyzerControl
                         continue;
                     }
                     if (ImportedMode) continue;
-                    // A sweep taken before a range change is dropped.
-                    if (points.Length != PointsCount || points[0].X != (int)StartFrequency) continue;
+                    // A sweep taken before a range change is dropped; a device that sweeps
+                    // another range (restarted behind the server) is given the settings again.
+                    if (points.Length != PointsCount || points[0].X != (int)StartFrequency)
+                    {
+                        _sentSettings = new Dictionary<string, int>();
+                        continue;
+                    }
                     SweepTime = (DateTime.Now - t0).TotalSeconds;
                     Position = points.Length;
                     successfullRead = DateTime.Now;

@@ -213,8 +213,10 @@ namespace SpectrumAnalyzerControl
             {
                 ImportedFiles.Add(scc);
                 ImportedMode = true;
-                // The menus read the family before the file is shown.
-                parameters[SAParam.Family] = scc.Family.ToString();
+                // The menus read the family before the file is shown; a file read behind the one
+                // shown leaves it the shown file's.
+                if (ActiveImport == null)
+                    parameters[SAParam.Family] = scc.Family.ToString();
             }
             return scc;
         }
@@ -286,7 +288,7 @@ namespace SpectrumAnalyzerControl
             int step = d[48] | ((d[49] & 0x0F) << 8);
             int rbwCode = d[50] & 7;
             int vbwCode = (d[50] >> 3) & 7;
-            bool v2 = d[51] == 96 && (d[50] & 0xC0) == 0 && (rbwCode == 5 || stop > 3000000 || Family == SpectrumFamily.V2.ToString());
+            bool v2 = d[51] == 96 && (d[50] & 0xC0) == 0 && (rbwCode == 5 || stop > 3000000);
             int att = v2 ? 0 : ((d[51] & 7) << 2) | (d[50] >> 6);
             int gain = v2 ? 0 : ((d[51] >> 3) & 31) - 12;
             int holds = type == 3 ? 2 : 0;

@@ -73,13 +73,12 @@ namespace SpectrumAnalyzerControl
                     string saved = file + ".scc";
                     if (mon.SaveImages && mon.SAPanel != null)
                     {
-                        // The display renders the image off this thread once it has taken the sweep,
-                        // as the window's own image save does.
+                        // Once the display has taken the sweep, the image is rendered on the window's
+                        // thread, posted, so no action of the window waits on it.
                         SA_Display panel = mon.SAPanel;
                         string jpg = saved = file + ".jpg";
-                        new Thread(() =>
+                        MethodInvoker render = delegate
                         {
-                            Thread.Sleep(200);
                             try
                             {
                                 // Through a FileStream: Bitmap.Save(path) hands the path to the native library unmapped.
@@ -91,6 +90,12 @@ namespace SpectrumAnalyzerControl
                                     }
                                 }
                             }
+                            catch (Exception e) { log("Monitoring image error : " + e.Message); }
+                        };
+                        new Thread(() =>
+                        {
+                            Thread.Sleep(200);
+                            try { panel.BeginInvoke(render); }
                             catch (Exception e) { log("Monitoring image error : " + e.Message); }
                         }) { IsBackground = true }.Start();
                     }

@@ -340,7 +340,7 @@ def main():
                    help="device storage folder with CURVES/ and FIRMWARE/ (created; default %(default)s)")
     p.add_argument("--family", default="V1", choices=("V1", "Eband", "Sub3", "V2"), help="default V1")
     p.add_argument("--product", default="SC-6-12", help="product code (default %(default)s)")
-    p.add_argument("--serial", default="10000001", help="serial number (default %(default)s)")
+    p.add_argument("--serial", default="J0S10000001", help="serial number (default %(default)s)")
     p.add_argument("--version", default="1.0.0", help="firmware version (default %(default)s)")
     p.add_argument("--min", type=int, default=6000000, help="min frequency kHz (default %(default)s)")
     p.add_argument("--max", type=int, default=12000000, help="max frequency kHz (default %(default)s)")

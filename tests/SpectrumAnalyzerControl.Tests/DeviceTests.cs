@@ -162,7 +162,8 @@ namespace SpectrumAnalyzerControl.Tests
             Assert.Equal("V1", sa.Family);
             Assert.Equal(6000000f, sa.StartFrequency);
             Assert.Equal(12000000f, sa.EndFrequency);
-            Assert.Equal(device.Drive + "/", sa.Drive);
+            // The device's drive is not on this machine.
+            Assert.Null(sa.Drive);
 
             sa.open();
             Assert.True(sa.Realtime);
@@ -176,6 +177,23 @@ namespace SpectrumAnalyzerControl.Tests
 
             sa.close();
             Assert.False(sa.Realtime);
+        }
+
+        // Restarted behind the server, the device sweeps its own range until it is given the
+        // settings again; then the live sweeps of the analyzer's range go on.
+        [Fact]
+        public void DeviceRestartedBehindTheServerIsGivenTheSettingsAgain()
+        {
+            StandIn device = Device("--mode mikrotik");
+            GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "admin", "admin", COMServerType.Mikrotik, device.Port);
+            sa.open();
+            sa.setStartToEndAndAdjust(9900000, 10100000);
+            NextSweep(sa, p => p[0].X == 9900000);
+
+            device.Dispose();
+            Device("--mode mikrotik --tcp " + device.Port);
+            Assert.Equal(10100000, NextSweep(sa, p => true).Last().X);
+            sa.close();
         }
 
         [Fact]

@@ -339,6 +339,38 @@ namespace SpectrumAnalyzerControl.Tests
             }
         }
 
+        // Opened on a V1 file, then a Sub3 one: the analyzer holds the family of the file shown, so
+        // NEW REPORT is enabled and SAVE SCC writes each file in its own layout. A file's family
+        // does not follow the files before it: a Sub3 file after a V2 one reads as Sub3.
+        [Fact]
+        public void BatchHoldsTheShownFilesFamily()
+        {
+            string a = Path.Combine(_dir, "a.scc"), c = Path.Combine(_dir, "c.scc"), d = Path.Combine(_dir, "d.scc");
+            writeScc(a, SpectrumFamily.V1, trace(6000000, 500, 41, -60));
+            writeScc(c, SpectrumFamily.V2, trace(5800000, 500, 41, -60));
+            writeScc(d, SpectrumFamily.Sub3, trace(433000, 100, 51, -80));
+            SAMainWnd w = MainWindowTests.openWindow(a, d);
+            try
+            {
+                Assert.True(MainWindowTests.level3(w)[SAMainWnd.TOOLS_ID][SAMainWnd.EXPORT_ID].Controls[SAMainWnd.NEW_REPORT_ID].Enabled);
+                foreach (SpectrumFamily shown in new[] { SpectrumFamily.V1, SpectrumFamily.Sub3 })
+                {
+                    string o = Path.Combine(_dir, shown + ".scc");
+                    MainWindowTests.Answers.Enqueue(MainWindowTests.file(o));
+                    MainWindowTests.menu(w, SAMainWnd.TOOLS_ID, SAMainWnd.EXPORT_ID, SAMainWnd.SAVESCC_ID);
+                    Assert.Equal(shown, read(File.ReadAllBytes(o)).Family);
+                    MainWindowTests.click(MainWindowTests.field<Control>(w, "_bNextFile"));
+                }
+            }
+            finally
+            {
+                w.Dispose();
+            }
+            w = MainWindowTests.openWindow(c, d);
+            w.Dispose();
+            Assert.Equal(new[] { SpectrumFamily.V2, SpectrumFamily.Sub3 }, w.SA.ImportedFiles.Select(f => f.Family).ToArray());
+        }
+
         // A GPX track (at one place while the file was written) dropped on the window geotags the
         // import through the GPS dialog it opens; the GPS badge then opens the map at that position.
         // Mono runs a URL that names an executable file on PATH, so the test puts one at the
