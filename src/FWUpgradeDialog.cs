@@ -125,8 +125,9 @@ namespace SpectrumAnalyzerControl
                     Thread.Sleep(100);
                     continue;
                 }
-                // ReadExisting returns whatever is buffered, which may be part of a line.
-                string str = SA.Port.ReadExisting();
+                // ReadExisting returns whatever is buffered, which may be part of a line. It is
+                // not called with nothing buffered, where Mono's waits and throws a timeout.
+                string str = SA.Port.BytesToRead > 0 ? SA.Port.ReadExisting() : "";
                 if (str.Length > 0)
                 {
                     GarverenSpectrumAnalyzer.log("readable port", false);
@@ -169,16 +170,27 @@ namespace SpectrumAnalyzerControl
                 }
                 Thread.Sleep(100);
             }
+            bool failed = dotCount < requiredDotCount; // the upload timed out
             // restart port
             try
             {
-                // The port is reopened whether the loop ended by dots or by timeout.
-                // SerialPort.Open throws on an already open port; the catch then also skips the
-                // jump to 20.
-                SA.Port.Open();
-                setProgress(requiredDotCount); // upload part done
+                // The port is reopened whether the loop ended by dots or by timeout; failing to
+                // reopen it fails the upgrade.
+                if (!SA.Port.IsOpen)
+                    SA.Port.Open();
+                if (!failed)
+                    setProgress(requiredDotCount); // upload part done
             }
-            catch { }
+            catch { failed = true; }
+            if (failed)
+            {
+                this.Invoke((MethodInvoker)(() => { _bClose.Enabled = true; _lbFiles.Enabled = true; _lWarning.Visible = false; }));
+                MessageBox.Show("The firmware upload to the " + AppRes.DeviceName + " device did not complete.",
+                    "Software Update Failed",
+                    MessageBoxButtons.OK,
+                    MessageBoxIcon.Error);
+                return;
+            }
             // at this point the device is restarting.
             // wait for 60 seconds. Amount of time may change!
             timer = 0;

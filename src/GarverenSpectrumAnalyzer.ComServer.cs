@@ -142,7 +142,10 @@ namespace SpectrumAnalyzerControl
                     }
                 }
                 else
+                {
+                    close();
                     return false;
+                }
             }
                 
             return true;
@@ -219,11 +222,15 @@ namespace SpectrumAnalyzerControl
             if (!stream.DataAvailable)
                 return 0;
 
-            byte[] rec;
-            int len, iEndBuffer;
-            bool nego;
+            byte[] rec = null;
+            int len, iEndBuffer = 0;
+            bool nego = false;
+            string earlier = "";
             do
             {
+                // the text read with the negotiation is kept
+                if (nego)
+                    earlier += textEncoding.GetString(rec, 0, iEndBuffer);
                 rec = new byte[8192];
                 stream.Read(rec, 0, rec.Length);
                 len = rec.Length;
@@ -254,7 +261,7 @@ namespace SpectrumAnalyzerControl
                     }
                 }
             }
-            string buffer = textEncoding.GetString(rec, 0, iEndBuffer);
+            string buffer = earlier + textEncoding.GetString(rec, 0, iEndBuffer);
             // Filter out escape sequences
             if (inputFilter != null)
                 buffer = inputFilter.Filter(buffer);
@@ -341,6 +348,8 @@ namespace SpectrumAnalyzerControl
                 System.Threading.Thread.Sleep(5000);
                 close();
             }
+            else
+                close();
             return false;
         }
 
@@ -373,6 +382,8 @@ namespace SpectrumAnalyzerControl
                         return true;
                 }
             }
+            else
+                return true;
             throw new Exception("Remote Server login failed!");
         }
 
@@ -428,6 +439,7 @@ namespace SpectrumAnalyzerControl
                 if (pos > 0)
                     output.Append(s.Substring(0, pos));
                 pos++;
+                inSequence = true;
                 seqLength = 1;
             }
             else

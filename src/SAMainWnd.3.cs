@@ -370,8 +370,8 @@ namespace SpectrumAnalyzerControl
                             try
                             {
                                 // The old link is closed before the new one is created, so that
-                                // the serial port or server session is released first. Connection
-                                // errors are swallowed, and the GUI is reset either way.
+                                // the serial port or server session is released first. A failure
+                                // shows as not connected, and the GUI is reset either way.
                                 SA.close();
                                 if (SimpleSettings.AppSettings.ActiveConnection == (int)ConnectionMethod.ActiveConnectionEnum.CM_LOCAL_SERIAL)
                                 {
@@ -388,7 +388,7 @@ namespace SpectrumAnalyzerControl
                                 SA.AutoDetect = SimpleSettings.AppSettings.AutoDetect;
                                 SA.open();
                             }
-                            catch { }
+                            catch { SA.SAError = ComServer.MSG_NOT_RESPONDING; }
 
                             setDefaultGuiState();
                             // After reconnecting, the GUI and all markers are reset, because the
@@ -438,11 +438,14 @@ namespace SpectrumAnalyzerControl
                                         }
 
                                         // The file keeps its own name and overwrites any existing
-                                        // copy. A copy failure is ignored, and the upgrade
-                                        // continues with whatever files are already present.
+                                        // copy. A copy failure is shown and ends the upgrade.
                                         File.Copy(theDialog.FileName, SA.Drive + "FIRMWARE" + '\\' + new FileInfo(theDialog.FileName).Name, true);
                                     }
-                                    catch { }
+                                    catch (Exception ex)
+                                    {
+                                        MessageBox.Show("Firmware file copy failed. Error : " + ex.Message, "Firmware File Upload", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                        return;
+                                    }
                                 }
                             }
                             else if (yesno != DialogResult.No) return;

@@ -387,7 +387,8 @@ namespace SpectrumAnalyzerControl
                 Stream fontStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(file);
                 Assembly.GetExecutingAssembly().GetManifestResourceNames();
                 // AddMemoryFont takes an unmanaged pointer, so the font bytes are copied into
-                // CoTaskMem first. If GetManifestResourceStream returns null for a wrong resource
+                // CoTaskMem first; the collection uses that memory for as long as it lives, so it
+                // is not freed. If GetManifestResourceStream returns null for a wrong resource
                 // name, the Length access throws and the catch shows the error instead.
                 IntPtr data = Marshal.AllocCoTaskMem((int)fontStream.Length);
                 byte[] fontdata = new byte[fontStream.Length];
@@ -395,7 +396,6 @@ namespace SpectrumAnalyzerControl
                 Marshal.Copy(fontdata, 0, data, (int)fontStream.Length);
                 PrivateFontCollection.AddMemoryFont(data, (int)fontStream.Length);
                 fontStream.Close();
-                Marshal.FreeCoTaskMem(data);
             }
             catch
             {

@@ -252,11 +252,17 @@ namespace SpectrumAnalyzerControl
                 // The server path advances twice by 10, so a maximum of 20 fills the bar.
                 setMaxProgress(2 * 10);
                 addProgress();
-                // RemoteServerType must name a COMServerType member; Enum.Parse throws otherwise.
-                GarverenSpectrumAnalyzer sa = new GarverenSpectrumAnalyzer(null, SimpleSettings.AppSettings.SCServerAddress, SimpleSettings.AppSettings.SCServerUsername, SimpleSettings.AppSettings.SCServerPassword, (COMServerType)Enum.Parse(typeof(COMServerType), SimpleSettings.AppSettings.RemoteServerType), SimpleSettings.AppSettings.TelnetPort);
-                sa.openDetect();
+                // RemoteServerType must name a COMServerType member; Enum.Parse throws otherwise,
+                // and no device is found.
+                GarverenSpectrumAnalyzer sa = null;
+                try
+                {
+                    sa = new GarverenSpectrumAnalyzer(null, SimpleSettings.AppSettings.SCServerAddress, SimpleSettings.AppSettings.SCServerUsername, SimpleSettings.AppSettings.SCServerPassword, (COMServerType)Enum.Parse(typeof(COMServerType), SimpleSettings.AppSettings.RemoteServerType), SimpleSettings.AppSettings.TelnetPort);
+                    sa.openDetect();
+                }
+                catch { }
 
-                if (sa.IsDetected)
+                if (sa != null && sa.IsDetected)
                 {
                     _devices.Add(sa);
                     String displayString = AppRes.DevicePreffix + " Server @ " + SimpleSettings.AppSettings.SCServerAddress + " : " + getDisplayString(sa.ProductCode) + " " + getDisplayString(sa.SerialNumber);

@@ -18,8 +18,10 @@ Command set (ASCII; a command ends in "\\r", "\\n" or "\\r\\n"; every reply ends
 
 TCP transports (--mode): "mikrotik" = raw bridge, the TCP stream is the device's serial line;
 "olimex" = telnet-like login (banner "sc-monitoring-station login:", "Password:", shell prompt
-"~$"), "export TMOUT=90", then "minicom -D/dev/ttyACM0 -b 115200 -8 -w" prints "Welcome to
-minicom" and the connection is the device from then on.
+"~$"; with --autologin the prompt at once), "export TMOUT=90", then "minicom -D/dev/ttyACM0 -b
+115200 -8 -w" prints "Welcome to minicom" and the connection is the device from then on (with
+--no-minicom the shell has no minicom). The client's WILL TERMINAL-TYPE is answered once with
+SB TERMINAL-TYPE SEND.
 
 Sweeps come from a signal model: a noise floor (--noise, dBm at RBW 100 kHz) plus carriers
 (--carrier kHz:dBm, repeatable). Each point covers start+i*step +- step/2; a carrier's shape is
@@ -210,18 +212,22 @@ def serve_tcp(dev, conn, mode):
     a = dev.a
     out = lambda text: conn.sendall(text.encode("ascii"))
     lines, telnet = Lines(), Telnet()
-    state = "device" if mode == "mikrotik" else "login"
-    user = ""
+    state = "device" if mode == "mikrotik" else "shell" if a.autologin else "login"
+    user, asked = a.user, False
     try:
         if mode == "olimex":
             # IAC DO TERMINAL-TYPE, IAC WILL ECHO, IAC WILL SUPPRESS-GO-AHEAD, then the banner
             conn.sendall(bytes([255, 253, 24, 255, 251, 1, 255, 251, 3]) +
-                         ("\r\nDebian GNU/Linux 11\r\n\r\n%s login: " % HOST).encode("ascii"))
+                         ("\r\nDebian GNU/Linux 11\r\n\r\n" + ("%s@%s:~$ " % (user, HOST) if a.autologin else
+                                                                  "%s login: " % HOST)).encode("ascii"))
         while True:
             data = conn.recv(4096)
             if not data:
                 break
             if mode == "olimex":
+                if not asked and bytes([255, 251, 24]) in data:
+                    asked = True
+                    conn.sendall(bytes([255, 250, 24, 1, 255, 240]))
                 data = telnet.strip(data)
             for line in lines.feed(data):
                 if state == "device":
@@ -247,7 +253,9 @@ def serve_tcp(dev, conn, mode):
                     cmd = " ".join(line.split())
                     if cmd in ("exit", "logout"):
                         return
-                    if cmd == MINICOM_CMD:
+                    if cmd.startswith("minicom ") and a.no_minicom:
+                        out("-sh: minicom: not found\r\n")
+                    elif cmd == MINICOM_CMD:
                         with dev.lock:
                             busy, dev.minicom_busy = dev.minicom_busy, True
                         if not busy:
@@ -336,6 +344,8 @@ def main():
     p.add_argument("--pty", type=int, metavar="N", help="serial line on a pty linked as /dev/ttyUSB<N>")
     p.add_argument("--user", default="admin", help="olimex login user (default admin)")
     p.add_argument("--password", default="admin", help="olimex login password (default admin)")
+    p.add_argument("--autologin", action="store_true", help="olimex: the shell prompt at once, no login")
+    p.add_argument("--no-minicom", action="store_true", help="olimex: the shell has no minicom")
     p.add_argument("--drive", default=os.path.join(tempfile.gettempdir(), "sa_device_drive"),
                    help="device storage folder with CURVES/ and FIRMWARE/ (created; default %(default)s)")
     p.add_argument("--family", default="V1", choices=("V1", "Eband", "Sub3", "V2"), help="default V1")

@@ -33,6 +33,10 @@ namespace SimpleSettings
         /// Change flag set in case of any change of values - file is written when this flag is set AND Save() function called.
         /// </summary>
         static bool _changed = false;
+        /// <summary>
+        /// Set when the file exists but could not be read; Save then leaves it as it is.
+        /// </summary>
+        static bool _readFailed = false;
 
         /// <summary>
         /// Read app settings from file.
@@ -41,6 +45,7 @@ namespace SimpleSettings
         {
             // Any value not saved before a reload is lost here.
             _settings = new Dictionary<string, object>();
+            _readFailed = false;
 
             FileStream fs = null;
             
@@ -53,9 +58,9 @@ namespace SimpleSettings
                 // and Save tries the same locations in the same order.
                 string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\" + AppRes.AppName + "\\" + _cfgFile;
                 if (System.IO.File.Exists(path))
-                    fs = new FileStream(path, FileMode.Open);
+                    fs = new FileStream(path, FileMode.Open, FileAccess.Read);
                 else if (System.IO.File.Exists(Application.StartupPath + "\\" + _cfgFile))
-                    fs = new FileStream(Application.StartupPath + "\\" + _cfgFile, FileMode.Open);
+                    fs = new FileStream(Application.StartupPath + "\\" + _cfgFile, FileMode.Open, FileAccess.Read);
 
                 // With no file the store stays empty, every getter will add its default, and the
                 // change flag keeps its prior value.
@@ -68,6 +73,7 @@ namespace SimpleSettings
             }
             catch
             {
+                _readFailed = true;
             }
             try
             {
@@ -93,7 +99,7 @@ namespace SimpleSettings
                             // with leading blanks and '=' signs removed and trailing blanks kept.
                             // "Port = COM3" gives "Port" and "COM3", and "A=b=c" gives "A" and
                             // "b=c". A line without '=' becomes a name with an empty value.
-                            string v = s.Substring(f.Length, s.Length - f.Length).TrimStart().TrimStart(new char[] { '=' }).TrimStart();
+                            string v = s.Substring(s.IndexOf(f) + f.Length).TrimStart().TrimStart(new char[] { '=' }).TrimStart();
                             // A repeated name throws here and is skipped, so its first occurrence
                             // wins.
                             _settings.Add(f, v);   
@@ -124,6 +130,8 @@ namespace SimpleSettings
             
             if (!_changed)
                 return true; //Skip save if nothing changed
+            if (_readFailed)
+                return false; //Do not overwrite a file that could not be read with defaults
             StringBuilder sb = new StringBuilder();
             foreach (string s in _settings.Keys)
             {

@@ -208,7 +208,30 @@ namespace SpectrumAnalyzerControl.Tests
             Assert.Equal("", sa.SAError);
             Assert.True(sa.server.latency > 0);
             Assert.Contains("OK", sa.sendCmd("stop\r\n"));
+            // minicom's screen codes (ESC [H ESC [2J) are filtered out of what was read.
+            Assert.DoesNotContain("[H", sa.server.readLog.ToString());
             sa.close();
+        }
+
+        // A session that is logged in at once opens; a server that never names the device (a raw
+        // bridge set as Olimex), or whose shell has no minicom, fails and is closed, so that a
+        // retry logs in again.
+        [Fact]
+        public void OlimexServer_OpensALoggedInSessionAndClosesAFailedOne()
+        {
+            ComServer auto = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "admin", "admin", COMServerType.Olimex, Device("--mode olimex --autologin").Port).server;
+            ComServer bridge = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "admin", "admin", COMServerType.Olimex, Device("--mode mikrotik").Port).server;
+            ComServer shell = new GarverenSpectrumAnalyzer(null, "127.0.0.1", "admin", "admin", COMServerType.Olimex, Device("--mode olimex --no-minicom").Port).server;
+            bool noName = true;
+            Thread t = new Thread(() => noName = bridge.open());
+            t.Start();
+            Assert.True(auto.open());
+            Assert.False(shell.open());
+            Assert.Null(shell.stream);
+            t.Join();
+            Assert.False(noName);
+            Assert.Null(bridge.stream);
+            auto.close();
         }
 
         [Fact]
@@ -234,21 +257,26 @@ namespace SpectrumAnalyzerControl.Tests
 
         /// <summary>
         /// The child runs FWUpgradeDialog on the pty until its progress bar counts the 20 dots of
-        /// the upgrade (the dialog's 60 s restart wait that follows is not waited for).
+        /// the upgrade (the dialog's 60 s restart wait that follows is not waited for), or until
+        /// it shows a message box. Given a file name, it upgrades that file with a 2 s timeout.
         /// </summary>
         const string FW_CHILD = @"
 using System; using System.Reflection; using System.Windows.Forms; using SpectrumAnalyzerControl;
 class Child {
-    static object F(object o, string n) { return o.GetType().GetField(n, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o); }
+    static FieldInfo I(object o, string n) { return o.GetType().GetField(n, BindingFlags.NonPublic | BindingFlags.Instance); }
+    static object F(object o, string n) { return I(o, n).GetValue(o); }
     [STAThread] static void Main(string[] a) {
         var sa = new GarverenSpectrumAnalyzer(a[0], null, null, null, COMServerType.Olimex, 23);
         sa.openDetect();
         var files = sa.getFwFiles();
         Console.WriteLine(""FILES "" + string.Join("","", files));
+        if (a.Length > 1) files = new System.Collections.Generic.List<string> { a[1] };
         var dlg = new FWUpgradeDialog(files, sa);
+        if (a.Length > 1) I(dlg, ""_upgradeTimeout"").SetValue(dlg, 2000);
         var t = new Timer() { Interval = 50 };
         DateTime end = DateTime.Now.AddSeconds(30);
         t.Tick += delegate {
+            foreach (Form f in Application.OpenForms) if (f.Modal) { Console.WriteLine(""BOX "" + f.Text); Environment.Exit(0); }
             int v = ((ProgressBar)F(dlg, ""_pbProgress"")).Value;
             if (v >= 20 || DateTime.Now > end) { Console.WriteLine(""PROGRESS "" + v); Environment.Exit(0); }
         };
@@ -272,11 +300,15 @@ class Child {
             sa.openDetect();
             Assert.Equal("2.0.1", sa.Version);
             sa.close();
+
+            // A file that is not on the device's drive: no dots come, and the upgrade fails.
+            Assert.Contains("BOX Software Update Failed", Child(FW_CHILD, device.Tty + " fw_v9.9.9.fw"));
         }
 
         /// <summary>
-        /// The startup dialog until its detection ends; then Import Local New (button 2) and
-        /// Import Local All (3) each print the files of the main window they open.
+        /// The startup dialog until its detection ends, when it prints the devices found; then
+        /// Import Local New (button 2) and Import Local All (3) each print the files of the main
+        /// window they open. Given a server type, it detects on a server of that type and ends.
         /// </summary>
         const string STARTUP_CHILD = @"
 using System; using System.Linq; using System.Reflection; using System.Windows.Forms; using SpectrumAnalyzerControl;
@@ -288,12 +320,19 @@ class Child {
         Console.WriteLine(button + "" "" + string.Join("","", w.SA.ImportedFiles.Select(f => f.FileName).OrderBy(n => n)));
         w.Dispose();
     }
-    [STAThread] static void Main() {
+    [STAThread] static void Main(string[] a) {
+        if (a.Length > 0) {
+            SimpleSettings.AppSettings.ActiveConnection = 1;
+            SimpleSettings.AppSettings.SCServerAddress = ""127.0.0.1"";
+            SimpleSettings.AppSettings.RemoteServerType = a[0];
+        }
         var d = new StartupDialog();
         var t = new Timer() { Interval = 100 };
         t.Tick += delegate {
             if (((System.Threading.Thread)F(d, ""_detectThread"")).IsAlive) return;
             t.Stop();
+            Console.WriteLine(""DEVICES "" + ((System.Collections.IList)F(d, ""_devices"")).Count);
+            if (a.Length > 0) Environment.Exit(0);
             Import(d, 2);
             Import(d, 3);
             Environment.Exit(0);
@@ -318,6 +357,9 @@ class Child {
             string output = Child(STARTUP_CHILD, "");
             Assert.Contains("2 a.scc,b.scc\n", output);
             Assert.Contains("3 a.scc,b.scc,old.scc\n", output);
+
+            // A server type the settings do not know finds no device.
+            Assert.Contains("DEVICES 0", Child(STARTUP_CHILD, "Other"));
         }
 
         /// <summary>
@@ -377,6 +419,35 @@ class Child {
             finally
             {
                 w.Dispose();
+            }
+        }
+
+        // The settings file held open by another program: one that others may read is read, one
+        // that is locked is not overwritten with defaults.
+        [Fact]
+        public void Options_SettingsFileHeldOpenIsReadOrLeftAsItIs()
+        {
+            string file = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + MainWindowTests.AppName + "\\app_settings.txt";
+            byte[] settings = File.Exists(file) ? File.ReadAllBytes(file) : null;
+            try
+            {
+                File.WriteAllText(file, "Port=COM7\r\n");
+                using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    SimpleSettings.AppSettings.Refresh();
+                    Assert.Equal("COM7", SimpleSettings.AppSettings.Port);
+                }
+                using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.None))
+                    SimpleSettings.AppSettings.Refresh();
+                SimpleSettings.AppSettings.TelnetPort = 2424;
+                SimpleSettings.AppSettings.Save();
+                Assert.Equal("Port=COM7\r\n", File.ReadAllText(file));
+            }
+            finally
+            {
+                if (settings != null) File.WriteAllBytes(file, settings);
+                else File.Delete(file);
+                SimpleSettings.AppSettings.Refresh();
             }
         }
 
