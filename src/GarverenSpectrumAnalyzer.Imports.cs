@@ -315,8 +315,8 @@ namespace SpectrumAnalyzerControl
             int maskLen = i32le(d, 40);
             if (maskLen > 0)
             {
-                // Sub3 writes the mask straight after the main trace, V2 after the hold traces.
-                int at = 128 + len + (v2 ? len * holds : 0);
+                // The mask follows the main trace and any hold traces.
+                int at = 128 + len + len * holds;
                 mask = new Point[maskLen];
                 for (int i = 0; i < maskLen; i++)
                 {

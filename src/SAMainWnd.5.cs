@@ -257,7 +257,11 @@ namespace SpectrumAnalyzerControl
                         }
                         else if (SA.HoldMode == ValueHoldMode.MinHold)
                         {
-
+                            sb.Append("\"minhold\"");
+                            for (int i = 0; i < s.MinHoldPoints.Length; i++)
+                            {
+                                sb.Append(div + (s.MinHoldPoints[i].Y + SA.RefOffset));
+                            }
                         }
                         else if (SA.HoldMode == ValueHoldMode.MinMaxHold)
                         {

@@ -506,6 +506,7 @@ namespace SpectrumAnalyzerControl
                             SM_GPS_Impot dlgGpsImport = new SM_GPS_Impot(SA, file);
                             // The dialog is modal, so the next dropped file waits until it closes.
                             dlgGpsImport.ShowDialog();
+                            dlgGpsImport.Dispose();
                         }
                     }
                     else if (ending[ending.Length - 1].ToLower() == "scc")

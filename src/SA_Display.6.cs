@@ -748,6 +748,11 @@ namespace SpectrumAnalyzerControl
                                 this._buffer.RefLine = path;
                             }
 
+                            // Drawn anew for this image's rectangle, as the file export does.
+                            this._exportOverlay = SA.Overlay != null ? new Bitmap(imgSize.Width, imgSize.Height) : null;
+                            if (this._exportOverlay != null)
+                                this.drawOverlay(this._exportOverlay, _specRect, false);
+
                             this.Invoke(new MethodInvoker(() =>
                             {
                                 if (_exportOverlay != null)
@@ -774,9 +779,9 @@ namespace SpectrumAnalyzerControl
                                 if (SA.Family == SpectrumFamily.Sub3.ToString() ||
                               (SA.Family == SpectrumFamily.V2.ToString() &&
                               ((Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 5925000 &&
-                                  Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) <= 20000000) ||
+                                  Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 20000000) ||
                                   (Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 2000000 &&
-                                  Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) <= 8000000) ||
+                                  Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 8000000) ||
                                   (Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 24000000 &&
                                   Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 43000000))))
                                 {

@@ -12,7 +12,7 @@ namespace SpectrumAnalyzerControl
     public class SCC_Compiler
     {
         /// <summary>
-        /// Y value given to every Constelation point.
+        /// Y value given to every Constelation point, and to an Overlay step that no trace reaches.
         /// </summary>
         float _minValue = -120;
 
@@ -95,9 +95,9 @@ namespace SpectrumAnalyzerControl
                 {
                     if (pCounters[sourceIndex] < _source[sourceIndex].Points.Length)
                     {
-                        // Each source gives at most its next unused point per step, if its X is
-                        // below freqAt + Step. Points left over carry into later steps.
-                        if ((_source[sourceIndex].Points[pCounters[sourceIndex]].X - freqAt) < Step)
+                        // Each source gives every unused point whose X is below freqAt + Step,
+                        // so a trace finer than the step puts all its points in their own step.
+                        while (pCounters[sourceIndex] < _source[sourceIndex].Points.Length && (_source[sourceIndex].Points[pCounters[sourceIndex]].X - freqAt) < Step)
                         {
                             curveData.Add((float)_source[sourceIndex].Points[pCounters[sourceIndex]].Y);
                             pCounters[sourceIndex]++;
@@ -111,8 +111,8 @@ namespace SpectrumAnalyzerControl
                     case SCCCompilerType.Overlay:
                         float overall = 0;
                         foreach (float d in curveData) { overall += d; }
-                        // An empty step gives 0/0 = NaN here.
-                        float level = overall / (float)curveData.Count;
+                        // A step that no trace reaches takes the minimum value.
+                        float level = curveData.Count > 0 ? overall / (float)curveData.Count : _minValue;
                         int withinOne = 0;
                         // Counts values strictly within 3 of the mean, divided by all sources, not
                         // just those in this step. With 4 sources and values -80, -81, -90, the
@@ -154,7 +154,7 @@ namespace SpectrumAnalyzerControl
                     {
                         if (pCounters[sourceIndex] < _source[sourceIndex].Points.Length)
                         {
-                            if ((_source[sourceIndex].Points[pCounters[sourceIndex]].X - freqAt) < Step)
+                            while (pCounters[sourceIndex] < _source[sourceIndex].Points.Length && (_source[sourceIndex].Points[pCounters[sourceIndex]].X - freqAt) < Step)
                             {
                                 curveData.Add((float)_source[sourceIndex].Points[pCounters[sourceIndex]].Y);
                                 pCounters[sourceIndex]++;
@@ -167,7 +167,7 @@ namespace SpectrumAnalyzerControl
                         case SCCCompilerType.Overlay:
                             float overall = 0;
                             foreach (float d in curveData) { overall += d; }
-                            float level = overall / (float)curveData.Count;
+                            float level = curveData.Count > 0 ? overall / (float)curveData.Count : _minValue;
                             int withinOne = 0;
                             int maxDif = 3;
                             foreach (float d in curveData)

@@ -405,11 +405,12 @@ namespace SpectrumAnalyzerControl
         {
             try
             {
-                System.IO.FileStream fs = new System.IO.FileStream(file,
-                    System.IO.FileMode.Create, System.IO.FileAccess.Write);
-                byte[] data = exportToFile(markerFreq, pibFreq, pibBw, (int)endfreq);
-                fs.Write(data, 0, data.Length);
-                fs.Close();
+                using (System.IO.FileStream fs = new System.IO.FileStream(file,
+                    System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                {
+                    byte[] data = exportToFile(markerFreq, pibFreq, pibBw, (int)endfreq);
+                    fs.Write(data, 0, data.Length);
+                }
                 return true;
             }
             catch { }
@@ -821,7 +822,7 @@ namespace SpectrumAnalyzerControl
 
         /// <summary>
         /// Sub3 layout: a 128-byte header ending in a CRC-32, then the main trace, then the mask.
-        /// In MinMaxHold the max-hold and min-hold traces follow the main trace. FreqStep must be
+        /// In MinMaxHold the max-hold and min-hold traces come between them. FreqStep must be
         /// non-zero, or the division for len throws.
         /// </summary>
         public byte[] exportToFileSub3(float markerFreq, float pibFreq, float pibBw, int endfreq)
@@ -863,8 +864,8 @@ namespace SpectrumAnalyzerControl
                 maxminHoldLen = _minHoldPoints.Length + _maxHoldPoints.Length;
 
             }
-            // 128 is the header size. The mask is written at 128 + len in this method, whatever
-            // maxminHoldLen is.
+            // 128 is the header size. The mask is written after the hold traces, at 128 + len +
+            // maxminHoldLen.
             byte[] data = new byte[128 + len + maskLen + maxminHoldLen];
 
             //Start & stop frequency
@@ -1074,8 +1075,8 @@ namespace SpectrumAnalyzerControl
             data[_SCC3_CFG2_IDX + 1] = (byte)(tgt & 0x1);
             DateTime d = DateTime.Now;
 
-            // Both timestamp blocks are filled from d, the export time. d2 is read but not
-            // written.
+            // The first timestamp block holds d, the export time, and the second d2, the sweep
+            // start.
             data[_SCC3_CHK1_IDX + 0] = (byte)(d.Year - 2000);
             data[_SCC3_CHK1_IDX + 1] = (byte)(d.Month);
             data[_SCC3_CHK1_IDX + 2] = (byte)(d.Day);
@@ -1084,12 +1085,12 @@ namespace SpectrumAnalyzerControl
             data[_SCC3_CHK1_IDX + 5] = (byte)(d.Second);
 
             DateTime d2 = GarverenSpectrumAnalyzer._sweepStart;
-            data[_SCC3_CHK2_IDX + 0] = (byte)(d.Year - 2000);
-            data[_SCC3_CHK2_IDX + 1] = (byte)(d.Month);
-            data[_SCC3_CHK2_IDX + 2] = (byte)(d.Day);
-            data[_SCC3_CHK2_IDX + 3] = (byte)(d.Hour);
-            data[_SCC3_CHK2_IDX + 4] = (byte)(d.Minute);
-            data[_SCC3_CHK2_IDX + 5] = (byte)(d.Second);
+            data[_SCC3_CHK2_IDX + 0] = (byte)(d2.Year - 2000);
+            data[_SCC3_CHK2_IDX + 1] = (byte)(d2.Month);
+            data[_SCC3_CHK2_IDX + 2] = (byte)(d2.Day);
+            data[_SCC3_CHK2_IDX + 3] = (byte)(d2.Hour);
+            data[_SCC3_CHK2_IDX + 4] = (byte)(d2.Minute);
+            data[_SCC3_CHK2_IDX + 5] = (byte)(d2.Second);
 
             // The CRC is taken over header bytes 0 to 123, with each 4-byte word byte-swapped
             // first. The header must therefore be complete before this point, and anything written
@@ -1207,7 +1208,7 @@ namespace SpectrumAnalyzerControl
 
                     
                     xxx = -1 * xxx;
-                    data[i + 128 + len] = (byte)xxx;
+                    data[i + 128 + len + maxminHoldLen] = (byte)xxx;
 
                 }
             }
@@ -1471,12 +1472,12 @@ namespace SpectrumAnalyzerControl
             data[_SCC3_CHK1_IDX + 5] = (byte)(d.Second);
 
             DateTime d2 = GarverenSpectrumAnalyzer._sweepStart;
-            data[_SCC3_CHK2_IDX + 0] = (byte)(d.Year - 2000);
-            data[_SCC3_CHK2_IDX + 1] = (byte)(d.Month);
-            data[_SCC3_CHK2_IDX + 2] = (byte)(d.Day);
-            data[_SCC3_CHK2_IDX + 3] = (byte)(d.Hour);
-            data[_SCC3_CHK2_IDX + 4] = (byte)(d.Minute);
-            data[_SCC3_CHK2_IDX + 5] = (byte)(d.Second);
+            data[_SCC3_CHK2_IDX + 0] = (byte)(d2.Year - 2000);
+            data[_SCC3_CHK2_IDX + 1] = (byte)(d2.Month);
+            data[_SCC3_CHK2_IDX + 2] = (byte)(d2.Day);
+            data[_SCC3_CHK2_IDX + 3] = (byte)(d2.Hour);
+            data[_SCC3_CHK2_IDX + 4] = (byte)(d2.Minute);
+            data[_SCC3_CHK2_IDX + 5] = (byte)(d2.Second);
 
             byte[] reversed = new byte[124];
             for (int i = 0; i < 124; i += 4)

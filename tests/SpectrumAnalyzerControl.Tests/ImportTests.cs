@@ -116,22 +116,25 @@ namespace SpectrumAnalyzerControl.Tests
             Assert.True(float.IsNaN(r.PiBFreq));
         }
 
-        [Fact]
-        public void V2LayoutReadsBackHoldsAndMask()
+        // The mask follows the hold traces in both 128-byte layouts.
+        [Theory]
+        [InlineData(SpectrumFamily.V2, RBW.RBW_1000)]
+        [InlineData(SpectrumFamily.Sub3, RBW.RBW_100)]
+        public void HoldsAndMaskReadBack(SpectrumFamily family, RBW rbw)
         {
             Point[] p = trace(2400000, 200, 31, -75);
             Point[] max = trace(2400000, 200, 31, -60), min = trace(2400000, 200, 31, -95);
             Point[] mask = trace(2401000, 200, 10, -40);
-            SCC_IMPORT w = new SCC_IMPORT("d", SpectrumFamily.V2, 200, RBW.RBW_1000, VBW.VBW_3, 0, 0, 0, "", DateTime.Now,
+            SCC_IMPORT w = new SCC_IMPORT("d", family, 200, rbw, VBW.VBW_3, 0, 0, 0, "", DateTime.Now,
                 p, max, min, 0, 12, 0, DateTime.Now, mask, float.NaN, float.NaN, SC_Device.SC_2_8_V2, Detector.AVG, SCCImportTrace.MinMaxHold, -120, -20);
-            SCC_IMPORT r = read(w.exportToFileV2(float.NaN, float.NaN, float.NaN, 2406000));
+            SCC_IMPORT r = read(w.exportToFile(float.NaN, float.NaN, float.NaN, 2406000));
 
-            Assert.Equal(SpectrumFamily.V2, r.Family);
+            Assert.Equal(family, r.Family);
             Assert.Equal(SCCImportTrace.MinMaxHold, r.TraceType);
             assertLevels(p, 0, r.Points);
             assertLevels(max, 0, r.MaxHoldPoints);
             assertLevels(min, 0, r.MinHoldPoints);
-            Assert.Equal(RBW.RBW_1000, r.RBW);
+            Assert.Equal(rbw, r.RBW);
             Assert.Equal(mask, r.MaskPoints);
             Assert.NotNull(r.RefLine);
         }
@@ -151,6 +154,24 @@ namespace SpectrumAnalyzerControl.Tests
             Assert.Equal(41, sa.spectrumPoints.Length);
             Assert.Equal(p[80], sa.spectrumPoints[0]);
             Assert.Equal(5860000, sa.maxHoldSpectrumPoints[40].X);
+        }
+
+        // OVERLAY puts every point of a trace finer than the step into its own step; a step that
+        // no trace reaches stays at the floor.
+        [Fact]
+        public void OverlayTakesEveryPointOfItsStepAndTheFloorWhereNone()
+        {
+            GarverenSpectrumAnalyzer sa = newSA();
+            foreach (int[] t in new[] { new[] { 433000, 200, 11, -80 }, new[] { 433000, 100, 21, -40 }, new[] { 436000, 200, 6, -60 } })
+                sa.ImportedFiles.Add(new SCC_IMPORT("o", SpectrumFamily.Sub3, t[1], RBW.RBW_300, VBW.VBW_100, 0, 0, 0, "", DateTime.Now,
+                    trace(t[0], t[1], t[2], 0).Select(p => new Point(p.X, t[3])).ToArray(), 0, -1, 1, 0, DateTime.Now, null, float.NaN, float.NaN, SCCImportTrace.Normal, SC_Device.SC_0_3_3, Detector.MAX, -110, -30));
+            sa.calculateOverlay(SCCCompilerType.Overlay);
+
+            Func<int, SCC_CompilerPoint> step = f => sa.Overlay.Overlay.Single(p => p.Freq == f);
+            Assert.Equal(new[] { -80, -40, -40 }, step(434800).Points.Select(p => p.Y));
+            Assert.Equal(-53, step(434800).Point.Y);
+            Assert.Empty(step(435400).Points);
+            Assert.Equal(-120, step(435400).Point.Y);
         }
 
         [Fact]
@@ -273,7 +294,7 @@ namespace SpectrumAnalyzerControl.Tests
             }
         }
     
-        // Opened on three files (loadScc each, the first one shown); the import bar steps through
+        // Opened on a file that is no capture and three files (loadScc each, the first capture shown); the import bar steps through
         // them, wrapping, and removes the one shown; OVERLAY then folds the two left into their mean.
         [Fact]
         public void ImportBarStepsRemovesAndOverlaysTheImports()
@@ -284,7 +305,8 @@ namespace SpectrumAnalyzerControl.Tests
                 writeScc(f, SpectrumFamily.Sub3, trace(433000, 100, 51, 0).Select(p => new Point(p.X, level)).ToArray());
                 return f;
             }).ToArray();
-            SAMainWnd w = MainWindowTests.openWindow(files);
+            File.WriteAllText(Path.Combine(_dir, "bad.scc"), "no capture");
+            SAMainWnd w = MainWindowTests.openWindow(new[] { Path.Combine(_dir, "bad.scc") }.Concat(files).ToArray());
             try
             {
                 Func<string> shown = () => MainWindowTests.field<Label>(w, "_lImportedFileCounter").Text + " " + w.SA.ActiveImport.FileName + " " + w.SA.spectrumPoints[0].Y;
@@ -332,6 +354,28 @@ namespace SpectrumAnalyzerControl.Tests
                 Assert.EndsWith(string.Join(",", points.Select(p => (p.X / 1000f).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture))), csv[1]);
                 Assert.StartsWith("\"in.scc\"", csv[2]);
                 Assert.EndsWith("\"normal\"," + string.Join(",", points.Select(p => p.Y)), csv[2]);
+            }
+            finally
+            {
+                w.Dispose();
+            }
+        }
+
+        // With min hold, the CSV of the imports holds each file's min-hold trace.
+        [Fact]
+        public void CsvOfImportsInMinHoldHoldsTheMinHoldTrace()
+        {
+            Point[] p = trace(5800000, 500, 41, -60), min = trace(5800000, 500, 41, -90);
+            SCC_IMPORT s = new SCC_IMPORT("m", SpectrumFamily.V2, 500, RBW.RBW_1000, VBW.VBW_100, 0, 0, 0, "", DateTime.Now,
+                p, p, min, 0, 1, 0, DateTime.Now, null, float.NaN, float.NaN, SC_Device.SC_2_8_V2, Detector.AVG, SCCImportTrace.MinMaxHold, -120, -20);
+            File.WriteAllBytes(Path.Combine(_dir, "m.scc"), s.exportToFile(float.NaN, float.NaN, float.NaN, 5820000));
+            SAMainWnd w = MainWindowTests.openWindow(Path.Combine(_dir, "m.scc"));
+            try
+            {
+                w.SA.HoldMode = ValueHoldMode.MinHold;
+                MainWindowTests.Answers.Enqueue(MainWindowTests.file(Path.Combine(_dir, "m.csv")));
+                MainWindowTests.menu(w, SAMainWnd.TOOLS_ID, SAMainWnd.EXPORT_ID, SAMainWnd.SAVESCC_ID);
+                Assert.EndsWith("\"minhold\"," + string.Join(",", min.Select(q => q.Y)), File.ReadAllLines(Path.Combine(_dir, "m.csv"))[2]);
             }
             finally
             {
