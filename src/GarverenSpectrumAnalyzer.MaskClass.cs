@@ -185,7 +185,10 @@ namespace SpectrumAnalyzerControl
                     if (_basePoints[a].Y == _basePoints[_basePoints.Length-1-a].Y && _basePoints[a].X*-1 == _basePoints[_basePoints.Length-1-a].X)
                         symetrical = true; //point on corresponding place must have same level and opposide frequency
                     else
+                    {
                         symetrical = false;
+                        break;
+                    }
 
                 if (symetrical)
                 {
@@ -393,7 +396,7 @@ namespace SpectrumAnalyzerControl
 	        if (Ndelta + len > sweep.Length && Ndelta >= 0)
 		        len = sweep.Length - Ndelta;
 	        else if (Ndelta < 0)
-                len = Ndelta + _compiledPoints.Length;
+                len = Math.Min(_compiledPoints.Length, sweep.Length - Ndelta);
             
             if (sweep.Length <= Ndelta + len)
             {
@@ -445,7 +448,7 @@ namespace SpectrumAnalyzerControl
 		        len = sweep.Length - Ndelta;
 	        else if (Ndelta < 0)
             {
-                len = Ndelta + _compiledPoints.Length;
+                len = Math.Min(_compiledPoints.Length, sweep.Length - Ndelta);
                 start = Math.Abs(Ndelta);
             }
 

@@ -151,7 +151,7 @@ namespace SpectrumAnalyzerControl
                 // A mask name without a backslash is treated as relative to the saved .smmc file.
                 // The current reference line is written there only if no such file exists yet, so
                 // an existing mask is never overwritten.
-                if (_params["maskfile"] != null && (!_params["maskfile"].ToString().Contains("\\")))
+                if (getConfig("maskfile") != null && (!_params["maskfile"].ToString().Contains("\\")))
                 {
                     String maskFile = new DirectoryInfo(file).Parent.FullName + "\\" + _params["maskfile"];
                     if (!File.Exists(maskFile))
@@ -251,11 +251,10 @@ namespace SpectrumAnalyzerControl
             }
             else if(host!=null)
             {
+                if (port == null) port = 23;
+                if (type == null) type = COMServerType.Olimex.ToString();
                 if (SA.UseServer)
                 {
-                    if (port == null) port = 23;
-                    if (type == null) type = COMServerType.Olimex.ToString();
-                    
                     // The connection is rebuilt only when a server field differs from the current
                     // server. User and password must be present in the config, because ToString is
                     // called on them.

@@ -71,7 +71,8 @@ namespace SpectrumAnalyzerControl.Tests
         }
 
         // MASK CENTER off the whole-MHz grid: an asymmetric mask keeps its last level up to the
-        // MHz end it is compiled to, so a quiet sweep still passes.
+        // MHz end it is compiled to, so a quiet sweep still passes. One whose inner pair alone
+        // is mirrored is not mirrored either: -60 dBm at +2 MHz.
         [Fact]
         public void AsymmetricMaskOffTheMegahertzGridPassesAQuietSweep()
         {
@@ -80,6 +81,23 @@ namespace SpectrumAnalyzerControl.Tests
             sa.setMask(1000360, -50);
             Assert.True(Passes(sa, 1000000, -55));
             Assert.False(Passes(sa, 1000000, -45));
+
+            sa.setMask(new SCRefLine("b", true, new[] { new Point(-3000, -40), new Point(-1000, 0), new Point(1000, 0), new Point(3000, -20) }, 0, "", 20, SC_Device.SC_0_3_3));
+            sa.setMask(1000000, -50);
+            Assert.True(Passes(sa, 1002000, -65));
+            Assert.False(Passes(sa, 1002000, -55));
+        }
+
+        // MASK CENTER near the sweep start: the mask begins before the sweep, and its points
+        // above the center are still checked and reported.
+        [Fact]
+        public void MaskStartingBeforeTheSweepChecksItsTail()
+        {
+            var sa = WithMask();
+            sa.setMask(951000, -50);
+            Assert.True(Passes(sa, 953000, -75));
+            Assert.False(Passes(sa, 953000, -65));
+            Assert.Equal(953000f, sa.RefLine.getMaskViolations(Sweep(sa, 953000, -65), sa.FrequencyStep).Rows[0]["Freq"]);
         }
 
         // Save then load through the dialog-free paths: same points, same kind, and the loaded

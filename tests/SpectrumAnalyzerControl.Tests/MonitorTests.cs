@@ -128,6 +128,23 @@ namespace SpectrumAnalyzerControl.Tests
             }
         }
 
+        // A configuration without a maskfile line saves; one with a host but no servertype
+        // connects to an Olimex server.
+        [Fact]
+        public void ConfigurationWithoutMaskfileSavesAndHostWithoutServertypeIsOlimex()
+        {
+            string smmc = Path.Combine(_dir, "s.smmc"), cfg = "start=1000\nstop=1100\nsavemode=mask\nminlevel=-120\nmaxlevel=-20\n";
+            SpectrumMonitor.FromFile(_sa, null, cfg).saveConfig(smmc);
+            Assert.EndsWith("maxlevel=-20\r\n", File.ReadAllText(smmc));
+
+            System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            int refused = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            SpectrumMonitor.FromFile(_sa, null, cfg + "host=127.0.0.1\nuser=u\npassword=p\nserverport=" + refused).applyToSA(null);
+            Assert.Equal(COMServerType.Olimex, _sa.server.type);
+        }
+
         // A configuration that stops on an error box shows it once, however many sweeps come
         // while it is open, and is then no longer applied.
         [Fact]
