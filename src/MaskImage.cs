@@ -36,7 +36,8 @@ namespace SpectrumAnalyzerControl
             int borderWidth = 2;
             int minorGridWidth = 1;
 
-            grfx.DrawRectangle(new Pen(BORDER_BRUSH, borderWidth), maskArea);
+            using (Pen borderPen = new Pen(BORDER_BRUSH, borderWidth))
+                grfx.DrawRectangle(borderPen, maskArea);
 
             double minorGridSpacingX = (double)maskArea.Width / MINOR_GRID;
             double minorGridSpacingY = (double)maskArea.Height / MINOR_GRID;
@@ -52,6 +53,7 @@ namespace SpectrumAnalyzerControl
                     new Point(maskArea.X + (int)(i * minorGridSpacingX), maskArea.Y),
                     new Point(maskArea.X + (int)(i * minorGridSpacingX), maskArea.Height + maskArea.Y));
             }
+            gridPen.Dispose();
         }
         /// <summary>
         /// Prints axis labels.
@@ -98,6 +100,8 @@ namespace SpectrumAnalyzerControl
                         HorizontalLegendFormat
                     );
             }
+            verticalLegendFormat.Dispose();
+            HorizontalLegendFormat.Dispose();
         }
         
         /// <summary>
@@ -184,6 +188,7 @@ namespace SpectrumAnalyzerControl
                 }
             }
             grfx.DrawPath(MASK_BRUSH, path);
+            path.Dispose();
         }
         /// <summary>
         /// Converts mask description arrays to nice, multiple-of-dive values. This is to make sure it can be
@@ -195,7 +200,7 @@ namespace SpectrumAnalyzerControl
         /// <returns></returns>
         private static double[] prettifyRange(double min, double max, int divdeBy)
         {
-            double[] a = new double[] { min, max };
+            double[] a = new double[] { Math.Round(min,0), Math.Round(max,0) };
             // Each bound is moved outward to a multiple of divdeBy. Example: (-73.2, -24.8)
             // becomes (-80, -20).
             if (Math.Round(min,0) % divdeBy != 0)
@@ -204,9 +209,9 @@ namespace SpectrumAnalyzerControl
                 a[1] = Math.Round(max,0) + (max < 0 ? Math.Abs((Math.Round(max,0) % divdeBy)) : divdeBy - Math.Abs(Math.Round(max,0) % divdeBy));
             // A bound already on a multiple is pushed one more step out, so data never lies on the
             // frame. Example: (-80, -20) becomes (-90, -10).
-            if (min == a[0])
+            if (Math.Round(min,0) == a[0])
                 a[0] = a[0] - divdeBy;
-            if (max == a[1])
+            if (Math.Round(max,0) == a[1])
                 a[1] = a[1] + divdeBy;
             return a;
         }

@@ -57,20 +57,23 @@ namespace SpectrumAnalyzerControl
         {
             _rtbCfg.SelectionStart = 0;
             _rtbCfg.SelectionLength = 0;
+            int pos = 0;
             foreach (string line in _rtbCfg.Lines)
             {
+                pos = _rtbCfg.Text.IndexOf(line, pos);
                 if (line.Contains("="))
                 {
-                    _rtbCfg.SelectionStart = _rtbCfg.Text.IndexOf(line);
+                    _rtbCfg.SelectionStart = pos;
                     _rtbCfg.SelectionLength = line.Length;
                     _rtbCfg.SelectionFont = new System.Drawing.Font(_rtbCfg.Font, System.Drawing.FontStyle.Bold);
                 }
                 else if (line.Contains("#"))
                 {
-                    _rtbCfg.SelectionStart = _rtbCfg.Text.IndexOf(line);
+                    _rtbCfg.SelectionStart = pos;
                     _rtbCfg.SelectionLength = line.Length;
                     _rtbCfg.SelectionFont = new System.Drawing.Font(_rtbCfg.Font.FontFamily, 10, System.Drawing.FontStyle.Italic);
                 }
+                pos += line.Length;
             }
             // Clears the selection and scrolls back to the top after styling.
             _rtbCfg.SelectionStart = 0;
