@@ -30,10 +30,11 @@ namespace SpectrumAnalyzerControl
                 // The window is made 20 and 40 px larger than the image to leave room for the
                 // frame and caption.
                 Size = new Size(image.Width + 20, image.Height + 40);
-                // ClientRectangle is read after Size is set, so the picture box fills the new
-                // client area.
+                // ClientRectangle is read after Size is set, so the picture box fills at least the
+                // new client area. An image larger than a window the screen limits keeps its size,
+                // and the form scrolls.
                 _pbImage.MinimumSize = new Size(ClientRectangle.Width, ClientRectangle.Height);
-                _pbImage.Size = new Size(ClientRectangle.Width, ClientRectangle.Height);
+                _pbImage.Size = image.Size;
             }
             else
                 _pbImage.Image = _pbImage.ErrorImage;

@@ -131,7 +131,7 @@ namespace SpectrumAnalyzerControl
                 // field is read here, so every site's Fields list is expected to gain the new
                 // entry.
                 SiteAttributeControl o = new SiteAttributeControl(site, site.Fields[site.Fields.Count - 1].TAG);
-                o.Width = _siteControls[site.BaseName].Controls[0].Width;
+                o.Width = _siteControls[site.BaseName].Width - SMR.GUI_MARGIN;
                 o.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
                 (_siteControls[site.BaseName] as Panel).Controls.Add(o);
 
@@ -233,7 +233,7 @@ namespace SpectrumAnalyzerControl
         {
             if (_lbSites.Items.Count == 0)
                 return;
-            _lbSites.Items.Remove(_lbSites.SelectedIndex);
+            _lbSites.Items.Remove(site.BaseName);
             // Selecting index 0 swaps in the first remaining site's panel.
             if (_lbSites.Items.Count > 0)
                 _lbSites.SelectedIndex = 0;

@@ -150,7 +150,10 @@ namespace SpectrumAnalyzerControl
 
             // Both editors are rebuilt from the report so they show whatever importTemplate left
             // in Sites and Header.
+            _reportBody.release();
             _pContent.Controls.Clear();
+            _reportBody.Dispose();
+            _reportHeader.Dispose();
 
             _reportBody = new ReportContentsEditor(_report.Sites);
             buildReportHeaderEditor();
@@ -272,14 +275,14 @@ namespace SpectrumAnalyzerControl
         void _bShowImage_MouseClick(object sender, MouseEventArgs e)
         {
             // Controls[0] is the view on display. The header view shows the logo, and any other
-            // view shows the active site's image.
+            // view shows the active site's image, if a site is selected.
             if (_pContent.Controls[0].Equals(_reportHeader))
             {
                 ImageViewer iv = new ImageViewer(AppRes.AppName + " Report Logo", _report.Logo);
                 iv.ShowDialog();
 
             }
-            else
+            else if (_reportBody.ActiveSite != null)
             {
                 ImageViewer iv = new ImageViewer(_reportBody.ActiveSite + " Spectrum Image",
                     _report.getSite(_reportBody.ActiveSite).Image);
@@ -420,7 +423,7 @@ namespace SpectrumAnalyzerControl
             // The new field is taken from the end of Header, so addHeaderField must append.
             SiteAttributeControl sac =
                 new SiteAttributeControl(_report.Header, _report.Header[_report.Header.Count - 1]);
-            sac.Width = _reportHeader.Controls[0].Controls[0].Width;
+            sac.Width = _reportHeader.Controls[0].Width;
             sac.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             sac.Location = new Point(0, 0);
             _reportHeader.Controls[0].Controls.Add(sac);

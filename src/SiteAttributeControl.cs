@@ -118,10 +118,11 @@ namespace SpectrumAnalyzerControl
             // The list order is the on-screen row order.
             List<SMR_ATTR> l = _site != null ? _site.Fields : _attributeList;
 
-            // A row whose field has left the list removes itself from its parent and skips the
-            // rest.
+            // A row whose field has left the list releases its site, removes itself from its
+            // parent and skips the rest.
             if (!l.Contains(_attr) && this.Parent != null)
             {
+                release();
                 this.Parent.Controls.Remove(this);
                 return;
             }

@@ -26,7 +26,7 @@ public class MainWindowTests
         Application.DoEvents();
     }
 
-    private static void mouseClick(Control c)
+    internal static void mouseClick(Control c)
     {
         MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
         typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { e });
