@@ -694,10 +694,9 @@ namespace SpectrumAnalyzerControl
                 else ((SA_Button)((Control)sender).Parent.Controls[j]).setSelected(false);
             }
 
-            // The check uses 100 × RBW while the span is set to MinimumSpan, which can be 50 ×
-            // RBW. Example: RBW 100 with span 8000 is below 10000, so the span becomes MinimumSpan
-            // (5000 or 10000, depending on the range rule that applied above).
-            if (SA.Span < SA.ResolutionBandwidth * 100)
+            // A span below the RBW's MinimumSpan (50 or 100 × RBW, by the range rule above) is
+            // widened to it. Example: RBW 100 with span 4000 becomes 5000 or 10000.
+            if (SA.Span < SA.MinimumSpan)
             {
                 SA.TemporaryMessage = new object[] { "Span changed", 2000 };
                 SA.Span = SA.MinimumSpan;

@@ -35,8 +35,8 @@ namespace SpectrumAnalyzerControl
                 _overlay = null;
                 return;
             }
-            //exit if nothing changed
-            if (_overlay != null && SA.StartFrequency == _overlayParams[0] && SA.EndFrequency == _overlayParams[1] && SA.MinimumPower == _overlayParams[2] && SA.MaximumPower == _overlayParams[3] && specRect.Width == _overlayParams[4] && specRect.Height == _overlayParams[5] && SA.Overlay.CurveCount == _overlayParams[6])
+            //exit if nothing changed (or a worker is drawing it)
+            if ((_overlay != null || _activeOverlayThreads > 0) && SA.StartFrequency == _overlayParams[0] && SA.EndFrequency == _overlayParams[1] && SA.MinimumPower == _overlayParams[2] && SA.MaximumPower == _overlayParams[3] && specRect.Width == _overlayParams[4] && specRect.Height == _overlayParams[5] && SA.Overlay.CurveCount == _overlayParams[6])
                 return;
             // The stop flag is raised before the running worker is aborted so that any loop still
             // checking it exits. It is cleared again only just before the new thread starts.
@@ -82,7 +82,10 @@ namespace SpectrumAnalyzerControl
                         {
                             // In File style the trace is drawn a second time with a 3 px pen at
                             // alpha 128 of the overlay colour, which gives it a soft halo.
-                            grfx.DrawPath(new Pen(Color.FromArgb(128, _spectrumPenOverlay.Color), 3f), spectrum);
+                            using (Pen halo = new Pen(Color.FromArgb(128, _spectrumPenOverlay.Color), 3f))
+                            {
+                                grfx.DrawPath(halo, spectrum);
+                            }
                         }
                     }
                     else
@@ -210,8 +213,10 @@ namespace SpectrumAnalyzerControl
                                 }
                                 else
                                 {
+                                    // Not yet snapped to a point: the buffer is rebuilt to snap
+                                    // it, and it is drawn once snapped.
                                     _buffer.IsReady = false;
-                                    Markers[reverseIndex].LocationOnSpectrum = _buffer.Points[Markers[reverseIndex].FrequencyIndex];
+                                    break;
                                 }
                                 // The last argument flags a marker at or above MaxMarkerLevel.
                                 // FREQ markers use >=, while MAX and MIN use a strict >.
@@ -676,9 +681,9 @@ namespace SpectrumAnalyzerControl
                     grfx.DrawString(minText, _saPropertyValueFont, _minSpectrumPen.Brush, pos);
                     inflateX += getStringWidth(minText, _saPropertyValueFont).Width;
                 }
-                // MAX is shown for MinMaxHold. HoldMode None reaches this line only through the
-                // imported Overwrite case.
-                if (SA.HoldMode == ValueHoldMode.None || SA.HoldMode == ValueHoldMode.MinMaxHold)
+                // MAX is shown for MaxHold and MinMaxHold. HoldMode None reaches this line only
+                // through the imported Overwrite case.
+                if (SA.HoldMode != ValueHoldMode.MinHold)
                 {
                     grfx.DrawString(maxText, _saPropertyValueFont, _maxSpectrumPen.Brush, new PointF(pos.X + inflateX, pos.Y));
                     inflateX += getStringWidth(maxText, _saPropertyValueFont).Width;

@@ -176,9 +176,12 @@ namespace SpectrumAnalyzerControl
 					// The comparison is strict, so the edit line is drawn only strictly inside the
 					// shown span, never on its start or end edge.
 					if ((inedit > SA.StartFrequency) && (inedit < SA.EndFrequency))
-						grfx.DrawLine(new Pen(_propertyInEditColors[_propertyInEditState], 1.0f),
-							specPointToScreen(new Point(inedit, (int)SA.MinimumPower), _specRect),
-							specPointToScreen(new Point(inedit, (int)SA.MaximumPower), _specRect));
+						using (Pen editPen = new Pen(_propertyInEditColors[_propertyInEditState], 1.0f))
+						{
+							grfx.DrawLine(editPen,
+								specPointToScreen(new Point(inedit, (int)SA.MinimumPower), _specRect),
+								specPointToScreen(new Point(inedit, (int)SA.MaximumPower), _specRect));
+						}
 				}
 			}
 		}
@@ -194,7 +197,7 @@ namespace SpectrumAnalyzerControl
 				(delta ? "Δ " + _valueInEdit : _valueInEdit) : (delta ? "Δ " + SA.getFreqString(markerPosition.X - marker1Position.X, false) :
 				SA.getFreqString(markerPosition.X, false));
 			// A delta that formats as "0.00" falls back to the marker's absolute frequency.
-			if (freq == "0.00") freq = SA.getFreqString(markerPosition.X, false);
+			if (freq == "Δ 0.00") freq = SA.getFreqString(markerPosition.X, false);
 			string us = SA.Unit.ToString();
 			string v = delta ? "Δ " + Math.Round(markerPosition.Y - marker1Position.Y, 2).ToString(CultureInfo.InvariantCulture) : Math.Round(markerPosition.Y, 2).ToString(CultureInfo.InvariantCulture);
 			string unitv = delta ? "dB" : "dBm";
@@ -404,6 +407,7 @@ namespace SpectrumAnalyzerControl
 			lgbrush.Blend = bb;
 
 			grfx.FillPolygon(lgbrush, labelShape);
+			lgbrush.Dispose();
 
 			if ((int)_propertyInEdit == 1 + markerId)
 			{
@@ -430,6 +434,7 @@ namespace SpectrumAnalyzerControl
 								1 + (int)(drawOn.Y) + (int)_markerSize,
 								(int)_markerSize * 2, (int)_markerSize * 2), _drawCenter);
 			}
+			path.Dispose();
 			grfx.SmoothingMode = SmoothingMode.None;
 		}
 

@@ -66,6 +66,7 @@ namespace SpectrumAnalyzerControl
             Rectangle newRect = _specRect;
             newRect.Height += 2;
             newRect.X -= 1;
+            newRect.Y -= 1;
             newRect.Width += 2;
             grfx.DrawRectangle(_borderPen, newRect);
 
@@ -183,7 +184,10 @@ namespace SpectrumAnalyzerControl
 
                 Rectangle gpsRect = new Rectangle(leftLimit, _specRect.Y - 42, 65, 29);
 
-                grfx.FillPath(_labelColorBGLight, getRoundedRectangle(gpsRect, 8));
+                using (GraphicsPath badge = getRoundedRectangle(gpsRect, 8))
+                {
+                    grfx.FillPath(_labelColorBGLight, badge);
+                }
 
                 grfx.DrawString("GPS", _saPropertyValueFont,
                     _labelColorUnit, gpsRect, _drawCenter);
@@ -201,7 +205,10 @@ namespace SpectrumAnalyzerControl
 
                 Rectangle gpsRect = new Rectangle(leftLimit, _specRect.Y - 42, 75, 29);
 
-                grfx.FillPath(_labelColorBGLight, getRoundedRectangle(gpsRect, 8));
+                using (GraphicsPath badge = getRoundedRectangle(gpsRect, 8))
+                {
+                    grfx.FillPath(_labelColorBGLight, badge);
+                }
 
                 grfx.DrawString("MON", _saPropertyValueFont,
                     _labelColorUnit, gpsRect, _drawCenter);
@@ -241,8 +248,11 @@ namespace SpectrumAnalyzerControl
                 lb.InterpolationColors = cb;
 
                 grfx.FillPath(lb, curvePath);
+                lb.Dispose();
+                curvePath.Dispose();
+                SolidBrush legendBrush = new SolidBrush(Color.White);
 
-                grfx.DrawString("1", _legendFont, new SolidBrush(Color.White), new Point(
+                grfx.DrawString("1", _legendFont, legendBrush, new Point(
                     (curveRect.X + 14),
                     curveRect.Y + (curveRect.Height / 2) + 2), _drawCenter);
 
@@ -257,15 +267,16 @@ namespace SpectrumAnalyzerControl
 
                 Size maxNumSize = getStringWidth(maxNumString, _legendFont);
 
-                grfx.DrawString(maxNumString, _legendFont, new SolidBrush(Color.White),
+                grfx.DrawString(maxNumString, _legendFont, legendBrush,
                     new Point((int)(curveRect.X + (curveRect.Width) - (maxNumSize.Width / 2) + 1),
                     (int)(curveRect.Y + curveRect.Height / 2) + 2), _drawCenter);
 
                 // The middle legend number, ceil(count/2), only appears for more than 4 curves.
                 // For example, 7 curves give 4.
                 grfx.DrawString(SA.Overlay.CurveCount > 4 ? ((int)Math.Ceiling(SA.Overlay.CurveCount / 2.0f)).ToString() : "", _legendFont,
-                    new SolidBrush(Color.White), new Point((int)(curveRect.X + (int)(curveRect.Width * .5) + 1),
+                    legendBrush, new Point((int)(curveRect.X + (int)(curveRect.Width * .5) + 1),
                     (int)(curveRect.Y + curveRect.Height / 2) + 2), _drawCenter);
+                legendBrush.Dispose();
 
                 grfx.SmoothingMode = SmoothingMode.None;
             }

@@ -155,7 +155,7 @@ namespace SpectrumAnalyzerControl
                         // both sets of checks.
                         if (Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 30000 && Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) <= 3000000)
                         {
-                            if (float.Parse(_valueInEdit.ToString(), CultureInfo.InvariantCulture) * (SA.Unit == FrequencyUnit.GHz ? (int)SA.Unit : (_valueInEdit.Substring(_valueInEdit.IndexOf(".") + 1).Length > 2 ? (int)SA.Unit : (float)1)) > (0.5) * (SA.Unit == FrequencyUnit.GHz ? 1000 : 1))
+                            if (float.Parse(_valueInEdit.ToString(), CultureInfo.InvariantCulture) * (SA.Unit == FrequencyUnit.GHz ? (int)SA.Unit : (_valueInEdit.Substring(_valueInEdit.IndexOf(".") + 1).Length > 2 ? (int)SA.Unit : (float)1)) < (0.5) * (SA.Unit == FrequencyUnit.GHz ? 1000 : 1))
                             { SA.TemporaryMessage = new object[] { "Minimal span BW is 0.5 MHz", 2000 }; PropertyInEdit = _propertyInEdit; return; }
                         }
                         if (Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 30000 && Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) <= 3000000)
@@ -171,7 +171,7 @@ namespace SpectrumAnalyzerControl
                         }
                         if (Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 2000000 && Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) <= 8000000 )
                         {
-                            if (float.Parse(_valueInEdit.ToString(), CultureInfo.InvariantCulture) * (SA.Unit == FrequencyUnit.GHz ? (int)SA.Unit : (_valueInEdit.Substring(_valueInEdit.IndexOf(".") + 1).Length > 2 ? (int)SA.Unit : (float)1)) < (1.5) / (SA.Unit == FrequencyUnit.GHz ? 1000 : 1))
+                            if (float.Parse(_valueInEdit.ToString(), CultureInfo.InvariantCulture) * (SA.Unit == FrequencyUnit.GHz ? (int)SA.Unit : (_valueInEdit.Substring(_valueInEdit.IndexOf(".") + 1).Length > 2 ? (int)SA.Unit : (float)1)) < (1.5) * (SA.Unit == FrequencyUnit.GHz ? 1000 : 1))
                                 { SA.TemporaryMessage = new object[] { "Minimal span BW is 1.5 MHz", 2000 }; 
                             }
                         }
@@ -214,7 +214,7 @@ namespace SpectrumAnalyzerControl
                         // like the other bands.
                         if (Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 24000000 && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 43000000)
                         {
-                            if (float.Parse(_valueInEdit.ToString(), CultureInfo.InvariantCulture) * (SA.Unit == FrequencyUnit.GHz ? (int)SA.Unit : (_valueInEdit.Substring(_valueInEdit.IndexOf(".") + 1).Length > 2 ? (int)SA.Unit : (float)1)) < 5/ (SA.Unit == FrequencyUnit.GHz ? 1000 : 1))
+                            if (float.Parse(_valueInEdit.ToString(), CultureInfo.InvariantCulture) * (SA.Unit == FrequencyUnit.GHz ? (int)SA.Unit : (_valueInEdit.Substring(_valueInEdit.IndexOf(".") + 1).Length > 2 ? (int)SA.Unit : (float)1)) < 5 * (SA.Unit == FrequencyUnit.GHz ? 1000 : 1))
                             { SA.TemporaryMessage = new object[] { "Minimal span BW is 5 MHz", 2000 }; 
                             }
                         }
@@ -279,7 +279,7 @@ namespace SpectrumAnalyzerControl
                          }
                          if (Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 24000000 && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 43000000)
                          {
-                             if (float.Parse(_valueInEdit.ToString(), CultureInfo.InvariantCulture) * (SA.Unit == FrequencyUnit.GHz ? (int)SA.Unit : (_valueInEdit.Substring(_valueInEdit.IndexOf(".") + 1).Length > 2 ? (int)SA.Unit : (float)1)) < 15 * (SA.Unit == FrequencyUnit.GHz ? 1000 : 1))
+                             if (float.Parse(_valueInEdit.ToString(), CultureInfo.InvariantCulture) * (SA.Unit == FrequencyUnit.GHz ? (int)SA.Unit : (_valueInEdit.Substring(_valueInEdit.IndexOf(".") + 1).Length > 2 ? (int)SA.Unit : (float)1)) < 5 * (SA.Unit == FrequencyUnit.GHz ? 1000 : 1))
                             { SA.TemporaryMessage = new object[] { "Minimal span BW is 5 MHz", 2000 }; }
                          }
                     }

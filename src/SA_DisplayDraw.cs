@@ -143,7 +143,7 @@ namespace SpectrumAnalyzerControl
             }
             else
             {
-                return (int)(System.Math.Round((f / 1000f), 3)) * 1000;
+                return (int)(System.Math.Round((f / 1000f))) * 1000;
             }
         }
 
@@ -163,7 +163,7 @@ namespace SpectrumAnalyzerControl
                     // it is always drawn, even when the power could not be computed.
                     if ((bool)powerInBand[4] || _powerMarkerMode == 0)
                     {
-                        drawBwIndicator(grfx, (int)powerInBand[0], (int)powerInBand[1], (float)powerInBand[3], (float)powerInBand[3], (bool)powerInBand[4], _specRect);
+                        drawBwIndicator(grfx, (int)powerInBand[0], (int)powerInBand[1], (float)powerInBand[2], (float)powerInBand[3], (bool)powerInBand[4], _specRect);
                     }
                 }
 
@@ -704,6 +704,7 @@ namespace SpectrumAnalyzerControl
                         int lBoundIndex = -1;
                         
                         PointF[] filterBW_points = getBwPoints(points, _powerMarkerFreq, 10, out lBoundIndex);
+                        peakPt_xy = filterBW_points[0];
                         // When either edge is missing, a "not available" result is returned with
                         // the -1 sentinels.
                         if (filterBW_points[1] == new PointF() || filterBW_points[2] == new PointF()) return new object[] { (int)peakPt_xy.X, -1, -1f, -1f, false };
@@ -863,6 +864,7 @@ namespace SpectrumAnalyzerControl
                         if(!allowAbort)_overlayProgress ++;
                         if (_stopOverlayCalc && allowAbort)
                         {
+                            gfx.Dispose();
                             _activeOverlayThreads--;
                             return;
                         }
@@ -870,6 +872,7 @@ namespace SpectrumAnalyzerControl
                         {
                             _overlay = null;
                             _exportOverlay = null;
+                            gfx.Dispose();
                             if(allowAbort)_activeOverlayThreads--;
                             return;
                         }
@@ -924,6 +927,7 @@ namespace SpectrumAnalyzerControl
                             gfx.DrawLine(lPen,
                                        specPointToScreen(new Point((int)pnxy.Freq, noiseFloor), specRect),
                                        specPointToScreen(new Point((int)pnxy.Freq, prevPoint), specRect));
+                            lPen.Dispose();
 
                             if (j < pnxy.Points.Length)
                             {
@@ -982,12 +986,16 @@ namespace SpectrumAnalyzerControl
                     }
 
                     log("Overdraw : Right = " + numOfRepeatsPerPixelRight + " Left = " + numOfRepeatsPerPixelLeft);
+                    tmpImg.Dispose();
                 }
 
 
             }
+            gfx.Dispose();
             // Abortable draws are the thread-counted ones. Non-abortable draws report completion
-            // through _overlayProgress instead.
+            // through _overlayProgress instead. A finished worker image is shown only from here
+            // on, so a paint never draws a bitmap the worker is still drawing on.
+            if (allowAbort && drawTo != null) _overlay = (Bitmap)drawTo;
             if (allowAbort) _activeOverlayThreads--;
             if (!allowAbort) _overlayProgress = (int)SA.PointsCount;
         }
@@ -1003,10 +1011,10 @@ namespace SpectrumAnalyzerControl
 
                 // The arg array must hold, in this order, the width, the height and the spectrum
                 // rectangle. _overlayParams records the ranges the bitmap was drawn for.
-                _overlay = new Bitmap((int)((object[])arg)[0], (int)((object[])arg)[1]);
+                Bitmap overlay = new Bitmap((int)((object[])arg)[0], (int)((object[])arg)[1]);
                 Rectangle specRect = (Rectangle)((object[])arg)[2];
                 _overlayParams = new float[] { SA.StartFrequency, SA.EndFrequency, SA.MinimumPower, SA.MaximumPower, specRect.Width, specRect.Height, SA.Overlay.CurveCount };
-                drawOverlay(_overlay, specRect, true);
+                drawOverlay(overlay, specRect, true);
             }
             catch (Exception x)
             {

@@ -315,12 +315,15 @@ namespace SpectrumAnalyzerControl
         {
             // Centres the text in the client area.
             SizeF textSize = g.MeasureString(this.Text, Font);
-            g.DrawString(
-                Text,
-                Font,
-                new SolidBrush(c),
-                (ClientSize.Width - textSize.Width) / 2,
-                (ClientSize.Height - textSize.Height) / 2);
+            using (SolidBrush brush = new SolidBrush(c))
+            {
+                g.DrawString(
+                    Text,
+                    Font,
+                    brush,
+                    (ClientSize.Width - textSize.Width) / 2,
+                    (ClientSize.Height - textSize.Height) / 2);
+            }
         }
 
         protected override void Dispose(bool disposing)
