@@ -281,7 +281,7 @@ namespace SpectrumAnalyzerControl.Tests
             string[] files = new[] { -80, -70, -60 }.Select((level, i) =>
             {
                 string f = Path.Combine(_dir, "f" + i + ".scc");
-                writeScc(f, SpectrumFamily.Sub3, trace(433000, 100, 51, 0).Select(p => new Point(p.X, level)).ToArray());
+                writeScc(f, SpectrumFamily.Sub3, trace(433000, 500, 11, 0).Select(p => new Point(p.X, level)).ToArray());
                 return f;
             }).ToArray();
             SAMainWnd w = MainWindowTests.openWindow(files);
@@ -299,8 +299,28 @@ namespace SpectrumAnalyzerControl.Tests
 
                 MainWindowTests.menu(w, SAMainWnd.TOOLS_ID, SAMainWnd.OVERLAY_ID);
                 Assert.Equal(2, w.SA.Overlay.CurveCount);
-                Assert.Equal(51, w.SA.Overlay.Overlay.Count);
+                Assert.Equal(11, w.SA.Overlay.Overlay.Count);
                 Assert.All(w.SA.Overlay.Overlay, p => Assert.Equal(-70, p.Point.Y));
+
+                // The display holds the overlay image only once its worker has drawn it: the first
+                // one it holds is drawn, and is the one it shows when the worker is done (11 points
+                // are widened over many pixels, so the worker draws long enough to be caught).
+                SA_Display d = MainWindowTests.display(w);
+                Func<Bitmap> held = () => MainWindowTests.field<Bitmap>(d, "_overlay");
+                Func<Bitmap, byte[]> pixels = b =>
+                {
+                    var data = b.LockBits(new Rectangle(Point.Empty, b.Size), System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                    byte[] bytes = new byte[data.Stride * data.Height];
+                    System.Runtime.InteropServices.Marshal.Copy(data.Scan0, bytes, 0, bytes.Length);
+                    b.UnlockBits(data);
+                    return bytes;
+                };
+                DateTime end = DateTime.Now.AddSeconds(20);
+                while (held() == null && DateTime.Now < end) { }
+                byte[] first = pixels(held());
+                Assert.True(MainWindowTests.waitFor(() => held() != null && MainWindowTests.field<int>(d, "_activeOverlayThreads") == 0));
+                Assert.Equal(first, pixels(held()));
+                Assert.Contains(first, b => b != 0);
             }
             finally
             {
