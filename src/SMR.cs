@@ -298,10 +298,9 @@ namespace SpectrumAnalyzerControl
                         siteFields.Add(new SMR_ATTR(getTemplateParam(ATTR_TAG, siteData),
                             getTemplateParam(ATTR_DISPLAY_NAME, siteData), getTemplateParam(ATTR_DISPLAY_VAL, siteData),
                             Convert.ToBoolean(getTemplateParam(ATTR_ENABLE_FIELD, siteData).Trim())));
-                        // The file stores no Editable or Decimal flag, so they are recomputed from
-                        // READONLY_TAGS and the Altitude tag for every site field.
+                        // The file stores no Editable flag, so it is recomputed from READONLY_TAGS
+                        // for every site field.
                         siteFields[siteFields.Count - 1].Editable = Array.IndexOf(READONLY_TAGS, siteFields[siteFields.Count - 1].TAG) == -1;
-                        siteFields[siteFields.Count - 1].Decimal = siteFields[siteFields.Count - 1].TAG == ReportObjectField.Altitude.ToString();
                         siteData = siteData.Substring((FIELD_OBJECT_PREFFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX).Length,
                             siteData.Length - (FIELD_OBJECT_PREFFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX).Length);
                         int nxtSite = siteData.IndexOf(FIELD_OBJECT_PREFFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX);
