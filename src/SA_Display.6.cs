@@ -499,7 +499,7 @@ namespace SpectrumAnalyzerControl
                                     this.Invoke(new MethodInvoker(() =>
                                         {
                                             this.drawBwIndicator(grfx, (int)pInBand[0], (int)pInBand[1],
-                                            (float)pInBand[3],
+                                            (float)pInBand[2],
                                             (float)pInBand[3], (bool)pInBand[4], _specRect);
                                         }));
                                 }
@@ -708,7 +708,7 @@ namespace SpectrumAnalyzerControl
                                     this.Invoke(new MethodInvoker(() =>
                                     {
                                         this.drawBwIndicator(grfx, (int)pInBand[0], (int)pInBand[1],
-                                        (float)pInBand[3],
+                                        (float)pInBand[2],
                                         (float)pInBand[3], (bool)pInBand[4], _specRect);
                                     }));
                                 }
