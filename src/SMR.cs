@@ -202,13 +202,14 @@ namespace SpectrumAnalyzerControl
                    FIELD_ATTR_PREFFIX + ATTR_ENABLE_FIELD + FIELD_ATTR_SUFFIX + attr.Enabled + "\r\n");
             }
             // When sites exist, the first site's fields are saved, so renames and order made on
-            // the sites carry over. Otherwise the template's fields are saved.
+            // the sites carry over. Otherwise the template's fields are saved. The values are the
+            // template's own, so no site's values become defaults for the next sites.
             foreach (var attr in (_sites.Count > 0 ? _sites[0].Fields : _template.Fields))
             {
                 sb.Append(FIELD_OBJECT_PREFFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX +
                    FIELD_ATTR_PREFFIX + ATTR_TAG + FIELD_ATTR_SUFFIX + attr.TAG +
                    FIELD_ATTR_PREFFIX + ATTR_DISPLAY_NAME + FIELD_ATTR_SUFFIX + attr.Name +
-                   FIELD_ATTR_PREFFIX + ATTR_DISPLAY_VAL + FIELD_ATTR_SUFFIX + attr.Value +
+                   FIELD_ATTR_PREFFIX + ATTR_DISPLAY_VAL + FIELD_ATTR_SUFFIX + _template.getField(attr.TAG).Value +
                    FIELD_ATTR_PREFFIX + ATTR_ENABLE_FIELD + FIELD_ATTR_SUFFIX + attr.Enabled + "\r\n");
             }
 
@@ -298,9 +299,10 @@ namespace SpectrumAnalyzerControl
                         siteFields.Add(new SMR_ATTR(getTemplateParam(ATTR_TAG, siteData),
                             getTemplateParam(ATTR_DISPLAY_NAME, siteData), getTemplateParam(ATTR_DISPLAY_VAL, siteData),
                             Convert.ToBoolean(getTemplateParam(ATTR_ENABLE_FIELD, siteData).Trim())));
-                        // The file stores no Editable flag, so it is recomputed from READONLY_TAGS
-                        // for every site field.
+                        // The file stores no Editable or Decimal flag, so they are recomputed from
+                        // READONLY_TAGS and the Altitude tag for every site field.
                         siteFields[siteFields.Count - 1].Editable = Array.IndexOf(READONLY_TAGS, siteFields[siteFields.Count - 1].TAG) == -1;
+                        siteFields[siteFields.Count - 1].Decimal = siteFields[siteFields.Count - 1].TAG == ReportObjectField.Altitude.ToString();
                         siteData = siteData.Substring((FIELD_OBJECT_PREFFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX).Length,
                             siteData.Length - (FIELD_OBJECT_PREFFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX).Length);
                         int nxtSite = siteData.IndexOf(FIELD_OBJECT_PREFFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX);
