@@ -128,7 +128,7 @@ namespace SpectrumAnalyzerControl
 
         /// <summary>
         /// Snaps a frequency to the step size of each family: Sub3 is truncated to a whole number,
-        /// V2 is floored to a multiple of 100, and the others are rounded to a multiple of 1000.
+        /// V2 is floored to a multiple of 100, and the others are truncated to a multiple of 1000.
         /// For example, under V2, 123456.7 becomes 123400.
         /// </summary>
         private int roundToSAStep(float f)
@@ -143,7 +143,7 @@ namespace SpectrumAnalyzerControl
             }
             else
             {
-                return (int)(System.Math.Round((f / 1000f))) * 1000;
+                return (int)(System.Math.Round((f / 1000f), 3)) * 1000;
             }
         }
 
