@@ -23,7 +23,7 @@ namespace SpectrumAnalyzerControl
         public bool AutoDetect = true;
         public string Drive, Version, ProductCode, SerialNumber;
         public string SAError = "";
-        public DateTime successfullRead = DateTime.Now;
+        public DateTime successfulRead = DateTime.Now;
 
         private bool _isDetected;
         private bool _realtime;
@@ -185,7 +185,7 @@ namespace SpectrumAnalyzerControl
                 ResolutionBandwidth = defaultRbw();
             _sentSettings = new Dictionary<string, int>();
             _isDetected = true;
-            successfullRead = DateTime.Now;
+            successfulRead = DateTime.Now;
             log("Detected " + ProductCode + " " + SerialNumber + " v" + Version + " on " + (UseServer ? server.ToString() : Port.PortName));
             return true;
         }
@@ -432,7 +432,7 @@ namespace SpectrumAnalyzerControl
                     }
                     SweepTime = (DateTime.Now - t0).TotalSeconds;
                     Position = points.Length;
-                    successfullRead = DateTime.Now;
+                    successfulRead = DateTime.Now;
                     SAError = "";
                     singleDone = SweepMode == SweepMode.Single;
                     processSweep(points);

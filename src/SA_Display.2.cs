@@ -119,7 +119,7 @@ namespace SpectrumAnalyzerControl
                     string status = string.Format("Reconnects: {0}  Latency: {1}ms", SA.server.reconnects.ToString(), SA.server.latency);
                     // Time since the last successful read. Above 10 seconds the status line uses
                     // the error brush and adds the age.
-                    int secondsSinceLastComm = (int)(DateTime.Now - SA.successfullRead).TotalSeconds;
+                    int secondsSinceLastComm = (int)(DateTime.Now - SA.successfulRead).TotalSeconds;
                     if (secondsSinceLastComm>10)
                     {
                         //red color
