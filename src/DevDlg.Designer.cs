@@ -15,18 +15,18 @@ namespace SpectrumAnalyzerControl
 
         private void InitializeComponent()
         {
-            this._pg1 = new System.Windows.Forms.PropertyGrid();
+            this._pgDisplay = new System.Windows.Forms.PropertyGrid();
             this.propertyGrid1 = new System.Windows.Forms.PropertyGrid();
-            this._pg2 = new System.Windows.Forms.PropertyGrid();
-            this._pg3 = new System.Windows.Forms.PropertyGrid();
+            this._pgAnalyzer = new System.Windows.Forms.PropertyGrid();
+            this._pgMainWnd = new System.Windows.Forms.PropertyGrid();
             this.SuspendLayout();
             // 
-            // _pg1
+            // _pgDisplay
             // 
-            this._pg1.Location = new System.Drawing.Point(-1, 1);
-            this._pg1.Name = "_pg1";
-            this._pg1.Size = new System.Drawing.Size(338, 483);
-            this._pg1.TabIndex = 0;
+            this._pgDisplay.Location = new System.Drawing.Point(-1, 1);
+            this._pgDisplay.Name = "_pgDisplay";
+            this._pgDisplay.Size = new System.Drawing.Size(338, 483);
+            this._pgDisplay.TabIndex = 0;
             // 
             // propertyGrid1
             // 
@@ -35,38 +35,38 @@ namespace SpectrumAnalyzerControl
             this.propertyGrid1.Size = new System.Drawing.Size(307, 483);
             this.propertyGrid1.TabIndex = 1;
             // 
-            // _pg2
+            // _pgAnalyzer
             // 
-            this._pg2.Location = new System.Drawing.Point(342, 2);
-            this._pg2.Name = "pg2";
-            this._pg2.Size = new System.Drawing.Size(307, 483);
-            this._pg2.TabIndex = 2;
+            this._pgAnalyzer.Location = new System.Drawing.Point(342, 2);
+            this._pgAnalyzer.Name = "_pgAnalyzer";
+            this._pgAnalyzer.Size = new System.Drawing.Size(307, 483);
+            this._pgAnalyzer.TabIndex = 2;
             // 
-            // _pg3
+            // _pgMainWnd
             // 
-            this._pg3.Location = new System.Drawing.Point(655, 2);
-            this._pg3.Name = "pg3";
-            this._pg3.Size = new System.Drawing.Size(324, 483);
-            this._pg3.TabIndex = 3;
+            this._pgMainWnd.Location = new System.Drawing.Point(655, 2);
+            this._pgMainWnd.Name = "_pgMainWnd";
+            this._pgMainWnd.Size = new System.Drawing.Size(324, 483);
+            this._pgMainWnd.TabIndex = 3;
             // 
             // DevDlg
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(991, 486);
-            this.Controls.Add(this._pg3);
-            this.Controls.Add(this._pg2);
+            this.Controls.Add(this._pgMainWnd);
+            this.Controls.Add(this._pgAnalyzer);
             this.Controls.Add(this.propertyGrid1);
-            this.Controls.Add(this._pg1);
+            this.Controls.Add(this._pgDisplay);
             this.Name = "DevDlg";
             this.Text = "DevDlg";
             this.Load += new System.EventHandler(this.DevDlg_Load);
             this.ResumeLayout(false);
         }
 
-        private System.Windows.Forms.PropertyGrid _pg1;
+        private System.Windows.Forms.PropertyGrid _pgDisplay;
         private System.Windows.Forms.PropertyGrid propertyGrid1;
-        private System.Windows.Forms.PropertyGrid _pg2;
-        private System.Windows.Forms.PropertyGrid _pg3;
+        private System.Windows.Forms.PropertyGrid _pgAnalyzer;
+        private System.Windows.Forms.PropertyGrid _pgMainWnd;
     }
 }

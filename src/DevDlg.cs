@@ -9,9 +9,9 @@ namespace SpectrumAnalyzerControl
         {
             // Must run first: it creates the grids the SelectedObject assignments below use.
             InitializeComponent();
-            _pg1.SelectedObject = spectrumPanel;
-            _pg2.SelectedObject = SA;
-            _pg3.SelectedObject = mainWnd;
+            _pgDisplay.SelectedObject = spectrumPanel;
+            _pgAnalyzer.SelectedObject = SA;
+            _pgMainWnd.SelectedObject = mainWnd;
         }
 
         private void DevDlg_Load(object sender, EventArgs e)

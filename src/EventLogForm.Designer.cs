@@ -31,7 +31,7 @@ namespace SpectrumAnalyzerControl
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(EventLogForm));
             this._tbLog = new System.Windows.Forms.TextBox();
             this._cbComOnly = new System.Windows.Forms.CheckBox();
-            this.button1 = new System.Windows.Forms.Button();
+            this._bCopy = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
             // _tbLog
@@ -56,22 +56,22 @@ namespace SpectrumAnalyzerControl
             this._cbComOnly.Text = "COM Only";
             this._cbComOnly.UseVisualStyleBackColor = true;
             // 
-            // button1
+            // _bCopy
             // 
-            this.button1.Location = new System.Drawing.Point(92, 3);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(147, 23);
-            this.button1.TabIndex = 2;
-            this.button1.Text = "Copy to clipboard";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this._bCopy.Location = new System.Drawing.Point(92, 3);
+            this._bCopy.Name = "_bCopy";
+            this._bCopy.Size = new System.Drawing.Size(147, 23);
+            this._bCopy.TabIndex = 2;
+            this._bCopy.Text = "Copy to clipboard";
+            this._bCopy.UseVisualStyleBackColor = true;
+            this._bCopy.Click += new System.EventHandler(this._bCopy_Click);
             // 
             // EventLogForm
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(833, 413);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this._bCopy);
             this.Controls.Add(this._cbComOnly);
             this.Controls.Add(this._tbLog);
             this.Icon = AppRes.AppIcon;
@@ -87,6 +87,6 @@ namespace SpectrumAnalyzerControl
 
         private System.Windows.Forms.TextBox _tbLog;
         private System.Windows.Forms.CheckBox _cbComOnly;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button _bCopy;
     }
 }

@@ -37,7 +37,7 @@ namespace SpectrumAnalyzerControl
             }
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void _bCopy_Click(object sender, EventArgs e)
         {
             Clipboard.SetText(_tbLog.Text);
         }

@@ -28,7 +28,7 @@ namespace SpectrumAnalyzerControl
         private void InitializeComponent()
         {
             this._lbFiles = new System.Windows.Forms.ListBox();
-            this.label1 = new System.Windows.Forms.Label();
+            this._lSelectFile = new System.Windows.Forms.Label();
             this._bStartStopUpgrade = new System.Windows.Forms.Button();
             this._bClose = new System.Windows.Forms.Button();
             this._pbProgress = new System.Windows.Forms.ProgressBar();
@@ -46,14 +46,14 @@ namespace SpectrumAnalyzerControl
             this._lbFiles.TabIndex = 0;
             this._lbFiles.SelectedIndexChanged += new System.EventHandler(this._lbFiles_SelectedIndexChanged);
             // 
-            // label1
+            // _lSelectFile
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(12, 9);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(134, 13);
-            this.label1.TabIndex = 1;
-            this.label1.Text = "Please select firmware file :";
+            this._lSelectFile.AutoSize = true;
+            this._lSelectFile.Location = new System.Drawing.Point(12, 9);
+            this._lSelectFile.Name = "_lSelectFile";
+            this._lSelectFile.Size = new System.Drawing.Size(134, 13);
+            this._lSelectFile.TabIndex = 1;
+            this._lSelectFile.Text = "Please select firmware file :";
             // 
             // _bStartStopUpgrade
             // 
@@ -107,7 +107,7 @@ namespace SpectrumAnalyzerControl
             this.Controls.Add(this._pbProgress);
             this.Controls.Add(this._bClose);
             this.Controls.Add(this._bStartStopUpgrade);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this._lSelectFile);
             this.Controls.Add(this._lbFiles);
             this.Name = "FWUpgradeDialog";
             this.Text = AppRes.DeviceName + " Firmware Upgrade";
@@ -120,7 +120,7 @@ namespace SpectrumAnalyzerControl
         #endregion
 
         private System.Windows.Forms.ListBox _lbFiles;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label _lSelectFile;
         private System.Windows.Forms.Button _bStartStopUpgrade;
         private System.Windows.Forms.Button _bClose;
         private System.Windows.Forms.ProgressBar _pbProgress;

@@ -19,12 +19,12 @@ namespace SpectrumAnalyzerControl
         private List<GarverenSpectrumAnalyzer> _devices = new List<GarverenSpectrumAnalyzer>();
         private List<SerialPort> _portCache = new List<SerialPort>();
         private List<SC_FILE_STATUS> _fileCache = new List<SC_FILE_STATUS>();
-        private Label label1;
+        private Label _lDevice;
         private ProgressBar _pbMain;
-        private Label label2;
+        private Label _lLocalCache;
         private ToolTip _toolTip;
         private ComboBox _chLocalDevices;
-        private PictureBox pictureBox1;
+        private PictureBox _logo;
 
         public StartupDialog()
         {
@@ -584,13 +584,13 @@ namespace SpectrumAnalyzerControl
         {
             ComponentResourceManager resources = new ComponentResourceManager(typeof(StartupDialog));
             this._chDevice = new ComboBox();
-            this.label1 = new Label();
+            this._lDevice = new Label();
             this._pbMain = new ProgressBar();
-            this.label2 = new Label();
+            this._lLocalCache = new Label();
             this._chLocalDevices = new ComboBox();
             this._buttonPanel = new ControlPanel();
-            this.pictureBox1 = new PictureBox();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
+            this._logo = new PictureBox();
+            ((System.ComponentModel.ISupportInitialize)(this._logo)).BeginInit();
             this.SuspendLayout();
             // 
             // _chDevice
@@ -605,15 +605,15 @@ namespace SpectrumAnalyzerControl
             this._chDevice.TabIndex = 1;
             this._chDevice.SelectedIndexChanged += new EventHandler(this._chDevice_SelectedIndexChanged);
             // 
-            // label1
+            // _lDevice
             // 
-            this.label1.AutoSize = true;
-            this.label1.ForeColor = Color.White;
-            this.label1.Location = new Point(200, 15);
-            this.label1.Name = "label1";
-            this.label1.Size = new Size(226, 20);
-            this.label1.TabIndex = 2;
-            this.label1.Text = AppRes.DeviceName + " Device ";
+            this._lDevice.AutoSize = true;
+            this._lDevice.ForeColor = Color.White;
+            this._lDevice.Location = new Point(200, 15);
+            this._lDevice.Name = "_lDevice";
+            this._lDevice.Size = new Size(226, 20);
+            this._lDevice.TabIndex = 2;
+            this._lDevice.Text = AppRes.DeviceName + " Device ";
             // 
             // _pbMain
             // 
@@ -622,15 +622,15 @@ namespace SpectrumAnalyzerControl
             this._pbMain.Size = new Size(574, 23);
             this._pbMain.TabIndex = 3;
             // 
-            // label2
+            // _lLocalCache
             // 
-            this.label2.AutoSize = true;
-            this.label2.ForeColor = Color.White;
-            this.label2.Location = new Point(218, 83);
-            this.label2.Name = "label2";
-            this.label2.Size = new Size(190, 20);
-            this.label2.TabIndex = 5;
-            this.label2.Text = "Local Spectrum Cache";
+            this._lLocalCache.AutoSize = true;
+            this._lLocalCache.ForeColor = Color.White;
+            this._lLocalCache.Location = new Point(218, 83);
+            this._lLocalCache.Name = "_lLocalCache";
+            this._lLocalCache.Size = new Size(190, 20);
+            this._lLocalCache.TabIndex = 5;
+            this._lLocalCache.Text = "Local Spectrum Cache";
             // 
             // _chLocalDevices
             // 
@@ -651,26 +651,26 @@ namespace SpectrumAnalyzerControl
             this._buttonPanel.Size = new Size(455, 79);
             this._buttonPanel.TabIndex = 0;
             // 
-            // pictureBox1
+            // _logo
             // 
-            this.pictureBox1.Image = ((Image)(AppRes.CompanyLogo));
-            this.pictureBox1.InitialImage = ((Image)(AppRes.CompanyLogo));
-            this.pictureBox1.Location = new Point(546, 240);
-            this.pictureBox1.Name = "pictureBox1";
-            this.pictureBox1.Size = new Size(52, 51);
-            this.pictureBox1.TabIndex = 6;
-            this.pictureBox1.TabStop = false;
+            this._logo.Image = ((Image)(AppRes.CompanyLogo));
+            this._logo.InitialImage = ((Image)(AppRes.CompanyLogo));
+            this._logo.Location = new Point(546, 240);
+            this._logo.Name = "_logo";
+            this._logo.Size = new Size(52, 51);
+            this._logo.TabIndex = 6;
+            this._logo.TabStop = false;
             // 
             // StartupDialog
             // 
             this.AutoScaleMode = AutoScaleMode.None;
             this.BackColor = Color.FromArgb(((int)(((byte)(30)))), ((int)(((byte)(30)))), ((int)(((byte)(30)))));
             this.ClientSize = new Size(599, 293);
-            this.Controls.Add(this.pictureBox1);
-            this.Controls.Add(this.label2);
+            this.Controls.Add(this._logo);
+            this.Controls.Add(this._lLocalCache);
             this.Controls.Add(this._chLocalDevices);
             this.Controls.Add(this._pbMain);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this._lDevice);
             this.Controls.Add(this._chDevice);
             this.Controls.Add(this._buttonPanel);
             this.DoubleBuffered = true;
@@ -684,7 +684,7 @@ namespace SpectrumAnalyzerControl
             this.Text = AppRes.AppName;
             this.FormClosing += new FormClosingEventHandler(this.StartupDialog_FormClosing);
             this.Load += new EventHandler(this.StartupDialog_Load);
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this._logo)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
 
