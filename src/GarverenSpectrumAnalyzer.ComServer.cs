@@ -295,15 +295,15 @@ namespace SpectrumAnalyzerControl
 
         public bool readUntil(string waitFor, int waitUntil, int timeoutStep)
         {
-            int sleeped = 0;
-            while (sleeped <= waitUntil)
+            int slept = 0;
+            while (slept <= waitUntil)
             {
                 System.Threading.Thread.Sleep(timeoutStep);
-                sleeped += timeoutStep;
+                slept += timeoutStep;
                 readBuffer();
                 if (answerString.ToLower().Contains(waitFor))
                 {
-                    SA.log(waitFor + " : received in " + sleeped);
+                    SA.log(waitFor + " : received in " + slept);
                     return true;
                 }
             }

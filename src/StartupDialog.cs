@@ -839,11 +839,11 @@ namespace SpectrumAnalyzerControl
                 List<FileInfo> localFiles = new List<FileInfo>(localDir.GetFiles("*.scc"));
                 localFiles.AddRange(localDir.GetFiles("*.rsc"));
 
-                DirectoryInfo curcheDir = new DirectoryInfo(CurvesDir);
-                List<FileInfo> curcheFiles = new List<FileInfo>(curcheDir.GetFiles("*.scc"));
-                curcheFiles.AddRange(curcheDir.GetFiles("*.rsc"));
+                DirectoryInfo deviceDir = new DirectoryInfo(CurvesDir);
+                List<FileInfo> deviceFiles = new List<FileInfo>(deviceDir.GetFiles("*.scc"));
+                deviceFiles.AddRange(deviceDir.GetFiles("*.rsc"));
 
-                foreach (FileInfo fi2 in curcheFiles)
+                foreach (FileInfo fi2 in deviceFiles)
                 {
                     bool newFile = true;
                     // A device file counts as new only if its bytes match no existing local file,
