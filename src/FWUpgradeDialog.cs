@@ -147,9 +147,8 @@ namespace SpectrumAnalyzerControl
                             // get dot count from lines that begin with '.'
                             if (line.Trim().Length > 0 && line[0] == '.')
                             {
-                                string myLine = line;
-                                for (int i = 0; i < myLine.Length; ++i)
-                                    if (myLine[i] == '.')
+                                for (int i = 0; i < line.Length; ++i)
+                                    if (line[i] == '.')
                                     {
                                         ++dotCount;
                                         setProgress(dotCount);
