@@ -247,7 +247,7 @@ namespace SpectrumAnalyzerControl
             // _devices.
             releasePorts(true);
 
-            if (SimpleSettings.AppSettings.ActiveConnection == 1)
+            if (SimpleSettings.AppSettings.ActiveConnection == (int)ConnectionMethod.ActiveConnectionEnum.CM_REMOTE_SERVER)
             {
                 // The server path advances twice by 10, so a maximum of 20 fills the bar.
                 setMaxProgress(2 * 10);

@@ -154,7 +154,7 @@ namespace SimpleSettings
             {
                 // Overwrites the whole file. A missing folder under Documents makes the
                 // constructor throw, and the startup folder is tried instead.
-                sw = new StreamWriter(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\" + AppRes.AppName + "\\app_settings.txt", false);
+                sw = new StreamWriter(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\" + AppRes.AppName + "\\" + _cfgFile, false);
                 
                 sw.Write(sb.ToString());
                 sw.Flush();
@@ -172,7 +172,7 @@ namespace SimpleSettings
                 try
                 {
                     
-                    sw = new StreamWriter(Application.StartupPath + "\\app_settings.txt", false);
+                    sw = new StreamWriter(Application.StartupPath + "\\" + _cfgFile, false);
                     sw.Write(sb.ToString());
                     sw.Flush();
                     sw.Close();
