@@ -33,7 +33,7 @@ namespace SpectrumAnalyzerControl
             InitializeComponent();
             // Maximum and Value are both 10, so the bar shows full until detection resets it
             // through setMaxProgress.
-            _pbMain.Maximum = 10 * 1;
+            _pbMain.Maximum = 10;
 
             Control b = createSimpleButton("ReDetect", 0, false, new EventHandler(detectDevices), "Detect", 11, false);
             _buttonPanel.Controls.Add(b);
@@ -55,7 +55,7 @@ namespace SpectrumAnalyzerControl
 
 
 
-            _pbMain.Value = 10 * 1;
+            _pbMain.Value = 10;
             setTooltipText();
         }
 
