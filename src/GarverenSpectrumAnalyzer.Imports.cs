@@ -125,7 +125,7 @@ namespace SpectrumAnalyzerControl
                 VideoBandwidth = (int)scc.VBW;
                 Attenuation = scc.Attenuation;
                 Gain = scc.Gain;
-                Lna = scc.LNa;
+                Lna = scc.Lna;
                 Detect_mode = scc.Det;
             }
             // A mask of the file replaces the mask shown; a mask of another file goes with it.

@@ -59,9 +59,9 @@ namespace SpectrumAnalyzerControl
         /// Bytes 54..59, 60..65 and 124..127 all lie inside the 128-byte header. The CRC at 124
         /// covers only the bytes before it.
         /// </summary>
-        private const int _SCC3_CHK1_IDX = 54;
-        private const int _SCC3_CHK2_IDX = 60;
-        private const int _SCC3_CHK3_IDX = 124;
+        private const int _SCC3_EXPORT_TIME_IDX = 54;
+        private const int _SCC3_SWEEP_TIME_IDX = 60;
+        private const int _SCC3_CRC_IDX = 124;
         #endregion File Layout
 
         #region Private Vars
@@ -689,13 +689,13 @@ namespace SpectrumAnalyzerControl
             {
                 // The draw count is capped at Int16.MaxValue, so Convert.ToInt16 cannot throw
                 // here.
-                Int16 drweCount = 0;
+                Int16 drawCount = 0;
                 if (_drawCount > Int16.MaxValue)
-                    drweCount = Int16.MaxValue;
+                    drawCount = Int16.MaxValue;
                 else
-                    drweCount = Convert.ToInt16(_drawCount);
-                data[19] = (byte)((drweCount >> 8) & 0xFF);
-                data[18] = (byte)((drweCount >> 0) & 0xFF);
+                    drawCount = Convert.ToInt16(_drawCount);
+                data[19] = (byte)((drawCount >> 8) & 0xFF);
+                data[18] = (byte)((drawCount >> 0) & 0xFF);
 
             }
             else if (_drawCount > 1)
@@ -805,13 +805,13 @@ namespace SpectrumAnalyzerControl
             // -130 is clamped to -115 and stored as 0x8D.
             if (maskLen > 0)
             {
-                short aa = MIN_DB;
-                short bb = MAX_DB;
+                short minLevel = MIN_DB;
+                short maxLevel = MAX_DB;
                 for (int i = 0; i < _ref.BasePoints.Length; i++)
                 {
-                    int xxx = _ref.BasePoints[i].Y;
-                    if (xxx < aa) xxx = aa; else if (xxx > bb) xxx = bb;
-                    int cnt = xxx;
+                    int maskLevel = _ref.BasePoints[i].Y;
+                    if (maskLevel < minLevel) maskLevel = minLevel; else if (maskLevel > maxLevel) maskLevel = maxLevel;
+                    int cnt = maskLevel;
                     data[i + 64 + len] = (byte)(cnt);
                 }
             }
@@ -940,13 +940,13 @@ namespace SpectrumAnalyzerControl
 
             if (_traceType == SCCImportTrace.MaxHold)
             {
-                Int16 drweCount = 0;
+                Int16 drawCount = 0;
                 if (_drawCount > Int16.MaxValue)
-                    drweCount = Int16.MaxValue;
+                    drawCount = Int16.MaxValue;
                 else
-                    drweCount = Convert.ToInt16(_drawCount);
-                data[_SCC3_MANT_CNT_IDX + 1] = (byte)((drweCount >> 8) & 0xFF);
-                data[_SCC3_MANT_CNT_IDX + 0] = (byte)((drweCount >> 0) & 0xFF);
+                    drawCount = Convert.ToInt16(_drawCount);
+                data[_SCC3_MANT_CNT_IDX + 1] = (byte)((drawCount >> 8) & 0xFF);
+                data[_SCC3_MANT_CNT_IDX + 0] = (byte)((drawCount >> 0) & 0xFF);
             }
             else if (_drawCount > 1)
             {
@@ -1077,20 +1077,20 @@ namespace SpectrumAnalyzerControl
 
             // The first timestamp block holds d, the export time, and the second d2, the sweep
             // start.
-            data[_SCC3_CHK1_IDX + 0] = (byte)(d.Year - 2000);
-            data[_SCC3_CHK1_IDX + 1] = (byte)(d.Month);
-            data[_SCC3_CHK1_IDX + 2] = (byte)(d.Day);
-            data[_SCC3_CHK1_IDX + 3] = (byte)(d.Hour);
-            data[_SCC3_CHK1_IDX + 4] = (byte)(d.Minute);
-            data[_SCC3_CHK1_IDX + 5] = (byte)(d.Second);
+            data[_SCC3_EXPORT_TIME_IDX + 0] = (byte)(d.Year - 2000);
+            data[_SCC3_EXPORT_TIME_IDX + 1] = (byte)(d.Month);
+            data[_SCC3_EXPORT_TIME_IDX + 2] = (byte)(d.Day);
+            data[_SCC3_EXPORT_TIME_IDX + 3] = (byte)(d.Hour);
+            data[_SCC3_EXPORT_TIME_IDX + 4] = (byte)(d.Minute);
+            data[_SCC3_EXPORT_TIME_IDX + 5] = (byte)(d.Second);
 
             DateTime d2 = GarverenSpectrumAnalyzer._sweepStart;
-            data[_SCC3_CHK2_IDX + 0] = (byte)(d2.Year - 2000);
-            data[_SCC3_CHK2_IDX + 1] = (byte)(d2.Month);
-            data[_SCC3_CHK2_IDX + 2] = (byte)(d2.Day);
-            data[_SCC3_CHK2_IDX + 3] = (byte)(d2.Hour);
-            data[_SCC3_CHK2_IDX + 4] = (byte)(d2.Minute);
-            data[_SCC3_CHK2_IDX + 5] = (byte)(d2.Second);
+            data[_SCC3_SWEEP_TIME_IDX + 0] = (byte)(d2.Year - 2000);
+            data[_SCC3_SWEEP_TIME_IDX + 1] = (byte)(d2.Month);
+            data[_SCC3_SWEEP_TIME_IDX + 2] = (byte)(d2.Day);
+            data[_SCC3_SWEEP_TIME_IDX + 3] = (byte)(d2.Hour);
+            data[_SCC3_SWEEP_TIME_IDX + 4] = (byte)(d2.Minute);
+            data[_SCC3_SWEEP_TIME_IDX + 5] = (byte)(d2.Second);
 
             // The CRC is taken over header bytes 0 to 123, with each 4-byte word byte-swapped
             // first. The header must therefore be complete before this point, and anything written
@@ -1128,25 +1128,25 @@ namespace SpectrumAnalyzerControl
                 Crc32Table[i] = crc;
             }
 
-            UInt32 xx = 0xFFFFFFFF;
+            UInt32 checksum = 0xFFFFFFFF;
             foreach (byte data_byte in sampleBuffer)
             {
-                xx = (UInt32)(((UInt32)xx) ^ (((UInt32)data_byte) << 24));
+                checksum = (UInt32)(((UInt32)checksum) ^ (((UInt32)data_byte) << 24));
 
-                byte index = (byte)(((UInt32)xx) >> 24);
-                xx <<= 8;
-                xx ^= Crc32Table[index];
+                byte index = (byte)(((UInt32)checksum) >> 24);
+                checksum <<= 8;
+                checksum ^= Crc32Table[index];
             }
 
 
 
             // An XOR with zero leaves the CRC as computed. The CRC is stored little-endian at 124
             // to 127.
-            xx ^= 0x00000000;
-            data[_SCC3_CHK3_IDX + 3] = (byte)((xx >> 24) & 0xFF);
-            data[_SCC3_CHK3_IDX + 2] = (byte)((xx >> 16) & 0xFF);
-            data[_SCC3_CHK3_IDX + 1] = (byte)((xx >> 8) & 0xFF);
-            data[_SCC3_CHK3_IDX + 0] = (byte)((xx >> 0) & 0xFF);
+            checksum ^= 0x00000000;
+            data[_SCC3_CRC_IDX + 3] = (byte)((checksum >> 24) & 0xFF);
+            data[_SCC3_CRC_IDX + 2] = (byte)((checksum >> 16) & 0xFF);
+            data[_SCC3_CRC_IDX + 1] = (byte)((checksum >> 8) & 0xFF);
+            data[_SCC3_CRC_IDX + 0] = (byte)((checksum >> 0) & 0xFF);
 
 
             if ((_traceType == SCCImportTrace.MaxHold) && (_maxHoldPoints.Length > 0))
@@ -1155,8 +1155,8 @@ namespace SpectrumAnalyzerControl
                 {
                     // Levels are stored negated after removing the reference offset. Example: Y =
                     // -80 with offset 0 stores 80. Results outside -128..127 wrap when cast.
-                    int zzz = -1 * (_maxHoldPoints[i].Y - _offset);
-                    data[i + 128] = (byte)((sbyte)(zzz));
+                    int level = -1 * (_maxHoldPoints[i].Y - _offset);
+                    data[i + 128] = (byte)((sbyte)(level));
                 }
             }
             else if ((_traceType == SCCImportTrace.MinMaxHold) && (_maxHoldPoints.Length > 0) &&
@@ -1166,20 +1166,20 @@ namespace SpectrumAnalyzerControl
                 {
                     // The main trace also removes attenuation and adds back gain. The hold traces
                     // below do not.
-                    int zzz = -1 * (_points[i].Y - _offset-attn+Gain);
-                    data[i + 128] = (byte)((sbyte)(zzz));
+                    int level = -1 * (_points[i].Y - _offset-attn+Gain);
+                    data[i + 128] = (byte)((sbyte)(level));
                 }
                 // The max-hold and min-hold traces take len bytes each, after the main trace. Each
                 // must have at least len points.
                 for (int i = 0; i < len; i++)
                 {
-                    int zzz = -1 * (_maxHoldPoints[i].Y - _offset);
-                    data[i + len + 128] = (byte)((sbyte)(zzz));
+                    int level = -1 * (_maxHoldPoints[i].Y - _offset);
+                    data[i + len + 128] = (byte)((sbyte)(level));
                 }
                 for (int i = 0; i < len; i++)
                 {
-                    int zzz = -1 * (_minHoldPoints[i].Y - _offset);
-                    data[i + len * 2 + 128] = (byte)((sbyte)(zzz));
+                    int level = -1 * (_minHoldPoints[i].Y - _offset);
+                    data[i + len * 2 + 128] = (byte)((sbyte)(level));
                 }
 
             }
@@ -1187,8 +1187,8 @@ namespace SpectrumAnalyzerControl
             {
                 for (int i = 0; i < len; i++)
                 {
-                    int zzz = -1 * (_points[i].Y - _offset - attn + Gain);
-                    data[i + 128] = (byte)((sbyte)(zzz));
+                    int level = -1 * (_points[i].Y - _offset - attn + Gain);
+                    data[i + 128] = (byte)((sbyte)(level));
                 }
             }
 
@@ -1199,16 +1199,16 @@ namespace SpectrumAnalyzerControl
             // byte is stored.
             if (maskLen > 0)
             {
-                short aa = (short)MinL;
-                short bb = (short)MaxL;
+                short minLevel = (short)MinL;
+                short maxLevel = (short)MaxL;
                 for (int i = 0; i < _ref.BasePoints.Length; i++)
                 {
-                    int xxx = _ref.BasePoints[i].Y;
-                    if (xxx < aa) xxx = aa; else if (xxx > bb) xxx = bb;
+                    int maskLevel = _ref.BasePoints[i].Y;
+                    if (maskLevel < minLevel) maskLevel = minLevel; else if (maskLevel > maxLevel) maskLevel = maxLevel;
 
                     
-                    xxx = -1 * xxx;
-                    data[i + 128 + len + maxminHoldLen] = (byte)xxx;
+                    maskLevel = -1 * maskLevel;
+                    data[i + 128 + len + maxminHoldLen] = (byte)maskLevel;
 
                 }
             }
@@ -1334,13 +1334,13 @@ namespace SpectrumAnalyzerControl
 
             if (_traceType == SCCImportTrace.MaxHold)
             {
-                Int16 drweCount = 0;
+                Int16 drawCount = 0;
                 if (_drawCount > Int16.MaxValue)
-                    drweCount = Int16.MaxValue;
+                    drawCount = Int16.MaxValue;
                 else
-                    drweCount = Convert.ToInt16(_drawCount);
-                data[_SCC3_MANT_CNT_IDX + 1] = (byte)((drweCount >> 8) & 0xFF);
-                data[_SCC3_MANT_CNT_IDX + 0] = (byte)((drweCount >> 0) & 0xFF); 
+                    drawCount = Convert.ToInt16(_drawCount);
+                data[_SCC3_MANT_CNT_IDX + 1] = (byte)((drawCount >> 8) & 0xFF);
+                data[_SCC3_MANT_CNT_IDX + 0] = (byte)((drawCount >> 0) & 0xFF); 
             }
             else if (_drawCount > 1)
             {
@@ -1464,20 +1464,20 @@ namespace SpectrumAnalyzerControl
             data[_SCC3_CFG2_IDX + 1] = (byte)(tgt & 0x1);
             DateTime d = DateTime.Now;
 
-            data[_SCC3_CHK1_IDX + 0] = (byte)(d.Year - 2000);
-            data[_SCC3_CHK1_IDX + 1] = (byte)(d.Month);
-            data[_SCC3_CHK1_IDX + 2] = (byte)(d.Day);
-            data[_SCC3_CHK1_IDX + 3] = (byte)(d.Hour);
-            data[_SCC3_CHK1_IDX + 4] = (byte)(d.Minute);
-            data[_SCC3_CHK1_IDX + 5] = (byte)(d.Second);
+            data[_SCC3_EXPORT_TIME_IDX + 0] = (byte)(d.Year - 2000);
+            data[_SCC3_EXPORT_TIME_IDX + 1] = (byte)(d.Month);
+            data[_SCC3_EXPORT_TIME_IDX + 2] = (byte)(d.Day);
+            data[_SCC3_EXPORT_TIME_IDX + 3] = (byte)(d.Hour);
+            data[_SCC3_EXPORT_TIME_IDX + 4] = (byte)(d.Minute);
+            data[_SCC3_EXPORT_TIME_IDX + 5] = (byte)(d.Second);
 
             DateTime d2 = GarverenSpectrumAnalyzer._sweepStart;
-            data[_SCC3_CHK2_IDX + 0] = (byte)(d2.Year - 2000);
-            data[_SCC3_CHK2_IDX + 1] = (byte)(d2.Month);
-            data[_SCC3_CHK2_IDX + 2] = (byte)(d2.Day);
-            data[_SCC3_CHK2_IDX + 3] = (byte)(d2.Hour);
-            data[_SCC3_CHK2_IDX + 4] = (byte)(d2.Minute);
-            data[_SCC3_CHK2_IDX + 5] = (byte)(d2.Second);
+            data[_SCC3_SWEEP_TIME_IDX + 0] = (byte)(d2.Year - 2000);
+            data[_SCC3_SWEEP_TIME_IDX + 1] = (byte)(d2.Month);
+            data[_SCC3_SWEEP_TIME_IDX + 2] = (byte)(d2.Day);
+            data[_SCC3_SWEEP_TIME_IDX + 3] = (byte)(d2.Hour);
+            data[_SCC3_SWEEP_TIME_IDX + 4] = (byte)(d2.Minute);
+            data[_SCC3_SWEEP_TIME_IDX + 5] = (byte)(d2.Second);
 
             byte[] reversed = new byte[124];
             for (int i = 0; i < 124; i += 4)
@@ -1508,23 +1508,23 @@ namespace SpectrumAnalyzerControl
                 Crc32Table[i] = crc;
             }
 
-            UInt32 xx = 0xFFFFFFFF;
+            UInt32 checksum = 0xFFFFFFFF;
             foreach (byte data_byte in sampleBuffer)
             {
-                xx = (UInt32)(((UInt32)xx) ^ (((UInt32)data_byte) << 24));
+                checksum = (UInt32)(((UInt32)checksum) ^ (((UInt32)data_byte) << 24));
 
-                byte index = (byte)(((UInt32)xx) >> 24);
-                xx <<= 8;
-                xx ^= Crc32Table[index];
+                byte index = (byte)(((UInt32)checksum) >> 24);
+                checksum <<= 8;
+                checksum ^= Crc32Table[index];
             }
 
 
 
-            xx ^= 0x00000000;
-            data[_SCC3_CHK3_IDX + 3] = (byte)((xx >> 24) & 0xFF);
-            data[_SCC3_CHK3_IDX + 2] = (byte)((xx >> 16) & 0xFF);
-            data[_SCC3_CHK3_IDX + 1] = (byte)((xx >> 8) & 0xFF);
-            data[_SCC3_CHK3_IDX + 0] = (byte)((xx >> 0) & 0xFF);
+            checksum ^= 0x00000000;
+            data[_SCC3_CRC_IDX + 3] = (byte)((checksum >> 24) & 0xFF);
+            data[_SCC3_CRC_IDX + 2] = (byte)((checksum >> 16) & 0xFF);
+            data[_SCC3_CRC_IDX + 1] = (byte)((checksum >> 8) & 0xFF);
+            data[_SCC3_CRC_IDX + 0] = (byte)((checksum >> 0) & 0xFF);
 
 
 
@@ -1533,8 +1533,8 @@ namespace SpectrumAnalyzerControl
                 
                     for (int i = 0; i < len; i++)
                     {
-                        int zzz = -1 * (_points[i].Y - _offset);
-                    data[i + 128+signed_min_level] = (byte)((sbyte)(zzz));
+                        int level = -1 * (_points[i].Y - _offset);
+                    data[i + 128+signed_min_level] = (byte)((sbyte)(level));
                     }
                 
             }
@@ -1543,8 +1543,8 @@ namespace SpectrumAnalyzerControl
 
                     for (int i = 0; i < len; i++)
                     {
-                        int zzz = -1 * (MaxHoldPoints[i].Y - _offset);
-                    data[i + 128+ signed_min_level] = (byte)((sbyte)(zzz));
+                        int level = -1 * (MaxHoldPoints[i].Y - _offset);
+                    data[i + 128+ signed_min_level] = (byte)((sbyte)(level));
                     }
 
             }
@@ -1554,8 +1554,8 @@ namespace SpectrumAnalyzerControl
                
                     for (int i = 0; i < len; i++)
                     {
-                        int zzz = -1 * (_points[i].Y - _offset);
-                    data[i + 128+signed_min_level] = (byte)((sbyte)(zzz));
+                        int level = -1 * (_points[i].Y - _offset);
+                    data[i + 128+signed_min_level] = (byte)((sbyte)(level));
                     }
 
                 {
@@ -1563,14 +1563,14 @@ namespace SpectrumAnalyzerControl
                     int len3 = len * 2 + 128+ signed_min_level;
                     for (int i = 0; i < len; i++)
                     {
-                        int zzz = -1 * (_maxHoldPoints[i].Y - _offset);
-                    data[i + len2] = (byte)((sbyte)(zzz));
+                        int level = -1 * (_maxHoldPoints[i].Y - _offset);
+                    data[i + len2] = (byte)((sbyte)(level));
                     }
 
                     for (int i = 0; i < len; i++)
                     {
-                        int zzz = -1 * (_minHoldPoints[i].Y - _offset);
-                    data[i + len3] = (byte)((sbyte)(zzz));
+                        int level = -1 * (_minHoldPoints[i].Y - _offset);
+                    data[i + len3] = (byte)((sbyte)(level));
                     }
                 }
             }
@@ -1581,14 +1581,14 @@ namespace SpectrumAnalyzerControl
             // Example: -130 is clamped to -120 and stored as 120.
             if (maskLen > 0)
             {
-                short aa = MIN_DB;
-                short bb = MAX_DB;
+                short minLevel = MIN_DB;
+                short maxLevel = MAX_DB;
                 for (int i = 0; i < _ref.BasePoints.Length; i++)
                 {
-                    int xxx = _ref.BasePoints[i].Y;
-                    if (xxx < aa) xxx = aa; else if (xxx > bb) xxx = bb;
-                    xxx = -1 * xxx;
-                    data[i + 128 + len+ signed_min_level + maxminHoldLen] = (byte)xxx;
+                    int maskLevel = _ref.BasePoints[i].Y;
+                    if (maskLevel < minLevel) maskLevel = minLevel; else if (maskLevel > maxLevel) maskLevel = maxLevel;
+                    maskLevel = -1 * maskLevel;
+                    data[i + 128 + len+ signed_min_level + maxminHoldLen] = (byte)maskLevel;
 
                 }
             }
@@ -1732,7 +1732,7 @@ namespace SpectrumAnalyzerControl
             set { _freqStep = value; }
         }
 
-        public int LNa
+        public int Lna
         {
             get { return _lna; }
             set { _lna = value; }

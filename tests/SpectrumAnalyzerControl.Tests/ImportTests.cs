@@ -110,7 +110,7 @@ namespace SpectrumAnalyzerControl.Tests
             Assert.Equal(VBW.VBW_10, r.VBW);
             Assert.Equal(9, r.Attenuation);
             Assert.Equal(4, r.Gain);
-            Assert.Equal(1, r.LNa);
+            Assert.Equal(1, r.Lna);
             Assert.Equal(Detector.MIN, r.Det);
             Assert.Equal(433500, r.MarkerFrequency);
             Assert.True(float.IsNaN(r.PiBFreq));
