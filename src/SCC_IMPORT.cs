@@ -805,14 +805,11 @@ namespace SpectrumAnalyzerControl
             // -130 is clamped to -115 and stored as 0x8D.
             if (maskLen > 0)
             {
-                short minLevel = MIN_DB;
-                short maxLevel = MAX_DB;
                 for (int i = 0; i < _ref.BasePoints.Length; i++)
                 {
                     int maskLevel = _ref.BasePoints[i].Y;
-                    if (maskLevel < minLevel) maskLevel = minLevel; else if (maskLevel > maxLevel) maskLevel = maxLevel;
-                    int cnt = maskLevel;
-                    data[i + 64 + len] = (byte)(cnt);
+                    if (maskLevel < MIN_DB) maskLevel = MIN_DB; else if (maskLevel > MAX_DB) maskLevel = MAX_DB;
+                    data[i + 64 + len] = (byte)(maskLevel);
                 }
             }
 
@@ -1107,7 +1104,6 @@ namespace SpectrumAnalyzerControl
                 }
             }
 
-            byte[] sampleBuffer = reversed;
             // MSB-first CRC-32 with polynomial 0x04C11DB7, start value 0xFFFFFFFF and no final
             // inversion. The byte swap above makes its input match the word order that polynomial
             // is fed on the device.
@@ -1129,11 +1125,11 @@ namespace SpectrumAnalyzerControl
             }
 
             UInt32 checksum = 0xFFFFFFFF;
-            foreach (byte data_byte in sampleBuffer)
+            foreach (byte data_byte in reversed)
             {
-                checksum = (UInt32)(((UInt32)checksum) ^ (((UInt32)data_byte) << 24));
+                checksum ^= ((UInt32)data_byte) << 24;
 
-                byte index = (byte)(((UInt32)checksum) >> 24);
+                byte index = (byte)(checksum >> 24);
                 checksum <<= 8;
                 checksum ^= Crc32Table[index];
             }
@@ -1490,7 +1486,6 @@ namespace SpectrumAnalyzerControl
                 }
             }
 
-            byte[] sampleBuffer = reversed;
             uint[] Crc32Table = new uint[256];
             for (int i = 0; i < 256; i++)
             {
@@ -1509,11 +1504,11 @@ namespace SpectrumAnalyzerControl
             }
 
             UInt32 checksum = 0xFFFFFFFF;
-            foreach (byte data_byte in sampleBuffer)
+            foreach (byte data_byte in reversed)
             {
-                checksum = (UInt32)(((UInt32)checksum) ^ (((UInt32)data_byte) << 24));
+                checksum ^= ((UInt32)data_byte) << 24;
 
-                byte index = (byte)(((UInt32)checksum) >> 24);
+                byte index = (byte)(checksum >> 24);
                 checksum <<= 8;
                 checksum ^= Crc32Table[index];
             }
@@ -1581,12 +1576,10 @@ namespace SpectrumAnalyzerControl
             // Example: -130 is clamped to -120 and stored as 120.
             if (maskLen > 0)
             {
-                short minLevel = MIN_DB;
-                short maxLevel = MAX_DB;
                 for (int i = 0; i < _ref.BasePoints.Length; i++)
                 {
                     int maskLevel = _ref.BasePoints[i].Y;
-                    if (maskLevel < minLevel) maskLevel = minLevel; else if (maskLevel > maxLevel) maskLevel = maxLevel;
+                    if (maskLevel < MIN_DB) maskLevel = MIN_DB; else if (maskLevel > MAX_DB) maskLevel = MAX_DB;
                     maskLevel = -1 * maskLevel;
                     data[i + 128 + len+ signed_min_level + maxminHoldLen] = (byte)maskLevel;
 
