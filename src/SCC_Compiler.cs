@@ -82,7 +82,7 @@ namespace SpectrumAnalyzerControl
         /// Same walk as compile(), but with no empty-source check and no exception catch, and it
         /// never sets IsReady.
         /// </summary>
-        public void forparalell()
+        public void forParallel()
         {
             float[] start_end = getFreqRange();
             int[] pCounters = new int[_source.Count];
@@ -113,16 +113,16 @@ namespace SpectrumAnalyzerControl
                         foreach (float d in curveData) { overall += d; }
                         // A step that no trace reaches takes the minimum value.
                         float level = curveData.Count > 0 ? overall / (float)curveData.Count : _minValue;
-                        int withinOne = 0;
+                        int withinMaxDif = 0;
                         // Counts values strictly within 3 of the mean, divided by all sources, not
                         // just those in this step. With 4 sources and values -80, -81, -90, the
                         // mean is -83.67, only -81 qualifies, and the ratio is 0.25.
                         int maxDif = 3;
                         foreach (float d in curveData)
                         {
-                            if (Math.Abs(d - level) < maxDif) { withinOne++; }
+                            if (Math.Abs(d - level) < maxDif) { withinMaxDif++; }
                         }
-                        _compiledCurve.Add(new SCC_CompilerPoint((float)freqAt, level, curveData.ToArray(), (float)withinOne / (float)_source.Count));
+                        _compiledCurve.Add(new SCC_CompilerPoint((float)freqAt, level, curveData.ToArray(), (float)withinMaxDif / (float)_source.Count));
                         break;
                     case SCCCompilerType.Constelation:
                         // Scatter mode: a fixed Y and ratio per step; the raw values carry the
@@ -168,13 +168,13 @@ namespace SpectrumAnalyzerControl
                             float overall = 0;
                             foreach (float d in curveData) { overall += d; }
                             float level = curveData.Count > 0 ? overall / (float)curveData.Count : _minValue;
-                            int withinOne = 0;
+                            int withinMaxDif = 0;
                             int maxDif = 3;
                             foreach (float d in curveData)
                             {
-                                if (Math.Abs(d - level) < maxDif) { withinOne++; }
+                                if (Math.Abs(d - level) < maxDif) { withinMaxDif++; }
                             }
-                            _compiledCurve.Add(new SCC_CompilerPoint((float)freqAt, level, curveData.ToArray(), (float)withinOne / (float)_source.Count));
+                            _compiledCurve.Add(new SCC_CompilerPoint((float)freqAt, level, curveData.ToArray(), (float)withinMaxDif / (float)_source.Count));
                             break;
                         case SCCCompilerType.Constelation:
                             _compiledCurve.Add(new SCC_CompilerPoint((float)freqAt, (float)_minValue, curveData.ToArray(), (1 / (float)_source.Count)));
