@@ -127,7 +127,7 @@ namespace SpectrumAnalyzerControl
                     case SCCCompilerType.Constelation:
                         // Scatter mode: a fixed Y and ratio per step; the raw values carry the
                         // spread.
-                        _compiledCurve.Add(new SCC_CompilerPoint((float)freqAt, (float)_minValue, curveData.ToArray(), (1 / (float)_source.Count)));
+                        _compiledCurve.Add(new SCC_CompilerPoint((float)freqAt, _minValue, curveData.ToArray(), (1 / (float)_source.Count)));
                         break;
                     default:
                         break;
@@ -177,7 +177,7 @@ namespace SpectrumAnalyzerControl
                             _compiledCurve.Add(new SCC_CompilerPoint((float)freqAt, level, curveData.ToArray(), (float)withinMaxDif / (float)_source.Count));
                             break;
                         case SCCCompilerType.Constelation:
-                            _compiledCurve.Add(new SCC_CompilerPoint((float)freqAt, (float)_minValue, curveData.ToArray(), (1 / (float)_source.Count)));
+                            _compiledCurve.Add(new SCC_CompilerPoint((float)freqAt, _minValue, curveData.ToArray(), (1 / (float)_source.Count)));
                             break;
                         default:
                             break;
