@@ -351,12 +351,12 @@ namespace SpectrumAnalyzerControl
         /// </summary>
         private int getMaskTop()
         {
-            int min = -999;
+            int top = -999;
             foreach (Point p in _maskPoints)
             {
-                if (p.Y > min) min = p.Y;
+                if (p.Y > top) top = p.Y;
             }
-            return min;
+            return top;
         }
 
         public SCRefLine RefLine
