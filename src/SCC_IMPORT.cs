@@ -1590,7 +1590,7 @@ namespace SpectrumAnalyzerControl
         }
         #endregion SCC Write File
 
-        #region Public ACcess Vars
+        #region Public Access Vars
 
         public SCCImportTrace TraceType
         {
