@@ -16,7 +16,7 @@ namespace SpectrumAnalyzerControl
         private Point[] _basePoints;
         private bool _relative = true;
         private bool _embedded;
-        private bool _overridEmbedded;
+        private bool _overrideEmbedded;
         private string _name = "Mask#1";
         private string _fullPath = "";
         private int _step = 500;
@@ -173,7 +173,7 @@ namespace SpectrumAnalyzerControl
 
             List<Point> calc = new List<Point>();
             List<Point> displ = new List<Point>();
-            bool symetrical = false;
+            bool symmetrical = false;
 
             int minFreqSetting = GarverenSpectrumAnalyzer.sCDevRanges[_device][0];
             int maxFreqSetting = GarverenSpectrumAnalyzer.sCDevRanges[_device][1];
@@ -183,14 +183,14 @@ namespace SpectrumAnalyzerControl
                 int stop = (int)Math.Floor((double)_basePoints.Length / 2.0);
                 for (int a = 0; a < stop; a++)
                     if (_basePoints[a].Y == _basePoints[_basePoints.Length-1-a].Y && _basePoints[a].X*-1 == _basePoints[_basePoints.Length-1-a].X)
-                        symetrical = true; //point on corresponding place must have same level and opposide frequency
+                        symmetrical = true; //point on corresponding place must have same level and opposide frequency
                     else
                     {
-                        symetrical = false;
+                        symmetrical = false;
                         break;
                     }
 
-                if (symetrical)
+                if (symmetrical)
                 {
                      int helpMinFreq = 0, helpMaxFreq = 0;
 
@@ -370,8 +370,8 @@ namespace SpectrumAnalyzerControl
         private int _maskSpectrumDelta;
         public bool OverrideEmbedded
         {
-            get { return _overridEmbedded; }
-            set { _overridEmbedded = value; }
+            get { return _overrideEmbedded; }
+            set { _overrideEmbedded = value; }
         }
 
         public int MaskSpectrumDelta
