@@ -23,7 +23,7 @@ namespace SpectrumAnalyzerControl
         private static Brush BACKGROUND_BRUSH = new SolidBrush(Color.FromArgb(30, 30, 30)); // dark
         private static Brush BORDER_BRUSH = new SolidBrush(Color.Gray);
         private static Brush LABEL_BRUSH = new SolidBrush(Color.FromArgb(0, 180, 187));
-        private static Pen MASK_BRUSH = new Pen(Color.DarkRed, 2);
+        private static Pen MASK_PEN = new Pen(Color.DarkRed, 2);
         private static Font LABEL_FONT = new Font("Arial", 12, FontStyle.Bold, GraphicsUnit.Pixel);
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace SpectrumAnalyzerControl
                     }
                 }
             }
-            grfx.DrawPath(MASK_BRUSH, path);
+            grfx.DrawPath(MASK_PEN, path);
             path.Dispose();
         }
         /// <summary>
@@ -196,23 +196,23 @@ namespace SpectrumAnalyzerControl
         /// </summary>
         /// <param name="min"></param>
         /// <param name="max"></param>
-        /// <param name="divdeBy"></param>
+        /// <param name="divideBy"></param>
         /// <returns></returns>
-        private static double[] prettifyRange(double min, double max, int divdeBy)
+        private static double[] prettifyRange(double min, double max, int divideBy)
         {
             double[] a = new double[] { Math.Round(min,0), Math.Round(max,0) };
-            // Each bound is moved outward to a multiple of divdeBy. Example: (-73.2, -24.8)
+            // Each bound is moved outward to a multiple of divideBy. Example: (-73.2, -24.8)
             // becomes (-80, -20).
-            if (Math.Round(min,0) % divdeBy != 0)
-                a[0] = Math.Round(min,0) - (min < 0 ? divdeBy + (Math.Round(min,0) % divdeBy) : (Math.Round(min,0) % divdeBy));
-            if (Math.Round(max,0) % divdeBy != 0)
-                a[1] = Math.Round(max,0) + (max < 0 ? Math.Abs((Math.Round(max,0) % divdeBy)) : divdeBy - Math.Abs(Math.Round(max,0) % divdeBy));
+            if (Math.Round(min,0) % divideBy != 0)
+                a[0] = Math.Round(min,0) - (min < 0 ? divideBy + (Math.Round(min,0) % divideBy) : (Math.Round(min,0) % divideBy));
+            if (Math.Round(max,0) % divideBy != 0)
+                a[1] = Math.Round(max,0) + (max < 0 ? Math.Abs((Math.Round(max,0) % divideBy)) : divideBy - Math.Abs(Math.Round(max,0) % divideBy));
             // A bound already on a multiple is pushed one more step out, so data never lies on the
             // frame. Example: (-80, -20) becomes (-90, -10).
             if (Math.Round(min,0) == a[0])
-                a[0] = a[0] - divdeBy;
+                a[0] = a[0] - divideBy;
             if (Math.Round(max,0) == a[1])
-                a[1] = a[1] + divdeBy;
+                a[1] = a[1] + divideBy;
             return a;
         }
         /// <summary>
