@@ -795,12 +795,12 @@ namespace SpectrumAnalyzerControl
                 sb.Append(String.Format("<tr><td> {0}</td><td>{1}</td><td>{2}</td></tr>", det, row[1], row[2]));
             }
 
-            TimeSpan tpan = getUptime();
+            TimeSpan uptimeSpan = getUptime();
             String uptime = "";
             // Whole days are shown only above one full day. Hours wrap at 24: 36 hours prints "1
             // Days 12:00:00", while 20 hours prints "20:00:00".
-            if (tpan.TotalDays > 1) uptime = ((int)tpan.TotalDays) + " Days ";
-            uptime += tpan.Hours.ToString().PadLeft(2, '0') + ":" + tpan.Minutes.ToString().PadLeft(2, '0') + ":" + tpan.Seconds.ToString().PadLeft(2, '0');
+            if (uptimeSpan.TotalDays > 1) uptime = ((int)uptimeSpan.TotalDays) + " Days ";
+            uptime += uptimeSpan.Hours.ToString().PadLeft(2, '0') + ":" + uptimeSpan.Minutes.ToString().PadLeft(2, '0') + ":" + uptimeSpan.Seconds.ToString().PadLeft(2, '0');
 
             String card = SpectrumAnalyzerControl.Properties.Resources.monitoringSummaryReport;
             card = card.Replace("{0}", " : " + StartTime.ToString(SUMMARY_DATE_FORMAT));
