@@ -341,8 +341,8 @@ namespace SpectrumAnalyzerControl
             else //Absolute
             {
                 int center = (_basePoints[_basePoints.Length-1].X + _basePoints[0].X) /2;
-                int deltaX = (int)(maskCenter - center);
-                int deltaY = (int)(maskLevel);
+                int deltaX = maskCenter - center;
+                int deltaY = maskLevel;
                  foreach (Point p in _basePoints)
                  {
                      //this is the case if on span end levels points are not red
