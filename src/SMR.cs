@@ -23,9 +23,9 @@ namespace SpectrumAnalyzerControl
         public static string SITE_CHANGED = "SITE_";
 
         /******Parse Attributes********/
-        public static string FIELD_OBJECT_PREFFIX = "#{";
+        public static string FIELD_OBJECT_PREFIX = "#{";
         public static string FIELD_OBJECT_SUFFIX = "}";
-        public static string FIELD_ATTR_PREFFIX = "#[";
+        public static string FIELD_ATTR_PREFIX = "#[";
         public static string FIELD_ATTR_SUFFIX = "]:";
         public static string FIELD_HEADER = "HF";
         public static string FIELD_LOGO = "LF";
@@ -188,29 +188,29 @@ namespace SpectrumAnalyzerControl
             // Template format: one line per object, "#{kind}" followed by "#[ATTR]:value" pairs.
             // The enabled flag is written by bool.ToString as True or False, which
             // Convert.ToBoolean reads back. For the logo it is the inverse of _hideLogo.
-            sb.Append(FIELD_OBJECT_PREFFIX + FIELD_LOGO + FIELD_OBJECT_SUFFIX +
-               FIELD_ATTR_PREFFIX + ATTR_TAG + FIELD_ATTR_SUFFIX + ReportHeaderField.Logo.ToString() +
-               FIELD_ATTR_PREFFIX + ATTR_DISPLAY_NAME + FIELD_ATTR_SUFFIX +
-               FIELD_ATTR_PREFFIX + ATTR_DISPLAY_VAL + FIELD_ATTR_SUFFIX + (_logoPath != null ? _logoPath : "") +
-               FIELD_ATTR_PREFFIX + ATTR_ENABLE_FIELD + FIELD_ATTR_SUFFIX + (!_hideLogo) + "\r\n");
+            sb.Append(FIELD_OBJECT_PREFIX + FIELD_LOGO + FIELD_OBJECT_SUFFIX +
+               FIELD_ATTR_PREFIX + ATTR_TAG + FIELD_ATTR_SUFFIX + ReportHeaderField.Logo.ToString() +
+               FIELD_ATTR_PREFIX + ATTR_DISPLAY_NAME + FIELD_ATTR_SUFFIX +
+               FIELD_ATTR_PREFIX + ATTR_DISPLAY_VAL + FIELD_ATTR_SUFFIX + (_logoPath != null ? _logoPath : "") +
+               FIELD_ATTR_PREFIX + ATTR_ENABLE_FIELD + FIELD_ATTR_SUFFIX + (!_hideLogo) + "\r\n");
             foreach (var attr in _header)
             {
-                sb.Append(FIELD_OBJECT_PREFFIX + FIELD_HEADER + FIELD_OBJECT_SUFFIX +
-                   FIELD_ATTR_PREFFIX + ATTR_TAG + FIELD_ATTR_SUFFIX + attr.TAG +
-                   FIELD_ATTR_PREFFIX + ATTR_DISPLAY_NAME + FIELD_ATTR_SUFFIX + attr.Name +
-                   FIELD_ATTR_PREFFIX + ATTR_DISPLAY_VAL + FIELD_ATTR_SUFFIX + attr.Value +
-                   FIELD_ATTR_PREFFIX + ATTR_ENABLE_FIELD + FIELD_ATTR_SUFFIX + attr.Enabled + "\r\n");
+                sb.Append(FIELD_OBJECT_PREFIX + FIELD_HEADER + FIELD_OBJECT_SUFFIX +
+                   FIELD_ATTR_PREFIX + ATTR_TAG + FIELD_ATTR_SUFFIX + attr.TAG +
+                   FIELD_ATTR_PREFIX + ATTR_DISPLAY_NAME + FIELD_ATTR_SUFFIX + attr.Name +
+                   FIELD_ATTR_PREFIX + ATTR_DISPLAY_VAL + FIELD_ATTR_SUFFIX + attr.Value +
+                   FIELD_ATTR_PREFIX + ATTR_ENABLE_FIELD + FIELD_ATTR_SUFFIX + attr.Enabled + "\r\n");
             }
             // When sites exist, the first site's fields are saved, so renames and order made on
             // the sites carry over. Otherwise the template's fields are saved. The values are the
             // template's own, so no site's values become defaults for the next sites.
             foreach (var attr in (_sites.Count > 0 ? _sites[0].Fields : _template.Fields))
             {
-                sb.Append(FIELD_OBJECT_PREFFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX +
-                   FIELD_ATTR_PREFFIX + ATTR_TAG + FIELD_ATTR_SUFFIX + attr.TAG +
-                   FIELD_ATTR_PREFFIX + ATTR_DISPLAY_NAME + FIELD_ATTR_SUFFIX + attr.Name +
-                   FIELD_ATTR_PREFFIX + ATTR_DISPLAY_VAL + FIELD_ATTR_SUFFIX + _template.getField(attr.TAG).Value +
-                   FIELD_ATTR_PREFFIX + ATTR_ENABLE_FIELD + FIELD_ATTR_SUFFIX + attr.Enabled + "\r\n");
+                sb.Append(FIELD_OBJECT_PREFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX +
+                   FIELD_ATTR_PREFIX + ATTR_TAG + FIELD_ATTR_SUFFIX + attr.TAG +
+                   FIELD_ATTR_PREFIX + ATTR_DISPLAY_NAME + FIELD_ATTR_SUFFIX + attr.Name +
+                   FIELD_ATTR_PREFIX + ATTR_DISPLAY_VAL + FIELD_ATTR_SUFFIX + _template.getField(attr.TAG).Value +
+                   FIELD_ATTR_PREFIX + ATTR_ENABLE_FIELD + FIELD_ATTR_SUFFIX + attr.Enabled + "\r\n");
             }
 
             try
@@ -237,9 +237,9 @@ namespace SpectrumAnalyzerControl
                     // is missing, or the site block comes before the header block, the Substring
                     // calls below throw. The constructor catches that and loads the default
                     // template, but _currentTemplate and the logo have already been set by then.
-                    int logoStart = templateData.IndexOf(FIELD_OBJECT_PREFFIX + FIELD_LOGO + FIELD_OBJECT_SUFFIX);
-                    int headerStart = templateData.IndexOf(FIELD_OBJECT_PREFFIX + FIELD_HEADER + FIELD_OBJECT_SUFFIX);
-                    int siteStart = templateData.IndexOf(FIELD_OBJECT_PREFFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX);
+                    int logoStart = templateData.IndexOf(FIELD_OBJECT_PREFIX + FIELD_LOGO + FIELD_OBJECT_SUFFIX);
+                    int headerStart = templateData.IndexOf(FIELD_OBJECT_PREFIX + FIELD_HEADER + FIELD_OBJECT_SUFFIX);
+                    int siteStart = templateData.IndexOf(FIELD_OBJECT_PREFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX);
                     if (logoStart > -1)
                     {
                         // getTemplateParam searches the whole file and takes the first
@@ -267,9 +267,9 @@ namespace SpectrumAnalyzerControl
                         header.Add(new SMR_ATTR(getTemplateParam(ATTR_TAG, headerData),
                             getTemplateParam(ATTR_DISPLAY_NAME, headerData), getTemplateParam(ATTR_DISPLAY_VAL, headerData),
                             Convert.ToBoolean(getTemplateParam(ATTR_ENABLE_FIELD, headerData).Trim())));
-                        headerData = headerData.Substring((FIELD_OBJECT_PREFFIX + FIELD_HEADER + FIELD_OBJECT_SUFFIX).Length,
-                            headerData.Length - (FIELD_OBJECT_PREFFIX + FIELD_HEADER + FIELD_OBJECT_SUFFIX).Length);
-                        int nxtHead = headerData.IndexOf(FIELD_OBJECT_PREFFIX + FIELD_HEADER + FIELD_OBJECT_SUFFIX);
+                        headerData = headerData.Substring((FIELD_OBJECT_PREFIX + FIELD_HEADER + FIELD_OBJECT_SUFFIX).Length,
+                            headerData.Length - (FIELD_OBJECT_PREFIX + FIELD_HEADER + FIELD_OBJECT_SUFFIX).Length);
+                        int nxtHead = headerData.IndexOf(FIELD_OBJECT_PREFIX + FIELD_HEADER + FIELD_OBJECT_SUFFIX);
                         if (nxtHead == -1)
                         {
                             break;
@@ -303,9 +303,9 @@ namespace SpectrumAnalyzerControl
                         // READONLY_TAGS and the Altitude tag for every site field.
                         siteFields[siteFields.Count - 1].Editable = Array.IndexOf(READONLY_TAGS, siteFields[siteFields.Count - 1].TAG) == -1;
                         siteFields[siteFields.Count - 1].Decimal = siteFields[siteFields.Count - 1].TAG == ReportObjectField.Altitude.ToString();
-                        siteData = siteData.Substring((FIELD_OBJECT_PREFFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX).Length,
-                            siteData.Length - (FIELD_OBJECT_PREFFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX).Length);
-                        int nxtSite = siteData.IndexOf(FIELD_OBJECT_PREFFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX);
+                        siteData = siteData.Substring((FIELD_OBJECT_PREFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX).Length,
+                            siteData.Length - (FIELD_OBJECT_PREFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX).Length);
+                        int nxtSite = siteData.IndexOf(FIELD_OBJECT_PREFIX + FIELD_SITE + FIELD_OBJECT_SUFFIX);
                         if (nxtSite == -1)
                         {
                             break;
@@ -341,17 +341,17 @@ namespace SpectrumAnalyzerControl
                         // addSite and addField keep.
                         if (_sites.Count > 0 && _sites[0].Fields.Count != _template.Fields.Count)
                         {
-                            List<string> removedStes = new List<string>();
+                            List<string> removedTags = new List<string>();
                             foreach (var attr in _sites[0].Fields)
                             {
                                 if (_template.getField(attr.TAG) == null)
                                 {
-                                    removedStes.Add(attr.TAG);
+                                    removedTags.Add(attr.TAG);
                                 }
                             }
                             foreach (var site in _sites)
                             {
-                                foreach (var tag in removedStes)
+                                foreach (var tag in removedTags)
                                 {
                                     site.removeField(tag);
                                 }
@@ -394,10 +394,10 @@ namespace SpectrumAnalyzerControl
             // A value runs from its "#[NAME]:" marker up to the next "#[" or "#{", or to the end
             // of the text, and is trimmed. A name, value or path containing "#[" or "#{" is
             // therefore cut short when it is read back.
-            int mainStart = source.IndexOf(FIELD_ATTR_PREFFIX + paramName + FIELD_ATTR_SUFFIX) + (FIELD_ATTR_PREFFIX + paramName + FIELD_ATTR_SUFFIX).Length;
+            int mainStart = source.IndexOf(FIELD_ATTR_PREFIX + paramName + FIELD_ATTR_SUFFIX) + (FIELD_ATTR_PREFIX + paramName + FIELD_ATTR_SUFFIX).Length;
             string sstr = source.Substring(mainStart, source.Length - mainStart);
-            int end = sstr.IndexOf(FIELD_ATTR_PREFFIX);
-            int nextObject = sstr.IndexOf(FIELD_OBJECT_PREFFIX);
+            int end = sstr.IndexOf(FIELD_ATTR_PREFIX);
+            int nextObject = sstr.IndexOf(FIELD_OBJECT_PREFIX);
             if (nextObject != -1)
             {
                 end = end < nextObject ? end : nextObject;
@@ -450,16 +450,16 @@ namespace SpectrumAnalyzerControl
         /// Returns -1 when no tag carries the prefix, so the first custom field gets ID 0. Tags
         /// whose remainder is not an integer are ignored.
         /// </summary>
-        private int getMaxAttrId(List<SMR_ATTR> attrs, string preffix)
+        private int getMaxAttrId(List<SMR_ATTR> attrs, string prefix)
         {
             int retVal = -1;
             foreach (var attr in attrs)
             {
-                if (attr.TAG.Contains(preffix))
+                if (attr.TAG.Contains(prefix))
                 {
                     try
                     {
-                        int cid = Convert.ToInt32(attr.TAG.Replace(preffix, ""));
+                        int cid = Convert.ToInt32(attr.TAG.Replace(prefix, ""));
                         if (cid > retVal)
                         {
                             retVal = cid;
@@ -503,11 +503,11 @@ namespace SpectrumAnalyzerControl
 
         private void addField(bool site, string name, string value)
         {
-            string preffix = site ? CUSTOM_FIELD_PREFIX : CUSTOM_HEADER_FIELD_PREFIX;
+            string prefix = site ? CUSTOM_FIELD_PREFIX : CUSTOM_HEADER_FIELD_PREFIX;
             // Example: with Custom_Field_0 and Custom_Field_3 present, the new tag is
             // Custom_Field_4. Gaps are not reused.
-            int ID = getMaxAttrId(site ? _template.Fields : _header, preffix) + 1;
-            SMR_ATTR newField = new SMR_ATTR(preffix + ID, name, value, true);
+            int ID = getMaxAttrId(site ? _template.Fields : _header, prefix) + 1;
+            SMR_ATTR newField = new SMR_ATTR(prefix + ID, name, value, true);
             if (site)
             {
                 // The template and each site get separate clones, so a value edited on one site
