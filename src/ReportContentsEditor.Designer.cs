@@ -28,7 +28,7 @@ namespace SpectrumAnalyzerControl
         private void InitializeComponent()
         {
             this._lbSites = new System.Windows.Forms.ListBox();
-            this.label2 = new System.Windows.Forms.Label();
+            this._lSites = new System.Windows.Forms.Label();
             this._pSiteDetails = new System.Windows.Forms.Panel();
             this.SuspendLayout();
             // 
@@ -45,16 +45,16 @@ namespace SpectrumAnalyzerControl
             this._lbSites.TabIndex = 0;
             this._lbSites.SelectedIndexChanged += new System.EventHandler(this._lbSites_SelectedIndexChanged);
             // 
-            // label2
+            // _lSites
             // 
-            this.label2.AutoSize = true;
-            this.label2.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(186)));
-            this.label2.ForeColor = System.Drawing.Color.White;
-            this.label2.Location = new System.Drawing.Point(62, 11);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(50, 20);
-            this.label2.TabIndex = 4;
-            this.label2.Text = "Sites";
+            this._lSites.AutoSize = true;
+            this._lSites.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(186)));
+            this._lSites.ForeColor = System.Drawing.Color.White;
+            this._lSites.Location = new System.Drawing.Point(62, 11);
+            this._lSites.Name = "_lSites";
+            this._lSites.Size = new System.Drawing.Size(50, 20);
+            this._lSites.TabIndex = 4;
+            this._lSites.Text = "Sites";
             // 
             // _pSiteDetails
             // 
@@ -74,7 +74,7 @@ namespace SpectrumAnalyzerControl
             this.AutoScroll = true;
             this.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(30)))), ((int)(((byte)(30)))), ((int)(((byte)(30)))));
             this.Controls.Add(this._pSiteDetails);
-            this.Controls.Add(this.label2);
+            this.Controls.Add(this._lSites);
             this.Controls.Add(this._lbSites);
             this.Name = "ReportContentsEditor";
             this.Size = new System.Drawing.Size(855, 410);
@@ -87,7 +87,7 @@ namespace SpectrumAnalyzerControl
         #endregion
 
         private System.Windows.Forms.ListBox _lbSites;
-        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label _lSites;
         private System.Windows.Forms.Panel _pSiteDetails;
     }
 }

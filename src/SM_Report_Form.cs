@@ -21,7 +21,7 @@ namespace SpectrumAnalyzerControl
         private ToolTip _toolTip;
         private System.ComponentModel.IContainer components;
         private Panel _pControls;
-        private Panel panel3;
+        private Panel _pViewButtons;
         private Panel _pContent;
         private SA_Button _bShowImage;
         private SA_Button _bShowHeader;
@@ -512,12 +512,12 @@ namespace SpectrumAnalyzerControl
             this._bHideLogo = new SpectrumAnalyzerControl.SA_Button();
             this._bSetLogo = new SpectrumAnalyzerControl.SA_Button();
             this._bShowImage = new SpectrumAnalyzerControl.SA_Button();
-            this.panel3 = new System.Windows.Forms.Panel();
+            this._pViewButtons = new System.Windows.Forms.Panel();
             this._bShowHeader = new SpectrumAnalyzerControl.SA_Button();
             this._bShowContents = new SpectrumAnalyzerControl.SA_Button();
             this._pContent = new System.Windows.Forms.Panel();
             this._pControls.SuspendLayout();
-            this.panel3.SuspendLayout();
+            this._pViewButtons.SuspendLayout();
             this.SuspendLayout();
             // 
             // _pControls
@@ -529,7 +529,7 @@ namespace SpectrumAnalyzerControl
             this._pControls.Controls.Add(this._bHideLogo);
             this._pControls.Controls.Add(this._bSetLogo);
             this._pControls.Controls.Add(this._bShowImage);
-            this._pControls.Controls.Add(this.panel3);
+            this._pControls.Controls.Add(this._pViewButtons);
             this._pControls.Location = new System.Drawing.Point(2, 3);
             this._pControls.Name = "_pControls";
             this._pControls.Size = new System.Drawing.Size(977, 105);
@@ -661,15 +661,15 @@ namespace SpectrumAnalyzerControl
             this._bShowImage.TabIndex = 13;
             this._bShowImage.Togglable = false;
             // 
-            // panel3
+            // _pViewButtons
             // 
-            this.panel3.AutoScroll = true;
-            this.panel3.Controls.Add(this._bShowHeader);
-            this.panel3.Controls.Add(this._bShowContents);
-            this.panel3.Location = new System.Drawing.Point(3, 3);
-            this.panel3.Name = "panel3";
-            this.panel3.Size = new System.Drawing.Size(165, 83);
-            this.panel3.TabIndex = 2;
+            this._pViewButtons.AutoScroll = true;
+            this._pViewButtons.Controls.Add(this._bShowHeader);
+            this._pViewButtons.Controls.Add(this._bShowContents);
+            this._pViewButtons.Location = new System.Drawing.Point(3, 3);
+            this._pViewButtons.Name = "_pViewButtons";
+            this._pViewButtons.Size = new System.Drawing.Size(165, 83);
+            this._pViewButtons.TabIndex = 2;
             // 
             // _bShowHeader
             // 
@@ -741,7 +741,7 @@ namespace SpectrumAnalyzerControl
             this.Text = "Report Editor";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.SM_Report_Form_FormClosing);
             this._pControls.ResumeLayout(false);
-            this.panel3.ResumeLayout(false);
+            this._pViewButtons.ResumeLayout(false);
             this.ResumeLayout(false);
 
         }

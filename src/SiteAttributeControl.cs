@@ -21,8 +21,8 @@ namespace SpectrumAnalyzerControl
         private System.ComponentModel.IContainer components;
         private Label _lTag;
         private TextBox _tbName;
-        private Label label2;
-        private Label label3;
+        private Label _lName;
+        private Label _lValue;
         private TextBox _tbValue;
         private SA_Button _bEnableField;
         private SA_Button _bRemove;
@@ -267,7 +267,7 @@ namespace SpectrumAnalyzerControl
         /// <summary>
         /// Shared by all three labels: moves focus to the grandparent, away from the text boxes.
         /// </summary>
-        private void label3_Click(object sender, EventArgs e)
+        private void label_Click(object sender, EventArgs e)
         {
             if (this.Parent.Parent != null)
             { this.Parent.Parent.Focus(); }
@@ -286,8 +286,8 @@ namespace SpectrumAnalyzerControl
         {
             this._lTag = new Label();
             this._tbName = new TextBox();
-            this.label2 = new Label();
-            this.label3 = new Label();
+            this._lName = new Label();
+            this._lValue = new Label();
             this._tbValue = new TextBox();
             this._tlpAttrContent = new TableLayoutPanel();
             this._bMoveDown = new SA_Button();
@@ -307,7 +307,7 @@ namespace SpectrumAnalyzerControl
             this._lTag.Size = new Size(218, 20);
             this._lTag.TabIndex = 0;
             this._lTag.Text = "Custom_Header_Field_99";
-            this._lTag.Click += new EventHandler(this.label3_Click);
+            this._lTag.Click += new EventHandler(this.label_Click);
             // 
             // _tbName
             // 
@@ -321,33 +321,33 @@ namespace SpectrumAnalyzerControl
             this._tbName.TabIndex = 1;
             this._tbName.TextChanged += new EventHandler(this._tbName_TextChanged);
             // 
-            // label2
+            // _lName
             // 
-            this.label2.AutoSize = true;
-            this.label2.Dock = DockStyle.Fill;
-            this.label2.Font = new Font("Microsoft Sans Serif", 9.75F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(186)));
-            this.label2.ForeColor = Color.Silver;
-            this.label2.Location = new Point(3, 0);
-            this.label2.Name = "label2";
-            this.label2.Size = new Size(200, 20);
-            this.label2.TabIndex = 3;
-            this.label2.Text = "Name";
-            this.label2.TextAlign = ContentAlignment.MiddleCenter;
-            this.label2.Click += new EventHandler(this.label3_Click);
+            this._lName.AutoSize = true;
+            this._lName.Dock = DockStyle.Fill;
+            this._lName.Font = new Font("Microsoft Sans Serif", 9.75F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(186)));
+            this._lName.ForeColor = Color.Silver;
+            this._lName.Location = new Point(3, 0);
+            this._lName.Name = "_lName";
+            this._lName.Size = new Size(200, 20);
+            this._lName.TabIndex = 3;
+            this._lName.Text = "Name";
+            this._lName.TextAlign = ContentAlignment.MiddleCenter;
+            this._lName.Click += new EventHandler(this.label_Click);
             // 
-            // label3
+            // _lValue
             // 
-            this.label3.AutoSize = true;
-            this.label3.Dock = DockStyle.Fill;
-            this.label3.Font = new Font("Microsoft Sans Serif", 9.75F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(186)));
-            this.label3.ForeColor = Color.Silver;
-            this.label3.Location = new Point(209, 0);
-            this.label3.Name = "label3";
-            this.label3.Size = new Size(201, 20);
-            this.label3.TabIndex = 4;
-            this.label3.Text = "Value";
-            this.label3.TextAlign = ContentAlignment.MiddleCenter;
-            this.label3.Click += new EventHandler(this.label3_Click);
+            this._lValue.AutoSize = true;
+            this._lValue.Dock = DockStyle.Fill;
+            this._lValue.Font = new Font("Microsoft Sans Serif", 9.75F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(186)));
+            this._lValue.ForeColor = Color.Silver;
+            this._lValue.Location = new Point(209, 0);
+            this._lValue.Name = "_lValue";
+            this._lValue.Size = new Size(201, 20);
+            this._lValue.TabIndex = 4;
+            this._lValue.Text = "Value";
+            this._lValue.TextAlign = ContentAlignment.MiddleCenter;
+            this._lValue.Click += new EventHandler(this.label_Click);
             // 
             // _tbValue
             // 
@@ -367,10 +367,10 @@ namespace SpectrumAnalyzerControl
             this._tlpAttrContent.ColumnCount = 2;
             this._tlpAttrContent.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
             this._tlpAttrContent.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
-            this._tlpAttrContent.Controls.Add(this.label2, 0, 0);
+            this._tlpAttrContent.Controls.Add(this._lName, 0, 0);
             this._tlpAttrContent.Controls.Add(this._tbName, 0, 1);
             this._tlpAttrContent.Controls.Add(this._tbValue, 1, 1);
-            this._tlpAttrContent.Controls.Add(this.label3, 1, 0);
+            this._tlpAttrContent.Controls.Add(this._lValue, 1, 0);
             this._tlpAttrContent.Location = new Point(3, 27);
             this._tlpAttrContent.Name = "_tlpAttrContent";
             this._tlpAttrContent.RowCount = 2;
