@@ -351,8 +351,8 @@ namespace SpectrumAnalyzerControl
         /// </summary>
         private void buildReportHeaderEditor()
         {
-            // _reportHeader scrolls and holds exactly one inner panel at Controls[0]. b_MouseClick
-            // and FormClosing reach the field controls through that index.
+            // _reportHeader scrolls and holds exactly one inner panel at Controls[0].
+            // addHeaderField_MouseClick and FormClosing reach the field controls through that index.
             _reportHeader = new Panel();
             _reportHeader.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             _reportHeader.Location = new Point(0, 0);
@@ -387,7 +387,7 @@ namespace SpectrumAnalyzerControl
             // give x = 450 - 37 = 413.
             Control ctrl = ReportContentsEditor.createAddAttributeButton();
             ctrl.Location = new Point(panel.Width / 2 - ctrl.Width / 2,y);
-            ctrl.MouseClick += new MouseEventHandler(b_MouseClick);
+            ctrl.MouseClick += new MouseEventHandler(addHeaderField_MouseClick);
             panel.Controls.Add(ctrl);
 
             // Count - 1 leaves out the add button. With 3 fields 30 high and a margin of 5, this
@@ -399,11 +399,11 @@ namespace SpectrumAnalyzerControl
         }
 
         /// <summary>
-        /// b_MouseClick
+        /// addHeaderField_MouseClick
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void b_MouseClick(object sender, MouseEventArgs e)
+        void addHeaderField_MouseClick(object sender, MouseEventArgs e)
         {
             // Appends an empty field that the user fills in through the new control.
             _report.addHeaderField("","");
