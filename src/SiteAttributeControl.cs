@@ -207,7 +207,6 @@ namespace SpectrumAnalyzerControl
 
             if ((i < l.Count - 1 && to > 0) || (i > 0 && to < 0))
             {
-                SMR_ATTR a = l[i + to];
                 l.Remove(_attr);
                 l.Insert(i + to, _attr);
 
