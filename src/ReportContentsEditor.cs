@@ -99,7 +99,7 @@ namespace SpectrumAnalyzerControl
             // Only field controls are released; the add button is skipped.
             foreach(Control sp in _siteControls.Values)
             {
-                foreach(Control c in ((Panel) sp).Controls)
+                foreach(Control c in sp.Controls)
                 {
                     if (c is SiteAttributeControl)
                         ((SiteAttributeControl)c).release();
@@ -121,7 +121,7 @@ namespace SpectrumAnalyzerControl
                 // find add button control
                 Control originalButton = null;
                 // The add button is found by type, so each panel must hold exactly one SA_Button.
-                foreach (Control cnt in (_siteControls[site.BaseName] as Panel).Controls)
+                foreach (Control cnt in _siteControls[site.BaseName].Controls)
                     if (cnt is SA_Button)
                     {
                         originalButton = cnt;
@@ -133,9 +133,9 @@ namespace SpectrumAnalyzerControl
                 SiteAttributeControl o = new SiteAttributeControl(site, site.Fields[site.Fields.Count - 1].TAG);
                 o.Width = _siteControls[site.BaseName].Width - SMR.GUI_MARGIN;
                 o.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                (_siteControls[site.BaseName] as Panel).Controls.Add(o);
+                _siteControls[site.BaseName].Controls.Add(o);
 
-                foreach (Control c in (_siteControls[site.BaseName] as Panel).Controls)
+                foreach (Control c in _siteControls[site.BaseName].Controls)
                 {
                     if (c is SiteAttributeControl)
                         ((SiteAttributeControl)c).refreshAttr();
@@ -143,7 +143,7 @@ namespace SpectrumAnalyzerControl
                 // Placed below all Count - 1 field rows.
                 originalButton.Location = new Point(
                     _siteControls[site.BaseName].Width / 2 - (originalButton.Width / 2),
-                    ((_siteControls[site.BaseName] as Panel).Controls.Count - 1) *(o.Height + SMR.GUI_MARGIN)
+                    (_siteControls[site.BaseName].Controls.Count - 1) *(o.Height + SMR.GUI_MARGIN)
                 );
                 ((Panel)_siteControls[site.BaseName]).VerticalScroll.Value = ((Panel)_siteControls[site.BaseName]).VerticalScroll.Maximum;
                 _siteControls[site.BaseName].Refresh();
@@ -215,7 +215,7 @@ namespace SpectrumAnalyzerControl
                         // rows.
                         c.Location = new Point(
                         sp.Width / 2 - (c.Width / 2),
-                        ((sp as Panel).Controls.Count - 1) * (sp.Controls[0].Height + SMR.GUI_MARGIN) );
+                        (sp.Controls.Count - 1) * (sp.Controls[0].Height + SMR.GUI_MARGIN) );
                         sp.Height = (sp.Controls.Count - 1) * (sp.Controls[0].Height + SMR.GUI_MARGIN) + 80;
                     }
                 }
