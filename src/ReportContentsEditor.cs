@@ -61,22 +61,22 @@ namespace SpectrumAnalyzerControl
                 _lbSites.Items.Add(site.BaseName); // add site to the list on the left side
 
                 Panel sp = new Panel();
-                int heightOrigo = 0;
+                int y = 0;
                 foreach (SMR_ATTR field in site.Fields) // iterate over fields to create edit GUI element on the right side
                 {
-                    SiteAttributeControl o = new SiteAttributeControl(site, field.TAG);
-                    o.Location = new Point(0, heightOrigo);
+                    SiteAttributeControl sac = new SiteAttributeControl(site, field.TAG);
+                    sac.Location = new Point(0, y);
                     // sp still has its default width here; the right anchor stretches each field
                     // once sizeContents widens the panel.
-                    o.Width = sp.Width - SMR.GUI_MARGIN;
-                    o.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    sp.Controls.Add(o);
-                    heightOrigo += (o.Height + SMR.GUI_MARGIN);
+                    sac.Width = sp.Width - SMR.GUI_MARGIN;
+                    sac.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
+                    sp.Controls.Add(sac);
+                    y += (sac.Height + SMR.GUI_MARGIN);
                 }
                 // button to add another field. this is added to the last place in the panel to make it available to enumerate fields, then moved to the correct position
                 Control button = createAddAttributeButton();
                 // Centred below the last field.
-                button.Location = new Point(sp.Width / 2 - button.Width / 2, heightOrigo);
+                button.Location = new Point(sp.Width / 2 - button.Width / 2, y);
                 button.MouseClick += newAttr_MouseClick;
                 sp.Controls.Add(button);
                 // The height formula treats Controls[0] as a field and Count - 1 as the field
@@ -130,10 +130,10 @@ namespace SpectrumAnalyzerControl
                 // The field is added once through the first site's report, yet each site's last
                 // field is read here, so every site's Fields list is expected to gain the new
                 // entry.
-                SiteAttributeControl o = new SiteAttributeControl(site, site.Fields[site.Fields.Count - 1].TAG);
-                o.Width = _siteControls[site.BaseName].Width - SMR.GUI_MARGIN;
-                o.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                _siteControls[site.BaseName].Controls.Add(o);
+                SiteAttributeControl sac = new SiteAttributeControl(site, site.Fields[site.Fields.Count - 1].TAG);
+                sac.Width = _siteControls[site.BaseName].Width - SMR.GUI_MARGIN;
+                sac.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
+                _siteControls[site.BaseName].Controls.Add(sac);
 
                 foreach (Control c in _siteControls[site.BaseName].Controls)
                 {
@@ -143,7 +143,7 @@ namespace SpectrumAnalyzerControl
                 // Placed below all Count - 1 field rows.
                 originalButton.Location = new Point(
                     _siteControls[site.BaseName].Width / 2 - (originalButton.Width / 2),
-                    (_siteControls[site.BaseName].Controls.Count - 1) *(o.Height + SMR.GUI_MARGIN)
+                    (_siteControls[site.BaseName].Controls.Count - 1) *(sac.Height + SMR.GUI_MARGIN)
                 );
                 ((Panel)_siteControls[site.BaseName]).VerticalScroll.Value = ((Panel)_siteControls[site.BaseName]).VerticalScroll.Maximum;
                 _siteControls[site.BaseName].Refresh();

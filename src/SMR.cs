@@ -779,32 +779,32 @@ namespace SpectrumAnalyzerControl
                         _logo.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
                     }
                 }
-                string hs = Properties.Resources.reportHTML_Header;
-                string hsa = "";
-                foreach (var hat in _header)
+                string headerHtml = Properties.Resources.reportHTML_Header;
+                string headerContents = "";
+                foreach (var headerAttr in _header)
                 {
-                    if (hat.TAG == ReportHeaderField.Title.ToString())
+                    if (headerAttr.TAG == ReportHeaderField.Title.ToString())
                     {
-                        htmlData = htmlData.Replace(HtmlObj.SM_TITLE.ToString(), (hat.Enabled ? WebUtility.HtmlEncode(hat.Name) + " " + WebUtility.HtmlEncode(hat.Value) : "").Trim());
+                        htmlData = htmlData.Replace(HtmlObj.SM_TITLE.ToString(), (headerAttr.Enabled ? WebUtility.HtmlEncode(headerAttr.Name) + " " + WebUtility.HtmlEncode(headerAttr.Value) : "").Trim());
                         continue;
                     }
                     // Header entries with neither a name nor a value are left out.
-                    if (hat.Name.Trim().Length <= 0 && hat.Value.Trim().Length <= 0)
+                    if (headerAttr.Name.Trim().Length <= 0 && headerAttr.Value.Trim().Length <= 0)
                     {
                         continue;
                     }
                     else
                     {
-                        if (!hat.Enabled)
+                        if (!headerAttr.Enabled)
                         {
                             continue;
                         }
-                        hsa += WebUtility.HtmlEncode(hat.Name) + " " + WebUtility.HtmlEncode(hat.Value) + "<br>";
+                        headerContents += WebUtility.HtmlEncode(headerAttr.Name) + " " + WebUtility.HtmlEncode(headerAttr.Value) + "<br>";
                     }
                 }
-                hs = hs.Replace(HtmlObj.SM_HEADER_CONTENTS.ToString(), hsa);
-                htmlData = htmlData.Replace(HtmlObj.SM_HEADER.ToString(), hs);
-                string bs = "";
+                headerHtml = headerHtml.Replace(HtmlObj.SM_HEADER_CONTENTS.ToString(), headerContents);
+                htmlData = htmlData.Replace(HtmlObj.SM_HEADER.ToString(), headerHtml);
+                string bodyHtml = "";
                 foreach (SMR_SITE site in _sites)
                 {
                     string siteTemplate = Properties.Resources.reportHTML_Site;
@@ -864,10 +864,10 @@ namespace SpectrumAnalyzerControl
                             siteTemplate = siteTemplate.Replace("<p id=\"pb\" style=\"page-break-after: always\"></p>", "");
                         }
                     }
-                    bs += siteTemplate.Replace(HtmlObj.SM_SITE_BODY.ToString(), siteBody.Length > 0 ? siteBody : "");
+                    bodyHtml += siteTemplate.Replace(HtmlObj.SM_SITE_BODY.ToString(), siteBody.Length > 0 ? siteBody : "");
                 }
-                if (exportedManually) { bs += "<p>* GPS coordinates were changed manually!</p>"; }
-                htmlData = htmlData.Replace(HtmlObj.SM_BODY.ToString(), bs);
+                if (exportedManually) { bodyHtml += "<p>* GPS coordinates were changed manually!</p>"; }
+                htmlData = htmlData.Replace(HtmlObj.SM_BODY.ToString(), bodyHtml);
                 File.WriteAllText(path, htmlData, Encoding.UTF8);
             }
             catch (Exception ex)
