@@ -20,7 +20,7 @@ namespace SpectrumAnalyzerControl
         /// <summary>
         /// Default shortcut for entries built with fewer than five arguments.
         /// </summary>
-        private string _shorctuctKey = "N/A";
+        private string _shortcutKey = "N/A";
 
         /// <summary>
         /// Arguments are positional: full name, short name, tooltip, help text, shortcut key. Only
@@ -48,7 +48,7 @@ namespace SpectrumAnalyzerControl
             }
             if (p.Length > 4)
             {
-                _shorctuctKey = p[4].ToString();
+                _shortcutKey = p[4].ToString();
             }
         }
 
@@ -74,8 +74,8 @@ namespace SpectrumAnalyzerControl
         }
         public String ShortcutKey
         {
-            get { return _shorctuctKey; }
-            set { _shorctuctKey = value; }
+            get { return _shortcutKey; }
+            set { _shortcutKey = value; }
         }
         public GUIObject[] MenuItems
         {

@@ -29,7 +29,7 @@ namespace SpectrumAnalyzerControl
         /// volatile, so other threads reading IsPressed see the latest value.
         /// </summary>
         private volatile bool _pressed;
-        private bool _moseHover;
+        private bool _mouseHover;
 
         /// <summary>
         /// An off-control point that means "no press in progress".
@@ -156,7 +156,7 @@ namespace SpectrumAnalyzerControl
                     this.BackColor = Color.DarkBlue;
                 }
             }
-            else if (_moseHover)
+            else if (_mouseHover)
             {
                 if (_bgImageHover != null)
                 { e.Graphics.DrawImage(_bgImageHover, 0, 0, this.Width, this.Height); }
@@ -203,7 +203,7 @@ namespace SpectrumAnalyzerControl
 
         protected override void OnMouseEnter(EventArgs e)
         {
-            _moseHover = true;
+            _mouseHover = true;
             this.Invalidate();
             base.OnMouseEnter(e);
         }
@@ -213,7 +213,7 @@ namespace SpectrumAnalyzerControl
             // During a drag, leaving the control keeps the hover state and raises no MouseLeave.
             if (!_pressed)
             {
-                _moseHover = false;
+                _mouseHover = false;
                 this.Invalidate();
                 base.OnMouseLeave(e);
             }
