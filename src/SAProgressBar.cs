@@ -14,7 +14,7 @@ namespace SpectrumAnalyzerControl
     {
         private IContainer components = null;
         private System.Windows.Forms.ProgressBar _pbMain;
-        private Label label1;
+        private Label _lblTitle;
 
         public SAProgressBar(int maxProgress)
         {
@@ -100,7 +100,7 @@ namespace SpectrumAnalyzerControl
         private void InitializeComponent()
         {
             this._pbMain = new System.Windows.Forms.ProgressBar();
-            this.label1 = new System.Windows.Forms.Label();
+            this._lblTitle = new System.Windows.Forms.Label();
             this.SuspendLayout();
             // 
             // _pbMain
@@ -110,16 +110,16 @@ namespace SpectrumAnalyzerControl
             this._pbMain.Size = new System.Drawing.Size(454, 41);
             this._pbMain.TabIndex = 0;
             // 
-            // label1
+            // _lblTitle
             // 
-            this.label1.AutoSize = true;
-            this.label1.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(186)));
-            this.label1.ForeColor = System.Drawing.Color.White;
-            this.label1.Location = new System.Drawing.Point(135, 9);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(230, 20);
-            this.label1.TabIndex = 12;
-            this.label1.Text = "Building Spectrum Image ...";
+            this._lblTitle.AutoSize = true;
+            this._lblTitle.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(186)));
+            this._lblTitle.ForeColor = System.Drawing.Color.White;
+            this._lblTitle.Location = new System.Drawing.Point(135, 9);
+            this._lblTitle.Name = "_lblTitle";
+            this._lblTitle.Size = new System.Drawing.Size(230, 20);
+            this._lblTitle.TabIndex = 12;
+            this._lblTitle.Text = "Building Spectrum Image ...";
             // 
             // SAProgressBar
             // 
@@ -127,7 +127,7 @@ namespace SpectrumAnalyzerControl
             this.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(50)))), ((int)(((byte)(50)))), ((int)(((byte)(50)))));
             this.ClientSize = new System.Drawing.Size(560, 85);
             this.ControlBox = false;
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this._lblTitle);
             this.Controls.Add(this._pbMain);
             this.DoubleBuffered = true;
             this.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(186)));
