@@ -32,12 +32,12 @@ namespace SpectrumAnalyzerControl
             if (SA.SignID == 0)
             {
                 ((SA_Button)_level2Menu[TRACE_ID].Controls[SIGNAL_ID_ID]).setSelected(false, true);
-                _spectrumPanel.SignalIDbool = false;
+                _spectrumPanel.SignalIdEnabled = false;
             }
             else
             {
                 ((SA_Button)_level2Menu[TRACE_ID].Controls[SIGNAL_ID_ID]).setSelected(true, true);
-                _spectrumPanel.SignalIDbool = true;
+                _spectrumPanel.SignalIdEnabled = true;
             }
         }
 
@@ -174,12 +174,12 @@ namespace SpectrumAnalyzerControl
                                 if (SA.SignID == 0)
                                 {
                                     SA.SignID = 1;
-                                    _spectrumPanel.SignalIDbool = true;
+                                    _spectrumPanel.SignalIdEnabled = true;
                                 }
                                 else
                                 {
                                     SA.SignID = 0;
-                                    _spectrumPanel.SignalIDbool = false;
+                                    _spectrumPanel.SignalIdEnabled = false;
                                 }
                             }
 
@@ -203,12 +203,12 @@ namespace SpectrumAnalyzerControl
                 if (SA.SignID == 0)
                 {
                     ((SA_Button)_level2Menu[TRACE_ID].Controls[SIGNAL_ID_ID]).setSelected(false, true);
-                    _spectrumPanel.SignalIDbool = false;
+                    _spectrumPanel.SignalIdEnabled = false;
                 }
                 else
                 {
                     ((SA_Button)_level2Menu[TRACE_ID].Controls[SIGNAL_ID_ID]).setSelected(true, true);
-                    _spectrumPanel.SignalIDbool = true;
+                    _spectrumPanel.SignalIdEnabled = true;
                 }
             }
 
@@ -495,26 +495,26 @@ namespace SpectrumAnalyzerControl
                         if (SA.Family != SpectrumFamily.Sub3.ToString())
                         {
                             SA.ResolutionBandwidth = 300;
-                            _spectrumPanel.RBWbool = false;
+                            _spectrumPanel.AutoRbw = false;
                             SA.RbwAuto = false;
                             // On non-Sub3 devices the 10 button falls back to 300 with a 100× span
                             // floor. Example: 300 × 100 = 30000 minimum span. Signal ID is
                             // switched off and the user is told that the value is unsupported.
                             SA.MinimumSpan = SA.ResolutionBandwidth * 100;
-                            if (_spectrumPanel.VBWbool) SA.VideoBandwidth = 30;
+                            if (_spectrumPanel.AutoVbw) SA.VideoBandwidth = 30;
                             if (SA.SignID == 1) SA.SignID = 0;
                             SA.TemporaryMessage = new object[] { "RBW value not supported with this device! ", 2000 };
                         }
                         else
                         {
                             SA.ResolutionBandwidth = 10;
-                            _spectrumPanel.RBWbool = false;
+                            _spectrumPanel.AutoRbw = false;
                             SA.RbwAuto = false;
                             // The span floor is 50 × RBW only when the device's frequency range
                             // lies within 300000..3000000, otherwise 100 × RBW. Example: RBW 10
                             // gives a minimum span of 500 or 1000.
                             SA.MinimumSpan = SA.ResolutionBandwidth * (Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 300000 && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 3000000 ? 50 : 100);
-                            if (_spectrumPanel.VBWbool) SA.VideoBandwidth = 1;
+                            if (_spectrumPanel.AutoVbw) SA.VideoBandwidth = 1;
                         }
                     }
                     else if (i == RBW30)
@@ -528,20 +528,20 @@ namespace SpectrumAnalyzerControl
                             Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 80000000))
                         {
                             SA.ResolutionBandwidth = 30;
-                            _spectrumPanel.RBWbool = false;
+                            _spectrumPanel.AutoRbw = false;
                             SA.RbwAuto = false;
                             // The 50× multiplier here is a float, unlike the integer multipliers
                             // used by the other branches. Example: 30 × 50 = 1500 minimum span.
                             SA.MinimumSpan = SA.ResolutionBandwidth * 50f;
-                            if (_spectrumPanel.VBWbool) SA.VideoBandwidth = 3;
+                            if (_spectrumPanel.AutoVbw) SA.VideoBandwidth = 3;
                         }
                         else
                         {
                             SA.ResolutionBandwidth = 300;
-                            _spectrumPanel.RBWbool = false;
+                            _spectrumPanel.AutoRbw = false;
                             SA.RbwAuto = false;
                             SA.MinimumSpan = SA.ResolutionBandwidth * 100;
-                            if (_spectrumPanel.VBWbool) SA.VideoBandwidth = 30;
+                            if (_spectrumPanel.AutoVbw) SA.VideoBandwidth = 30;
                             if (SA.SignID == 1) SA.SignID = 0;
                             SA.TemporaryMessage = new object[] { "RBW value not supported with this device! ", 2000 };
                         }
@@ -551,7 +551,7 @@ namespace SpectrumAnalyzerControl
                         if (SA.Family == SpectrumFamily.Sub3.ToString() || SA.Family == SpectrumFamily.V2.ToString())
                         {
                             SA.ResolutionBandwidth = 100;
-                            _spectrumPanel.RBWbool = false;
+                            _spectrumPanel.AutoRbw = false;
                             SA.RbwAuto = false;
                             // The multiplier is 50 if the device's min/max frequency falls inside
                             // any listed range, otherwise 100. Example: RBW 100 gives a 5000 or
@@ -562,18 +562,18 @@ namespace SpectrumAnalyzerControl
                                      (Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 24000000 && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 40000000) ||
                                      (Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 24000000 && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 43000000)||
                                      ((Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 300000 && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 3000000)) ? 50 : 100);
-                            if (_spectrumPanel.VBWbool) SA.VideoBandwidth = 10;
+                            if (_spectrumPanel.AutoVbw) SA.VideoBandwidth = 10;
                             if (SA.SignID == 1) SA.SignID = 0;
                         }
                         else
                         {
                             SA.ResolutionBandwidth = 100;
-                            _spectrumPanel.RBWbool = false;
+                            _spectrumPanel.AutoRbw = false;
                             SA.RbwAuto = false;
                             // Unsupported families still get RBW 100 with a 100× span floor, plus
                             // the warning message.
                             SA.MinimumSpan = SA.ResolutionBandwidth * 100;
-                            if (_spectrumPanel.VBWbool) SA.VideoBandwidth = 10;
+                            if (_spectrumPanel.AutoVbw) SA.VideoBandwidth = 10;
                             SA.TemporaryMessage = new object[] { "RBW value not supported with this device! ", 2000 };
                         }
                     }
@@ -582,23 +582,23 @@ namespace SpectrumAnalyzerControl
                         if (SA.Family == SpectrumFamily.Sub3.ToString() || SA.Family == SpectrumFamily.V2.ToString())
                         {
                             SA.ResolutionBandwidth = 300;
-                            _spectrumPanel.RBWbool = false;
+                            _spectrumPanel.AutoRbw = false;
                             SA.RbwAuto = false;
                             SA.MinimumSpan = SA.ResolutionBandwidth *
                                 (Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 300000 && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 3000000 ||
                                 Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 2000000 && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 8000000 ||
                                 Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 5925000 && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 20000000 ||
                                 Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 24000000 && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 43000000 ? 50 : 100);
-                            if (_spectrumPanel.VBWbool) SA.VideoBandwidth = 30;
+                            if (_spectrumPanel.AutoVbw) SA.VideoBandwidth = 30;
                             if (SA.SignID == 1) SA.SignID = 0;
                         }
                         else
                         {
                             SA.ResolutionBandwidth = 300;
-                            _spectrumPanel.RBWbool = false;
+                            _spectrumPanel.AutoRbw = false;
                             SA.RbwAuto = false;
                             SA.MinimumSpan = SA.ResolutionBandwidth * 100;
-                            if (_spectrumPanel.VBWbool) SA.VideoBandwidth = 30;
+                            if (_spectrumPanel.AutoVbw) SA.VideoBandwidth = 30;
                             SA.TemporaryMessage = new object[] { "RBW value not supported with this device! ", 2000 };
                         }
                     }
@@ -607,7 +607,7 @@ namespace SpectrumAnalyzerControl
                         if (SA.Family == SpectrumFamily.Sub3.ToString() || SA.Family == SpectrumFamily.V2.ToString())
                         {
                             SA.ResolutionBandwidth = 1000;
-                            _spectrumPanel.RBWbool = false;
+                            _spectrumPanel.AutoRbw = false;
                             SA.RbwAuto = false;
                             // For Sub3 the multiplier is always 50 here. For V2 it is 50 only
                             // inside the 24000000.. ranges or the 2000000..8000000 range. Example:
@@ -618,16 +618,16 @@ namespace SpectrumAnalyzerControl
                                             ((Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 24000000 && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 40000000) || 
                                             (Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 24000000 && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 43000000)))) ||
                                             (Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 2000000 && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 8000000) ? 50 : 100);
-                            if (_spectrumPanel.VBWbool) SA.VideoBandwidth = 100;
+                            if (_spectrumPanel.AutoVbw) SA.VideoBandwidth = 100;
                             if (SA.SignID == 1) SA.SignID = 0;
                         }
                         else
                         {
                             SA.ResolutionBandwidth = 1000;
-                            _spectrumPanel.RBWbool = false;
+                            _spectrumPanel.AutoRbw = false;
                             SA.RbwAuto = false;
                             SA.MinimumSpan = SA.ResolutionBandwidth * 100;
-                            if (_spectrumPanel.VBWbool) SA.VideoBandwidth = 100;
+                            if (_spectrumPanel.AutoVbw) SA.VideoBandwidth = 100;
                             SA.TemporaryMessage = new object[] { "RBW value not supported with this device! ", 2000 };
                         }
                     }
@@ -637,11 +637,11 @@ namespace SpectrumAnalyzerControl
                         {
                             // Pressing Auto while it is already on only clears the panel flag.
                             // SA.RbwAuto stays true, and the RBW value is not recomputed.
-                            _spectrumPanel.RBWbool = false;                            
+                            _spectrumPanel.AutoRbw = false;                            
                         }
                         else
                         {
-                            _spectrumPanel.RBWbool = true;
+                            _spectrumPanel.AutoRbw = true;
                             SA.RbwAuto = true;
 
                             if (SA.Family == SpectrumFamily.Sub3.ToString())
@@ -718,42 +718,42 @@ namespace SpectrumAnalyzerControl
                     if (i == VBW1)
                     {
                         SA.VideoBandwidth = 1;
-                        _spectrumPanel.VBWbool = false;
+                        _spectrumPanel.AutoVbw = false;
                         SA.VbwAuto = false;
                     }
                     else if (i == VBW3)
                     {
                         SA.VideoBandwidth = 3;
-                        _spectrumPanel.VBWbool = false;
+                        _spectrumPanel.AutoVbw = false;
                         SA.VbwAuto = false;
                     }
                     else if (i == VBW10)
                     {
                         SA.VideoBandwidth = 10;
-                        _spectrumPanel.VBWbool = false;
+                        _spectrumPanel.AutoVbw = false;
                         SA.VbwAuto = false;
                     }
                     else if (i == VBW30)
                     {
                         SA.VideoBandwidth = 30;
-                        _spectrumPanel.VBWbool = false;
+                        _spectrumPanel.AutoVbw = false;
                         SA.VbwAuto = false;
                     }
                     else if (i == VBW100)
                     {
                         SA.VideoBandwidth = 100;
-                        _spectrumPanel.VBWbool = false;
+                        _spectrumPanel.AutoVbw = false;
                         SA.VbwAuto = false;
                     }
                     else if (i == VBWAUTO)
                     {
                         if (SA.VbwAuto)
                         {
-                            _spectrumPanel.VBWbool = false;
+                            _spectrumPanel.AutoVbw = false;
                         }
                         else
                         {
-                            _spectrumPanel.VBWbool = true;
+                            _spectrumPanel.AutoVbw = true;
                             SA.VbwAuto = true;
 
                             // Auto VBW follows RBW/10 on Sub3: 300→30, 100→10, 30→3, and anything

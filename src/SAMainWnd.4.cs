@@ -558,11 +558,11 @@ namespace SpectrumAnalyzerControl {
                     if (btnId == 3) {
                         if (SA.Lna == 0) {
                             SA.Lna = 1;
-                            _spectrumPanel.LNAbool = true;
+                            _spectrumPanel.LnaEnabled = true;
                         } else {
                             ((SA_Button)((Control)sender).Parent.Controls[i]).setSelected(false);
                             SA.Lna = 0;
-                            _spectrumPanel.LNAbool = false;
+                            _spectrumPanel.LnaEnabled = false;
                         }
                         manageResize();
                     } else {

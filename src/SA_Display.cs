@@ -350,7 +350,7 @@ namespace SpectrumAnalyzerControl
             }
         }
 
-        public bool RBWbool
+        public bool AutoRbw
         {
             get { return _AUTORBWEnabled; }
             set
@@ -361,7 +361,7 @@ namespace SpectrumAnalyzerControl
         }
 
 
-        public bool VBWbool
+        public bool AutoVbw
         {
             get { return _AUTOVBWEnabled; }
             set
@@ -371,7 +371,7 @@ namespace SpectrumAnalyzerControl
             }
         }
 
-        public bool LNAbool
+        public bool LnaEnabled
         {
             get { return _LNAEnabled; }
             set {
@@ -379,7 +379,7 @@ namespace SpectrumAnalyzerControl
             }
         }
 
-        public bool SignalIDbool
+        public bool SignalIdEnabled
         {
             get { return _SignalIDEnabled; }
             set
