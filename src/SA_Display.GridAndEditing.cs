@@ -76,7 +76,7 @@ namespace SpectrumAnalyzerControl
                     _specRect.X + (horizontalMinorGrid / 2f * horStep), _specRect.Y + _specRect.Height + 1);
             }
 
-            int yAxisUnitWidth = getStringWidth(_yAxisUnit, _unitLabelFont).Width;
+            int yAxisUnitWidth = getStringSize(_yAxisUnit, _unitLabelFont).Width;
 
             // The unit label is placed 5 above the first grid value below the midpoint of the
             // axis. If there is none, it stays at the midpoint itself, computed with integer
@@ -265,7 +265,7 @@ namespace SpectrumAnalyzerControl
                     maxNumString = "2";
                 }
 
-                Size maxNumSize = getStringWidth(maxNumString, _legendFont);
+                Size maxNumSize = getStringSize(maxNumString, _legendFont);
 
                 grfx.DrawString(maxNumString, _legendFont, legendBrush,
                     new Point((int)(curveRect.X + (curveRect.Width) - (maxNumSize.Width / 2) + 1),
@@ -351,7 +351,7 @@ namespace SpectrumAnalyzerControl
             }
         }
 
-        private Size getStringWidth(String str, Font font)
+        private Size getStringSize(String str, Font font)
         {
             Size tSize = TextRenderer.MeasureText(str, font);
 

@@ -25,11 +25,11 @@ namespace SpectrumAnalyzerControl
 
 		private void drawRVMessages(Graphics grfx, Rectangle _specRect, RBW Rbw, VBW Vbw)
 		{
-			int RbwBB = getStringWidth("RBW : " + (int)Rbw + " kHz", _unitFont).Width;
+			int RbwBB = getStringSize("RBW : " + (int)Rbw + " kHz", _unitFont).Width;
 			// For the V2 family, the 1000 kHz RBW is labelled as 1 MHz.
 			if ((SA.Family == SpectrumFamily.V2.ToString()) && Rbw == RBW.RBW_1000)
-				RbwBB = getStringWidth("RBW : " + ((int)Rbw / 1000) + " MHz", _unitFont).Width;
-			int VbwBB = getStringWidth("VBW : " + (int)Vbw + " kHz", _unitFont).Width;
+				RbwBB = getStringSize("RBW : " + ((int)Rbw / 1000) + " MHz", _unitFont).Width;
+			int VbwBB = getStringSize("VBW : " + (int)Vbw + " kHz", _unitFont).Width;
 
 			// The widths are rounded up to an even number, for example 73 becomes 74.
 			if (RbwBB % 2 != 0) RbwBB++;
@@ -121,9 +121,9 @@ namespace SpectrumAnalyzerControl
 			int H = 26;
 			int fh = 0;
 
-			Size vsize = getStringWidth(freq, _markerInfoFont);
-			Size uwidth = getStringWidth(bwValue, _markerInfoFont);
-			Size vwidth = getStringWidth(bwUnit, _markerInfoFont);
+			Size vsize = getStringSize(freq, _markerInfoFont);
+			Size uwidth = getStringSize(bwValue, _markerInfoFont);
+			Size vwidth = getStringSize(bwUnit, _markerInfoFont);
 
 			grfx.SmoothingMode = SmoothingMode.AntiAlias;
 			grfx.DrawString(name, _markerInfoFont, _powerMarkerNameBrush, new RectangleF(padX, padY + fh, 60, H), _drawCenter);
@@ -456,9 +456,9 @@ namespace SpectrumAnalyzerControl
 		{
 			int valueBoxWidth = 105;
 
-			Size vsize = getStringWidth(value, _saPropertyValueFont);
-			Size nsize = getStringWidth(name, _saPropertyNameFont);
-			Size usize = getStringWidth(unit, _saPropertyUnitFont);
+			Size vsize = getStringSize(value, _saPropertyValueFont);
+			Size nsize = getStringSize(name, _saPropertyNameFont);
+			Size usize = getStringSize(unit, _saPropertyUnitFont);
 
 			// When the name is on top, the box is pushed down by the name's height to make room
 			// for it.

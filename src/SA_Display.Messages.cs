@@ -261,7 +261,7 @@ namespace SpectrumAnalyzerControl
             // 20 = -30 dB. With Lna 1 the 20 dB term drops out and the result is -50 dB.
             string REFVal = (-40 - SA.Gain + SA.Attenuation + SA.RefOffset + (SA.Lna == 1 ? 0 : 20)).ToString();
             string suffix = " dB";
-            int totalwidth = getStringWidth(prefix + REFVal, _unitFont).Width;
+            int totalwidth = getStringSize(prefix + REFVal, _unitFont).Width;
             Point loc = new Point((_specRect.Width - totalwidth - 10), _specRect.Bottom - 25);
 
             grfx.SmoothingMode = SmoothingMode.AntiAlias;
@@ -274,7 +274,7 @@ namespace SpectrumAnalyzerControl
             {
                 int radius = 10;
                 int inflation = 1;
-                Rectangle rect = new Rectangle(new Point(loc.X, loc.Y + 2), getStringWidth(prefix + REFVal + suffix, _saPropertyUnitFont));
+                Rectangle rect = new Rectangle(new Point(loc.X, loc.Y + 2), getStringSize(prefix + REFVal + suffix, _saPropertyUnitFont));
                 rect.Inflate(inflation, inflation);
                 grfx.DrawPath(new Pen(_propertyInEditColors[_propertyInEditState], 2), getRoundedRectangle(rect, radius));
             }
@@ -307,7 +307,7 @@ namespace SpectrumAnalyzerControl
                     {
                         int radius = 10;
                         int inflation = 1;
-                        Rectangle rect = new Rectangle(new Point(Loc.X, Loc.Y + 2), getStringWidth(prefix + value + suffix, _saPropertyUnitFont));
+                        Rectangle rect = new Rectangle(new Point(Loc.X, Loc.Y + 2), getStringSize(prefix + value + suffix, _saPropertyUnitFont));
                         rect.Inflate(inflation, inflation);
                         grfx.DrawPath(new Pen(_propertyInEditColors[_propertyInEditState], 2), getRoundedRectangle(rect, radius));
                     }
@@ -335,7 +335,7 @@ namespace SpectrumAnalyzerControl
                 {
                     int radius = 10;
                     int inflation = 1;
-                    Rectangle rect = new Rectangle(new Point(Loc.X, Loc.Y + 2), getStringWidth(prefix + value + suffix, _saPropertyUnitFont));
+                    Rectangle rect = new Rectangle(new Point(Loc.X, Loc.Y + 2), getStringSize(prefix + value + suffix, _saPropertyUnitFont));
                     rect.Inflate(inflation, inflation);
                     grfx.DrawPath(new Pen(_propertyInEditColors[_propertyInEditState], 2), getRoundedRectangle(rect, radius));
                 }
@@ -408,7 +408,7 @@ namespace SpectrumAnalyzerControl
             {
                 Loc = new Point((_specRect.X + 20), (_specRect.Y + 245));
                 grfx.DrawString(text, _saPropertyValueFont, _errorBrush, Loc);
-                Size txtSize = getStringWidth(text, _saPropertyValueFont);
+                Size txtSize = getStringSize(text, _saPropertyValueFont);
                 if (_blinkOn)
                 {
                     int radius = 10;
@@ -432,7 +432,7 @@ namespace SpectrumAnalyzerControl
             // message shows while [1] is positive and loses _graphicsThreadTimeout on each paint.
             if ((int)SA.TemporaryMessage[1] > 0)
             {
-                Size tmpErrMsgSize = getStringWidth(SA.TemporaryMessage[0].ToString(), _tmpErrorMsgFont);
+                Size tmpErrMsgSize = getStringSize(SA.TemporaryMessage[0].ToString(), _tmpErrorMsgFont);
                 int cornerRadius = 15;
                 int inflation = 5;
 
@@ -494,10 +494,10 @@ namespace SpectrumAnalyzerControl
                 int overlayCount = 0;
                 // Half a frequency step, truncated to an integer. For example, a step of 1001
                 // gives 500, so the overlay column nearest the mouse is picked.
-                int tollerance = (int)(SA.FrequencyStep/2);
+                int tolerance = (int)(SA.FrequencyStep/2);
                 foreach (SCC_CompilerPoint scp in SA.Overlay.Overlay)
                 {
-                    if (Math.Abs(scp.Freq - mousePositionOnSpectrum.X) <= tollerance)
+                    if (Math.Abs(scp.Freq - mousePositionOnSpectrum.X) <= tolerance)
                     {
                         frequency = scp.Freq;
                         foreach (var point in scp.Points)
@@ -527,13 +527,13 @@ namespace SpectrumAnalyzerControl
             string gofreq = freqInfo[0] + (freqInfo.Length > 1 ? " ... " + freqInfo[1] : "");
             string gounit = SA.Unit.ToString();
 
-            Size freqSize = getStringWidth(gofreq, _saPropertyValueFont);
+            Size freqSize = getStringSize(gofreq, _saPropertyValueFont);
             // Text taller than 75 px gets a 7 px margin instead of 2.
             if (freqSize.Height > 75)
                 margin = 7;
             Size unitSize = new Size(0, 0);
             if (drawUnit)
-                unitSize = getStringWidth(gounit, _saPropertyValueFont);
+                unitSize = getStringSize(gounit, _saPropertyValueFont);
 
             Point whereToWrite = new Point((int)drawOn.X + (int)_trackingLinePen.Width * 2 + margin, (int)drawOn.Y - (freqSize.Height + margin) - topCorrection);         
 
@@ -563,7 +563,7 @@ namespace SpectrumAnalyzerControl
         private void drawErrorMessage(Graphics grfx, Rectangle _specRect)
         {
 
-            Size errMsgSize = getStringWidth(SA.SAError, _errorMsgFont);
+            Size errMsgSize = getStringSize(SA.SAError, _errorMsgFont);
             int cornerRadius = 15;
             int inflation = 5;
 
@@ -679,14 +679,14 @@ namespace SpectrumAnalyzerControl
                 if (SA.HoldMode == ValueHoldMode.MinHold || SA.HoldMode == ValueHoldMode.MinMaxHold)
                 {
                     grfx.DrawString(minText, _saPropertyValueFont, _minSpectrumPen.Brush, pos);
-                    inflateX += getStringWidth(minText, _saPropertyValueFont).Width;
+                    inflateX += getStringSize(minText, _saPropertyValueFont).Width;
                 }
                 // MAX is shown for MaxHold and MinMaxHold. HoldMode None reaches this line only
                 // through the imported Overwrite case.
                 if (SA.HoldMode != ValueHoldMode.MinHold)
                 {
                     grfx.DrawString(maxText, _saPropertyValueFont, _maxSpectrumPen.Brush, new PointF(pos.X + inflateX, pos.Y));
-                    inflateX += getStringWidth(maxText, _saPropertyValueFont).Width;
+                    inflateX += getStringSize(maxText, _saPropertyValueFont).Width;
                 }
                 grfx.DrawString(text + " " + SA.HoldSampleCount, _saPropertyValueFont, _avgIndicatorBrush, new PointF(pos.X + inflateX, pos.Y));
             }
@@ -735,7 +735,7 @@ namespace SpectrumAnalyzerControl
             string prefix = "DETECT : ";
             string value = SA.Detect_mode.ToString();
 
-            Size totalwidth = getStringWidth(prefix + value, _unitFont);
+            Size totalwidth = getStringSize(prefix + value, _unitFont);
 
             grfx.SmoothingMode = SmoothingMode.AntiAlias;
 
