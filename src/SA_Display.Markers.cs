@@ -121,29 +121,29 @@ namespace SpectrumAnalyzerControl
 			int H = 26;
 			int fh = 0;
 
-			Size vsize = getStringSize(freq, _markerInfoFont);
-			Size uwidth = getStringSize(bwValue, _markerInfoFont);
-			Size vwidth = getStringSize(bwUnit, _markerInfoFont);
+			Size freqSize = getStringSize(freq, _markerInfoFont);
+			Size bwValueSize = getStringSize(bwValue, _markerInfoFont);
+			Size bwUnitSize = getStringSize(bwUnit, _markerInfoFont);
 
 			grfx.SmoothingMode = SmoothingMode.AntiAlias;
 			grfx.DrawString(name, _markerInfoFont, _powerMarkerNameBrush, new RectangleF(padX, padY + fh, 60, H), _drawCenter);
 			grfx.DrawString(left, _markerInfoFont, _labelColorUnitDark, new RectangleF(padX + 50, padY + fh, 10, H), _drawCenter);
 			// The frequency field is as wide as its text plus 10 px, so every later field is
-			// pushed right by vsize.Width.
-			grfx.DrawString(freq, _markerInfoFont, _labelColorUnit, new RectangleF(padX + 50, padY + fh, vsize.Width + 10, H), _drawRight);
-			grfx.DrawString(unit, _markerInfoFont, _labelColorUnitDark, new RectangleF(padX + 58 + vsize.Width, padY + fh, 70, H), _drawCenter);
-			grfx.DrawString(value, _markerInfoFont, _labelColorUnit, new RectangleF(padX + 110 + vsize.Width, padY + fh, 80, H), _drawCenter);
-			grfx.DrawString(unitV, _markerInfoFont, _labelColorUnitDark, new RectangleF(padX + 170 + vsize.Width, padY + fh, 70, H), _drawCenter);
+			// pushed right by freqSize.Width.
+			grfx.DrawString(freq, _markerInfoFont, _labelColorUnit, new RectangleF(padX + 50, padY + fh, freqSize.Width + 10, H), _drawRight);
+			grfx.DrawString(unit, _markerInfoFont, _labelColorUnitDark, new RectangleF(padX + 58 + freqSize.Width, padY + fh, 70, H), _drawCenter);
+			grfx.DrawString(value, _markerInfoFont, _labelColorUnit, new RectangleF(padX + 110 + freqSize.Width, padY + fh, 80, H), _drawCenter);
+			grfx.DrawString(unitV, _markerInfoFont, _labelColorUnitDark, new RectangleF(padX + 170 + freqSize.Width, padY + fh, 70, H), _drawCenter);
 			grfx.DrawString(bwValue, _markerInfoFont, _labelColorUnit,
-				new RectangleF(padX + 215 + vsize.Width, padY + fh, uwidth.Width + 10, H), _drawRight);
+				new RectangleF(padX + 215 + freqSize.Width, padY + fh, bwValueSize.Width + 10, H), _drawRight);
 			grfx.DrawString(bwUnit, _markerInfoFont, _labelColorUnitDark,
-				new RectangleF(padX + 210 + 15 + uwidth.Width + vsize.Width, padY + fh, vwidth.Width + 20, H), _drawLeft);
+				new RectangleF(padX + 210 + 15 + bwValueSize.Width + freqSize.Width, padY + fh, bwUnitSize.Width + 20, H), _drawLeft);
 			if (inEdit && _blinkOn)
 			{
 				int r = 10;
 				int inf = 0;
 				// The frame spans the fixed 245 px of fields plus the three measured text widths.
-				Rectangle rrc = new Rectangle(new Point(padX, padY), new Size(245 + vsize.Width + uwidth.Width + vwidth.Width, H));
+				Rectangle rrc = new Rectangle(new Point(padX, padY), new Size(245 + freqSize.Width + bwValueSize.Width + bwUnitSize.Width, H));
 				rrc.Inflate(inf, inf);
 				grfx.DrawPath(new Pen(_propertyInEditColors[_propertyInEditState], 2.0f), getRoundedRectangle(rrc, r));
 			}
