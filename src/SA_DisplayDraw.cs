@@ -713,7 +713,7 @@ namespace SpectrumAnalyzerControl
                         filter_end = (int)filterBW_points[2].X;
                         
                     }
-                    int startIndex = 0;
+                    int pointsInBand = 0;
                     int numOfMinLevelPoints = 0;
                     float max = -110;
                     float numAvg = -1;
@@ -724,7 +724,7 @@ namespace SpectrumAnalyzerControl
                         if (points[i].X >= filter_start && points[i].X <= filter_end)
                         {
 
-                            startIndex++;
+                            pointsInBand++;
                             // Points within 5 of the minimum power count as noise. If more than
                             // half of the band is noise after a move, a 3000 ms "no valid signal"
                             // message is shown.
@@ -742,7 +742,7 @@ namespace SpectrumAnalyzerControl
                     }
                     if (_powerMarkerFreqChanged)
                     {
-                        if ((double)numOfMinLevelPoints / (double)startIndex > 0.5) SA.TemporaryMessage = new object[] { "PiB - no valid signal detected", 3000 };
+                        if ((double)numOfMinLevelPoints / (double)pointsInBand > 0.5) SA.TemporaryMessage = new object[] { "PiB - no valid signal detected", 3000 };
 
                         _powerMarkerFreqChanged = false;
                     }
@@ -757,7 +757,7 @@ namespace SpectrumAnalyzerControl
                     // The summed power is scaled by the bandwidth measured in bins over the number
                     // of samples, then converted back to dB. For example, with a band of 100000, a
                     // 1000 bin and 50 samples, the sum is multiplied by 2.
-                    double unlogNum = (double)(System.Convert.ToDouble(c * (double)((numInt) / startIndex)));
+                    double unlogNum = (double)(System.Convert.ToDouble(c * (double)((numInt) / pointsInBand)));
                     numAvg = (float)System.Math.Round((10 * System.Math.Log10(unlogNum)), 0); // avg = 10*log10(fullyPowerInBand/NumberOfBins)
 
                     PiBValue = numAvg;
