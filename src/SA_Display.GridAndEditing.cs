@@ -353,9 +353,7 @@ namespace SpectrumAnalyzerControl
 
         private Size getStringSize(String str, Font font)
         {
-            Size tSize = TextRenderer.MeasureText(str, font);
-
-            return tSize;
+            return TextRenderer.MeasureText(str, font);
         }
 
         private String getTimeString(float t)

@@ -757,7 +757,7 @@ namespace SpectrumAnalyzerControl
                     // The summed power is scaled by the bandwidth measured in bins over the number
                     // of samples, then converted back to dB. For example, with a band of 100000, a
                     // 1000 bin and 50 samples, the sum is multiplied by 2.
-                    double unlogNum = (double)(System.Convert.ToDouble(c * (double)((numInt) / pointsInBand)));
+                    double unlogNum = c * (numInt / pointsInBand);
                     numAvg = (float)System.Math.Round((10 * System.Math.Log10(unlogNum)), 0); // avg = 10*log10(fullyPowerInBand/NumberOfBins)
 
                     PiBValue = numAvg;
@@ -766,16 +766,16 @@ namespace SpectrumAnalyzerControl
                         // Sub3 and V2 cannot report power for a marker narrower than one RBW bin.
                         if (_powerMarkerBw < bwScale)
                         {
-                            return new object[] { (int)_powerMarkerFreq, -1, -1f, -1f, false }; //flag unable to calculate power, when marker bw is less than bin width.
+                            return new object[] { _powerMarkerFreq, -1, -1f, -1f, false }; //flag unable to calculate power, when marker bw is less than bin width.
                         }
                     }
-                    return new object[] { (int)filter_start, (int)filter_end, max, numAvg, true };
+                    return new object[] { filter_start, filter_end, max, numAvg, true };
                 }
                 catch (Exception x)
                 {
                     log("Power calc error : " + x.ToString());
                     PiBValue = -1;
-                    return new object[] { (int)_powerMarkerFreq, -1, -1f, -1f, false };
+                    return new object[] { _powerMarkerFreq, -1, -1f, -1f, false };
                 }
             }
             else
