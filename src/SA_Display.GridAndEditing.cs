@@ -454,15 +454,15 @@ namespace SpectrumAnalyzerControl
                         lock (_buffer.WriteLock)
                         {
                             Rectangle sa = getSpectrumRectangle();
-                            bool bufferAreResetted = false;
+                            bool areaChanged = false;
 
                             if (_buffer.SpectrumArea != sa)
                             {
                                 _buffer.IsReady = false;
-                                bufferAreResetted = true;
+                                areaChanged = true;
                             }
 
-                            updateBuffer(sa, bufferAreResetted);
+                            updateBuffer(sa, areaChanged);
                         }
                     }
                 }

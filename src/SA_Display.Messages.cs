@@ -524,16 +524,16 @@ namespace SpectrumAnalyzerControl
         {
             int margin = 2;
             int topCorrection = 75;
-            string gofreq = freqInfo[0] + (freqInfo.Length > 1 ? " ... " + freqInfo[1] : "");
-            string gounit = SA.Unit.ToString();
+            string freqText = freqInfo[0] + (freqInfo.Length > 1 ? " ... " + freqInfo[1] : "");
+            string unitText = SA.Unit.ToString();
 
-            Size freqSize = getStringSize(gofreq, _saPropertyValueFont);
+            Size freqSize = getStringSize(freqText, _saPropertyValueFont);
             // Text taller than 75 px gets a 7 px margin instead of 2.
             if (freqSize.Height > 75)
                 margin = 7;
             Size unitSize = new Size(0, 0);
             if (drawUnit)
-                unitSize = getStringSize(gounit, _saPropertyValueFont);
+                unitSize = getStringSize(unitText, _saPropertyValueFont);
 
             Point whereToWrite = new Point((int)drawOn.X + (int)_trackingLinePen.Width * 2 + margin, (int)drawOn.Y - (freqSize.Height + margin) - topCorrection);         
 
@@ -555,9 +555,9 @@ namespace SpectrumAnalyzerControl
 
 
             grfx.FillPath(_labelColorBGLight, bg);
-            grfx.DrawString(gofreq, _saPropertyValueFont, _labelColorUnit, new Rectangle(whereToWrite, new Size(freqSize.Width + 20, freqSize.Height + margin)), _drawCenter);
+            grfx.DrawString(freqText, _saPropertyValueFont, _labelColorUnit, new Rectangle(whereToWrite, new Size(freqSize.Width + 20, freqSize.Height + margin)), _drawCenter);
             if (drawUnit)
-                grfx.DrawString(gounit, _saPropertyValueFont, _labelColorUnitDark, Frequency_Unit_Rec, _drawRight);
+                grfx.DrawString(unitText, _saPropertyValueFont, _labelColorUnitDark, Frequency_Unit_Rec, _drawRight);
         }
 
         private void drawErrorMessage(Graphics grfx, Rectangle _specRect)
