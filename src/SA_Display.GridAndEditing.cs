@@ -76,7 +76,7 @@ namespace SpectrumAnalyzerControl
                     _specRect.X + (horizontalMinorGrid / 2f * horStep), _specRect.Y + _specRect.Height + 1);
             }
 
-            int yAxisUnitWidth = getStringWidth(_yAxisUnit, _unitLabelFont).Width;
+            int yAxisUnitWidth = getStringSize(_yAxisUnit, _unitLabelFont).Width;
 
             // The unit label is placed 5 above the first grid value below the midpoint of the
             // axis. If there is none, it stays at the midpoint itself, computed with integer
@@ -265,7 +265,7 @@ namespace SpectrumAnalyzerControl
                     maxNumString = "2";
                 }
 
-                Size maxNumSize = getStringWidth(maxNumString, _legendFont);
+                Size maxNumSize = getStringSize(maxNumString, _legendFont);
 
                 grfx.DrawString(maxNumString, _legendFont, legendBrush,
                     new Point((int)(curveRect.X + (curveRect.Width) - (maxNumSize.Width / 2) + 1),
@@ -351,11 +351,9 @@ namespace SpectrumAnalyzerControl
             }
         }
 
-        private Size getStringWidth(String str, Font font)
+        private Size getStringSize(String str, Font font)
         {
-            Size tSize = TextRenderer.MeasureText(str, font);
-
-            return tSize;
+            return TextRenderer.MeasureText(str, font);
         }
 
         private String getTimeString(float t)
@@ -456,15 +454,15 @@ namespace SpectrumAnalyzerControl
                         lock (_buffer.WriteLock)
                         {
                             Rectangle sa = getSpectrumRectangle();
-                            bool bufferAreResetted = false;
+                            bool areaChanged = false;
 
                             if (_buffer.SpectrumArea != sa)
                             {
                                 _buffer.IsReady = false;
-                                bufferAreResetted = true;
+                                areaChanged = true;
                             }
 
-                            updateBuffer(sa, bufferAreResetted);
+                            updateBuffer(sa, areaChanged);
                         }
                     }
                 }
