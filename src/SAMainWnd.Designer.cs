@@ -186,7 +186,7 @@ namespace SpectrumAnalyzerControl
             this._bDevMenu.Text = "DEV";
             this._bDevMenu.UseVisualStyleBackColor = false;
             this._bDevMenu.Visible = false;
-            this._bDevMenu.Click += new System.EventHandler(this.button1_Click);
+            this._bDevMenu.Click += new System.EventHandler(this._bDevMenu_Click);
             // 
             // slider1
             // 

@@ -590,11 +590,11 @@ namespace SpectrumAnalyzerControl
         }
         #endregion
 
-        private void button1_Click(object sender, EventArgs e)
+        private void _bDevMenu_Click(object sender, EventArgs e)
         {
-            DevDlg m_SettingsDlg = new DevDlg(_spectrumPanel, SA, this);
+            DevDlg devDialog = new DevDlg(_spectrumPanel, SA, this);
             // Non-modal, and each click opens a new dialog instance.
-            m_SettingsDlg.Show();
+            devDialog.Show();
             GarverenSpectrumAnalyzer.EventLog.Show();
         }
 
