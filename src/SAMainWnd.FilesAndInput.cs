@@ -26,16 +26,16 @@ namespace SpectrumAnalyzerControl
         /// </summary>
         private void SAMainWnd_MouseWheel(object sender, MouseEventArgs e)
         {
-            int g = 0;
+            int step = 0;
             if (e.Delta != 0)
             {
                 if (e.Delta > 0)
                 {
-                    g = 1;
+                    step = 1;
                 }
                 else
                 {
-                    g = -1;
+                    step = -1;
                 }
             }
 
@@ -50,38 +50,38 @@ namespace SpectrumAnalyzerControl
                         // Span steps by one twentieth of the current span, with the sign flipped
                         // so that a positive wheel delta narrows the span. For example, a span of
                         // 20000 gives a step of 1000, and a positive delta applies -1000.
-                        _spectrumPanel.incrementValueInEdit(g * -1 * ((int)(SA.Span / 20)), true);
+                        _spectrumPanel.incrementValueInEdit(step * -1 * ((int)(SA.Span / 20)), true);
                     }
                     else if (_spectrumPanel.PropertyInEdit == SAProperty.RefOffset
                         || _spectrumPanel.PropertyInEdit == SAProperty.RefLineLevel)
                     {
                         // Reference offset and reference line move by one SA.Unit per notch.
-                        _spectrumPanel.incrementValueInEdit(g * (int)SA.Unit, true);
+                        _spectrumPanel.incrementValueInEdit(step * (int)SA.Unit, true);
                     }
                     else if (_spectrumPanel.PropertyInEdit == SAProperty.MaxLevel
                         || _spectrumPanel.PropertyInEdit == SAProperty.MinLevel)
                     {
                         // Max and min level also step by one SA.Unit, but pass false as the second
                         // argument, unlike the reference properties.
-                        _spectrumPanel.incrementValueInEdit(g * (int)SA.Unit, false);
+                        _spectrumPanel.incrementValueInEdit(step * (int)SA.Unit, false);
                     }
                     else if (_spectrumPanel.PropertyInEdit == SAProperty.PMFreq
                         || _spectrumPanel.PropertyInEdit == SAProperty.PMBW)
                     {
                         // Power measurement frequency and bandwidth use a fixed step of 2000,
                         // whatever the span.
-                        _spectrumPanel.incrementValueInEdit(g * 2000, true);
+                        _spectrumPanel.incrementValueInEdit(step * 2000, true);
                     }
                     else if (_spectrumPanel.PropertyInEdit == SAProperty.Attenuation)
                     {
                         // Attenuation moves by exactly one per notch.
-                        _spectrumPanel.incrementValueInEdit(g, false);
+                        _spectrumPanel.incrementValueInEdit(step, false);
                     }
                     else//marker
                     {
                         // Any other edited property is treated as a marker and steps by span/20
                         // without the sign flip used for Span.
-                        _spectrumPanel.incrementValueInEdit(g * ((int)(SA.Span / 20)), true);
+                        _spectrumPanel.incrementValueInEdit(step * ((int)(SA.Span / 20)), true);
                     }
                     // The value is applied right after each step, so every wheel notch takes
                     // effect at once.
@@ -91,7 +91,7 @@ namespace SpectrumAnalyzerControl
                 {
                     // In imported mode the wheel moves one file forward or back, then restores the
                     // markers stored with that file.
-                    SA.changeActiveFile(g); markerFromScc();
+                    SA.changeActiveFile(step); markerFromScc();
                     this.Invoke(new MethodInvoker(delegate() { setImportInfo(); }));
                     
 
@@ -814,7 +814,7 @@ namespace SpectrumAnalyzerControl
         /// </summary>
         private void procSliderChange()
         {
-            const int increment = 300; 
+            const int pause = 300; 
 
             while (true)
         {
@@ -839,7 +839,7 @@ namespace SpectrumAnalyzerControl
                             _spectrumPanel.incrementValueInEdit(1000 * _sliderDirection, false);
                         }
                     }
-                    System.Threading.Thread.Sleep(increment);
+                    System.Threading.Thread.Sleep(pause);
                 }
                 catch
                 {
@@ -869,9 +869,9 @@ namespace SpectrumAnalyzerControl
             {
                 // The text of the button at REALTIME_ID decides whether this switches to offline
                 // or to realtime.
-                SA_Button PRESET = ((SA_Button)_level2Menu[SYSTEM_ID].Controls[REALTIME_ID]);
+                SA_Button realtimeButton = ((SA_Button)_level2Menu[SYSTEM_ID].Controls[REALTIME_ID]);
 
-                if (PRESET.Text == "OFFLINE")
+                if (realtimeButton.Text == "OFFLINE")
                 {
                     // Going offline with no imports first prompts for an import. The switch
                     // happens only if something was imported.
@@ -896,7 +896,7 @@ namespace SpectrumAnalyzerControl
                         setRealtimeStatus(false);
                     }
                 }
-                else if (PRESET.Text == "REALTIME")
+                else if (realtimeButton.Text == "REALTIME")
                 {
                     _importedFilesControlPanelLeft.Visible = false;
 

@@ -334,7 +334,7 @@ namespace SpectrumAnalyzerControl
             // Level 2 menu for tools
 
             Panel tool = null;
-            Panel[] traceSubmenus;
+            Panel[] toolsSubmenus;
 
 
             Panel toolsMenu = new ControlPanel();
@@ -352,7 +352,7 @@ namespace SpectrumAnalyzerControl
 
             // Sized after all five buttons are added, so the ID constants above index into it.
             // OVERLAY has no submenu and keeps a null slot.
-            traceSubmenus = new Panel[toolsMenu.Controls.Count];
+            toolsSubmenus = new Panel[toolsMenu.Controls.Count];
 
             this._level2Menu[TOOLS_ID] = toolsMenu;
             this._controlPanel.Controls.Add(toolsMenu);
@@ -370,7 +370,7 @@ namespace SpectrumAnalyzerControl
             // whenever level 3 menus are hidden.
             tool.Controls.Add(createSimpleButton("BW\nManual",       2, true, new EventHandler(pm_settings_click), _deselectTag, 13f, true));
             tool.Controls.Add(createSimpleButton("FREQ",             3, true, new EventHandler(pm_settings_click), _deselectTag, 13f, true));
-            traceSubmenus[PIB_ID] = tool;
+            toolsSubmenus[PIB_ID] = tool;
             this._controlPanel.Controls.Add(tool);
             this._controlPanel.Controls.Add(null);
 
@@ -391,7 +391,7 @@ namespace SpectrumAnalyzerControl
             tool.Controls.Add(createSimpleButton("SHOW\nSTATUS", REF_LINE_SHOW_STATUS_ID, true, new EventHandler(ref_line_menu_click), null, 11f, true));
             ((SA_Button)tool.Controls[REF_LINE_SHOW_STATUS_ID]).setSelected(true);
 
-            traceSubmenus[REF_LINE_MENU_ID] = tool;
+            toolsSubmenus[REF_LINE_MENU_ID] = tool;
             this._controlPanel.Controls.Add(tool);
 
             // Level 3 menus for Export
@@ -407,7 +407,7 @@ namespace SpectrumAnalyzerControl
             tool.Controls.Add(createSimpleButton("ADD\nTO\nREPORT",  ADD_TO_REPORT_ID, false, new EventHandler(export_settings_click), null, 11f, true));
             tool.Controls.Add(createSimpleButton("SHOW\nREPORT", SHOW_REPORT_ID,   false, new EventHandler(export_settings_click), null, 11f, true));
             tool.Controls.Add(createSimpleButton("NEW\nREPORT",  NEW_REPORT_ID,    false, new EventHandler(export_settings_click), null, 11f, true));
-            traceSubmenus[EXPORT_ID] = tool;
+            toolsSubmenus[EXPORT_ID] = tool;
             this._controlPanel.Controls.Add(tool);
 
             // Level 3 menus for Import
@@ -421,10 +421,10 @@ namespace SpectrumAnalyzerControl
             tool.Controls.Add(createSimpleButton("OPEN\nSCC",  IMPORT_ID,     false, new EventHandler(import_menu_click), null, 11f, false));
             tool.Controls.Add(createSimpleButton("ADD\nGPS",    IMPORT_GPX_ID,       false, new EventHandler(import_menu_click), null, 11f, false));
 
-            traceSubmenus[IMPORT_MENU_ID] = tool;
+            toolsSubmenus[IMPORT_MENU_ID] = tool;
             this._controlPanel.Controls.Add(tool);
 
-            this._level3Menu[TOOLS_ID] = traceSubmenus;
+            this._level3Menu[TOOLS_ID] = toolsSubmenus;
         }
 
         #endregion
