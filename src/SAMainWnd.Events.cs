@@ -415,11 +415,11 @@ namespace SpectrumAnalyzerControl
                     // parameter, and never for V1.
                     if (SA.Family == SA.parameters[SAParam.Family].ToString() && (SA.Family != SpectrumFamily.V1.ToString()) && !(SA.ImportedMode))
                     {
-                        ((SA_Button)_level2Menu[SWEEP_ID].Controls[DETECT_ID]).Enabled = true;
+                        ((SA_Button)_level2Menu[TRACE_ID].Controls[DETECT_ID]).Enabled = true;
                     }
                     else
                     {
-                        ((SA_Button)_level2Menu[SWEEP_ID].Controls[DETECT_ID]).Enabled = false;
+                        ((SA_Button)_level2Menu[TRACE_ID].Controls[DETECT_ID]).Enabled = false;
                     }
 
 

@@ -557,7 +557,7 @@ namespace SpectrumAnalyzerControl
                     
             this._toolTip.SetToolTip(_level2Menu[SAMainWnd.TRACE_ID].Controls[SAMainWnd.AVG_ID], "Trace Averaging Settings");
             this._toolTip.SetToolTip(_level2Menu[SAMainWnd.TRACE_ID].Controls[SAMainWnd.HOLD_ID], "Trace Hold Settings");  
-            this._toolTip.SetToolTip(_level2Menu[SAMainWnd.SWEEP_ID].Controls[SAMainWnd.SWEEP_ID], "Sweep Settings"); 
+            this._toolTip.SetToolTip(_level2Menu[SAMainWnd.TRACE_ID].Controls[SAMainWnd.SWEEP_ID], "Sweep Settings"); 
 
             foreach (Control c in _level3Menu[SAMainWnd.TRACE_ID][SAMainWnd.AVG_ID].Controls)
             {
@@ -708,7 +708,7 @@ namespace SpectrumAnalyzerControl
                 && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 3000000) ? 3 : 4]).setSelected(true);
             _level2Menu[FREQ_ID].Controls[VBW_ID].Enabled = (!SA.ImportedMode &&  (SA.Family == SpectrumFamily.Sub3.ToString() || SA.Family == SpectrumFamily.V2.ToString() ) );
             ((SA_Button)_level3Menu[FREQ_ID][VBW_ID].Controls[4]).setSelected(true);
-            _level2Menu[SWEEP_ID].Controls[DETECT_ID].Enabled = (!SA.ImportedMode &&  (SA.Family != SpectrumFamily.V1.ToString() ) );
+            _level2Menu[TRACE_ID].Controls[DETECT_ID].Enabled = (!SA.ImportedMode &&  (SA.Family != SpectrumFamily.V1.ToString() ) );
             //LNA and Attenuation values are not activated when SA is in Realtime mode for V2 cause there is no need for them
             _level3Menu[SYSTEM_ID][SAMainWnd.LEVEL_SETTINGS_ID].Controls[SAMainWnd.LNA_ID].Enabled = (!SA.ImportedMode && 
                 (
