@@ -29,7 +29,7 @@ namespace SpectrumAnalyzerControl
                 // Main menu button 0 is used as the frequency menu. When it is not already
                 // selected, the other menus are closed so that only it and its level 2 panel stay
                 // open.
-                if (!((SA_Button)pMainMenu.Controls[0]).IsSelected)
+                if (!((SA_Button)pMainMenu.Controls[FREQ_ID]).IsSelected)
                 {
                     hideLevel3Menu();
                     deselectLevel2MenuControls();
@@ -39,9 +39,9 @@ namespace SpectrumAnalyzerControl
                         ((SA_Button)c).setSelected(false);
                     }
 
-                    ((SA_Button)pMainMenu.Controls[0]).setSelected(true);
+                    ((SA_Button)pMainMenu.Controls[FREQ_ID]).setSelected(true);
 
-                    _level2Menu[0].Visible = true;
+                    _level2Menu[FREQ_ID].Visible = true;
                 }
 
                 // manageResize runs both before and after the selection changes, so the layout is
@@ -51,9 +51,9 @@ namespace SpectrumAnalyzerControl
                 // Cleared again even when the menu was already open, so only the button for the
                 // property now in edit ends up selected.
                 deselectLevel2MenuControls();
-                _level2Menu[0].Visible = true;
+                _level2Menu[FREQ_ID].Visible = true;
 
-                foreach (Control c in _level2Menu[0].Controls)
+                foreach (Control c in _level2Menu[FREQ_ID].Controls)
                 {
                     // The Start/Stop button is matched by its text, not its Tag, because it opens
                     // a submenu whose children carry the tags.
@@ -67,7 +67,7 @@ namespace SpectrumAnalyzerControl
                             {
                                 // No break here, so every Start/Stop child is visited and the ones
                                 // that do not match are deselected.
-                                _level3Menu[0][2].Visible = true;
+                                _level3Menu[FREQ_ID][STARTSTOP_ID].Visible = true;
                                 ((SA_Button)c2).setSelected(true);
                                 ((SA_Button)c).setSelected(true);
                             }
@@ -83,7 +83,7 @@ namespace SpectrumAnalyzerControl
                         // level 3 panel, so that panel is hidden.
                         if (c.Tag.Equals(_spectrumPanel.PropertyInEdit.ToString()))
                         { // Center or Span selected
-                            _level3Menu[0][2].Visible = false;
+                            _level3Menu[FREQ_ID][STARTSTOP_ID].Visible = false;
                             ((SA_Button)c).setSelected(true);
                             // The remaining buttons were already cleared above, so the loop can
                             // stop at the first match.
@@ -181,7 +181,7 @@ namespace SpectrumAnalyzerControl
             // Only Lna == 1 selects the button; any other value deselects it.
             if (data.PropertyName == "LNA")
             {
-                ((SA_Button)_level3Menu[SYSTEM_ID][LEVEL_SETTINGS_ID].Controls[3]).setSelected(SA.Lna == 1, true);
+                ((SA_Button)_level3Menu[SYSTEM_ID][LEVEL_SETTINGS_ID].Controls[LNA_ID]).setSelected(SA.Lna == 1, true);
             }
             // Only SignID == 1 selects the button; any other value deselects it.
             if (data.PropertyName == "SignalID")

@@ -46,7 +46,7 @@ namespace SpectrumAnalyzerControl
             SA.HoldMode = ValueHoldMode.None;
             // Submenu 1 of Trace holds the hold-mode buttons. They are all cleared to match
             // HoldMode None.
-            foreach (Control c in _level3Menu[TRACE_ID][1].Controls)
+            foreach (Control c in _level3Menu[TRACE_ID][HOLD_ID].Controls)
             {
                 ((SA_Button)c).setSelected(false);
             }
@@ -57,7 +57,7 @@ namespace SpectrumAnalyzerControl
             // A sample count of 1 means no averaging. Submenu 0 of Trace holds the averaging
             // buttons.
             SA.SampleCount = 1;
-            foreach (Control c in _level3Menu[TRACE_ID][0].Controls)
+            foreach (Control c in _level3Menu[TRACE_ID][AVG_ID].Controls)
             {
                 ((SA_Button)c).setSelected(false);
             }
@@ -236,7 +236,7 @@ namespace SpectrumAnalyzerControl
                 // markers 1 and above.
                 if (btnId > 0)
                 {
-                    ((SA_Button)(_level3Menu[1][btnId].Controls[3])).setSelected(_spectrumPanel.Markers[btnId].Delta);
+                    ((SA_Button)(_level3Menu[MARKER_ID][btnId].Controls[3])).setSelected(_spectrumPanel.Markers[btnId].Delta);
                 }
             }
             
@@ -313,7 +313,7 @@ namespace SpectrumAnalyzerControl
                     ((SA_Button)_level3Menu[SYSTEM_ID][LEVEL_SETTINGS_ID].Controls[j]).setSelected(false);
                     // Control index 3 is the LNA button. It is re-selected as a display-only state
                     // when SA.Lna is 1, after all the level buttons have been cleared.
-                    if (j == 3 && SA.Lna == 1)  ((SA_Button)_level3Menu[SYSTEM_ID][LEVEL_SETTINGS_ID].Controls[LNA_ID]).setSelected(true, true);
+                    if (j == LNA_ID && SA.Lna == 1)  ((SA_Button)_level3Menu[SYSTEM_ID][LEVEL_SETTINGS_ID].Controls[LNA_ID]).setSelected(true, true);
                 }
 
                 if (btnId == OPTIONS_ID)
@@ -916,7 +916,7 @@ namespace SpectrumAnalyzerControl
                 }
                 else _spectrumPanel.PropertyInEdit = SAProperty.Start;
 
-                ((SA_Button)_level3Menu[FREQ_ID][2].Controls[1]).setSelected(false);
+                ((SA_Button)_level3Menu[FREQ_ID][STARTSTOP_ID].Controls[STOP_FREQ]).setSelected(false);
             }
             else if (i == STOP_FREQ)
             {
@@ -927,7 +927,7 @@ namespace SpectrumAnalyzerControl
                 }
                 else _spectrumPanel.PropertyInEdit = SAProperty.Stop;
 
-                ((SA_Button)_level3Menu[FREQ_ID][2].Controls[0]).setSelected(false);
+                ((SA_Button)_level3Menu[FREQ_ID][STARTSTOP_ID].Controls[START_FREQ]).setSelected(false);
             }
 
             manageResize();

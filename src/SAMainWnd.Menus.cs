@@ -52,7 +52,7 @@ namespace SpectrumAnalyzerControl
             span.Controls.Add(createSimpleButton("MIN\nSPAN",  0, false,  new EventHandler(span_settings_click), null,11f, true));
             span.Controls.Add(createSimpleButton("FULL\nSPAN", 1, false,  new EventHandler(span_settings_click), null,11f, true));
             // Slot 1 matches the SPAN button at index 1.
-            freqSubmenus[1] = span;
+            freqSubmenus[SPAN_ID] = span;
             this._controlPanel.Controls.Add(span);
 
 
@@ -65,7 +65,7 @@ namespace SpectrumAnalyzerControl
             startStop.Controls.Add(createSimpleButton("STOP",   1, true,  new EventHandler(start_stop_settings_click), SAProperty.Stop.ToString(),  11f, true));
             // Slot 2 matches the START/STOP button, whose tag is null because it only opens this
             // submenu.
-            freqSubmenus[2] = startStop;
+            freqSubmenus[STARTSTOP_ID] = startStop;
             this._controlPanel.Controls.Add(startStop);
 
             Panel rbw = new Panel();
@@ -98,7 +98,7 @@ namespace SpectrumAnalyzerControl
                 rbw.Controls[1].Enabled = false;
             }
 
-            freqSubmenus[3] = rbw;
+            freqSubmenus[RBW_ID] = rbw;
             this._controlPanel.Controls.Add(rbw);
 
             Panel vbw = new Panel();
@@ -114,7 +114,7 @@ namespace SpectrumAnalyzerControl
                 vbw.Controls.Add(createSimpleButton(((int)Enum.GetValues(typeof(VBW)).GetValue(i)).ToString(), i, true, new EventHandler(vbw_settings_click), null, 13f, false));
             vbw.Controls.Add(createSimpleButton("AUTO", Enum.GetValues(typeof(VBW)).Length, true, new EventHandler(vbw_settings_click), null, 13f, false));
 
-            freqSubmenus[4] = vbw;
+            freqSubmenus[VBW_ID] = vbw;
             this._controlPanel.Controls.Add(vbw);
 
             // Registered under FREQ_ID so the menu switching code can find these submenus by level
@@ -250,7 +250,7 @@ namespace SpectrumAnalyzerControl
                 avg.Controls.Add(createSimpleButton(SA.sampleCntValues[i].ToString(), i, true, new EventHandler(sample_settings_click), null,15f, true));
             }
 
-            traceSubmenus[0] = avg;
+            traceSubmenus[AVG_ID] = avg;
             this._controlPanel.Controls.Add(avg);
 
             Panel hold = new ControlPanel();
@@ -264,7 +264,7 @@ namespace SpectrumAnalyzerControl
                 hold.Controls.Add(createSimpleButton(_holdModes[i], i, true, new EventHandler(hold_settings_click), null,12f, true));
             }
 
-            traceSubmenus[1] = hold;
+            traceSubmenus[HOLD_ID] = hold;
             this._controlPanel.Controls.Add(hold);
 
             Panel sweepMode = new Panel();
@@ -281,7 +281,7 @@ namespace SpectrumAnalyzerControl
             }
             ((SA_Button)sweepMode.Controls[0]).setSelected(true);
 
-            traceSubmenus[2] = sweepMode;
+            traceSubmenus[SWEEP_ID] = sweepMode;
             this._controlPanel.Controls.Add(sweepMode);
 
 
@@ -298,7 +298,7 @@ namespace SpectrumAnalyzerControl
             }
             ((SA_Button)detectorMode.Controls[0]).setSelected(true);
 
-            traceSubmenus[3] = detectorMode;
+            traceSubmenus[DETECT_ID] = detectorMode;
             this._controlPanel.Controls.Add(detectorMode);
 
 

@@ -280,7 +280,7 @@ namespace SpectrumAnalyzerControl {
 
                         setValueInput(true);
                     } else if (btnId == 3 && id > 0) {
-                        _spectrumPanel.Markers[id].Delta = !((SA_Button)_level3Menu[1][id].Controls[i]).IsSelected;
+                        _spectrumPanel.Markers[id].Delta = !((SA_Button)_level3Menu[MARKER_ID][id].Controls[i]).IsSelected;
                         btn_change_sign.Visible = _spectrumPanel.Markers[id].Delta;
 
                         if (_spectrumPanel.Markers[id].Type == Marker.FREQ) {
@@ -297,7 +297,7 @@ namespace SpectrumAnalyzerControl {
                     // clicks, so delta can combine with a marker type.
                     if (btnId != 3 || id == 0) {
                         if (i != 3 || id == 0) {
-                            ((SA_Button)_level3Menu[1][id].Controls[i]).setSelected(false);
+                            ((SA_Button)_level3Menu[MARKER_ID][id].Controls[i]).setSelected(false);
                         }
                     }
                 }
@@ -555,7 +555,7 @@ namespace SpectrumAnalyzerControl {
             for (int i = 0; i < ((Control)sender).Parent.Controls.Count; i++) {
                 if (i == btnId) {
                     // Button 3 toggles the LNA between 0 and 1 rather than starting a value edit.
-                    if (btnId == 3) {
+                    if (btnId == LNA_ID) {
                         if (SA.Lna == 0) {
                             SA.Lna = 1;
                             _spectrumPanel.LNAbool = true;
@@ -578,9 +578,9 @@ namespace SpectrumAnalyzerControl {
             // LNA selection is restored afterwards because the loop above deselects button 3
             // whenever another button is clicked.
             if (SA.Lna == 0) {
-                ((SA_Button)btn.Parent.Controls[3]).setSelected(false, true);
+                ((SA_Button)btn.Parent.Controls[LNA_ID]).setSelected(false, true);
             } else {
-                ((SA_Button)btn.Parent.Controls[3]).setSelected(true, true);
+                ((SA_Button)btn.Parent.Controls[LNA_ID]).setSelected(true, true);
             }
         }
 

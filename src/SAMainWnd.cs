@@ -705,9 +705,9 @@ namespace SpectrumAnalyzerControl
             _level2Menu[FREQ_ID].Controls[RBW_ID].Enabled = (!SA.ImportedMode &&  (SA.Family == SpectrumFamily.Sub3.ToString() || SA.Family == SpectrumFamily.V2.ToString() ) );
             ((SA_Button)_level3Menu[FREQ_ID][RBW_ID].Controls[(SA.Family == SpectrumFamily.Sub3.ToString() 
                 && Convert.ToInt32(SA.parameters[SAParam.MinFrequency]) >= 300000 
-                && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 3000000) ? 3 : 4]).setSelected(true);
+                && Convert.ToInt32(SA.parameters[SAParam.MaxFrequency]) <= 3000000) ? RBW300 : RBW1000]).setSelected(true);
             _level2Menu[FREQ_ID].Controls[VBW_ID].Enabled = (!SA.ImportedMode &&  (SA.Family == SpectrumFamily.Sub3.ToString() || SA.Family == SpectrumFamily.V2.ToString() ) );
-            ((SA_Button)_level3Menu[FREQ_ID][VBW_ID].Controls[4]).setSelected(true);
+            ((SA_Button)_level3Menu[FREQ_ID][VBW_ID].Controls[VBW100]).setSelected(true);
             _level2Menu[TRACE_ID].Controls[DETECT_ID].Enabled = (!SA.ImportedMode &&  (SA.Family != SpectrumFamily.V1.ToString() ) );
             //LNA and Attenuation values are not activated when SA is in Realtime mode for V2 cause there is no need for them
             _level3Menu[SYSTEM_ID][SAMainWnd.LEVEL_SETTINGS_ID].Controls[SAMainWnd.LNA_ID].Enabled = (!SA.ImportedMode && 
