@@ -167,15 +167,6 @@ namespace SpectrumAnalyzerControl
             float pmFreq = float.NaN;
             float pmBw = float.NaN;
 
-            var dev_attenuation = SA.Attenuation;
-            var dev_gain = SA.Gain;
-
-            if (SA.Family == SpectrumFamily.Sub3.ToString())
-            {
-                dev_attenuation = SA.Attenuation;
-                dev_gain = SA.Gain;
-            }            
-            
             if (_spectrumPanel.Markers[0].Type != Marker.None)
             {
                 markerFreq = _spectrumPanel.Markers[0].LocationOnSpectrum.X;
@@ -209,11 +200,11 @@ namespace SpectrumAnalyzerControl
                 {
                     if (SA.Family == SpectrumFamily.Sub3.ToString())
                     {
-                        sb.Append(div + (SA.ImportedFiles[0].Points[i].X / (float)1000).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture));
+                        sb.Append(div + (SA.ImportedFiles[0].Points[i].X / 1000f).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture));
                     }
                     else
                     {
-                        sb.Append(div + (SA.ImportedFiles[0].Points[i].X / (float)1000).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
+                        sb.Append(div + (SA.ImportedFiles[0].Points[i].X / 1000f).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
                     }
                     Console.WriteLine(SA.ImportedFiles[0].Points[SA.ImportedFiles[0].Points.Length - 1].X);
 
@@ -223,7 +214,6 @@ namespace SpectrumAnalyzerControl
                 sb.Append("\r\n");
 
 
-                int counter = 1;
                 foreach (SCC_IMPORT s in SA.ImportedFiles)
                 {
 
@@ -292,7 +282,6 @@ namespace SpectrumAnalyzerControl
                     {
                         Console.WriteLine("DISCARDING : " + s.FileName + " FROM CSV!");
                     }
-                    counter++;
                 }
                 File.WriteAllText(fullPath, sb.ToString());
             }
@@ -316,11 +305,11 @@ namespace SpectrumAnalyzerControl
                     }
                     if (SA.Family == SpectrumFamily.Sub3.ToString())
                     {
-                        sb.Append(div + (SA.spectrumPoints[i].X / (float)1000).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture));
+                        sb.Append(div + (SA.spectrumPoints[i].X / 1000f).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture));
                     }
                     else
                     {
-                        sb.Append(div + (SA.spectrumPoints[i].X / (float)1000).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
+                        sb.Append(div + (SA.spectrumPoints[i].X / 1000f).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
                 Console.WriteLine(SA.spectrumPoints[SA.spectrumPoints.Length - 1].X);
@@ -1006,7 +995,7 @@ namespace SpectrumAnalyzerControl
                         {
                             if (_spectrumPanel.PropertyInEdit == SAProperty.Span)
                             {
-                                _spectrumPanel.incrementValueInEdit(((int)_sliderDirection) * -1 * ((int)(SA.Span / 20)), true);
+                                _spectrumPanel.incrementValueInEdit(_sliderDirection * -1 * ((int)(SA.Span / 20)), true);
                             }
                             else if (_spectrumPanel.PropertyInEdit == SAProperty.RefOffset)
                             {
@@ -1023,7 +1012,7 @@ namespace SpectrumAnalyzerControl
                             else
                             {
                                 
-                                _spectrumPanel.incrementValueInEdit(((int)_sliderDirection) * ((int)(SA.Span / 20)), true);
+                                _spectrumPanel.incrementValueInEdit(_sliderDirection * ((int)(SA.Span / 20)), true);
                             }
                             _spectrumPanel.applyValueInEdit();
                         }
