@@ -52,7 +52,7 @@ namespace SpectrumAnalyzerControl
             span.Controls.Add(createSimpleButton("MIN\nSPAN",  0, false,  new EventHandler(span_settings_click), null,11f, true));
             span.Controls.Add(createSimpleButton("FULL\nSPAN", 1, false,  new EventHandler(span_settings_click), null,11f, true));
             // Slot 1 matches the SPAN button at index 1.
-            freqSubmenus[1] = span;
+            freqSubmenus[SPAN_ID] = span;
             this._controlPanel.Controls.Add(span);
 
 
@@ -65,7 +65,7 @@ namespace SpectrumAnalyzerControl
             startStop.Controls.Add(createSimpleButton("STOP",   1, true,  new EventHandler(start_stop_settings_click), SAProperty.Stop.ToString(),  11f, true));
             // Slot 2 matches the START/STOP button, whose tag is null because it only opens this
             // submenu.
-            freqSubmenus[2] = startStop;
+            freqSubmenus[STARTSTOP_ID] = startStop;
             this._controlPanel.Controls.Add(startStop);
 
             Panel rbw = new Panel();
@@ -98,7 +98,7 @@ namespace SpectrumAnalyzerControl
                 rbw.Controls[1].Enabled = false;
             }
 
-            freqSubmenus[3] = rbw;
+            freqSubmenus[RBW_ID] = rbw;
             this._controlPanel.Controls.Add(rbw);
 
             Panel vbw = new Panel();
@@ -114,7 +114,7 @@ namespace SpectrumAnalyzerControl
                 vbw.Controls.Add(createSimpleButton(((int)Enum.GetValues(typeof(VBW)).GetValue(i)).ToString(), i, true, new EventHandler(vbw_settings_click), null, 13f, false));
             vbw.Controls.Add(createSimpleButton("AUTO", Enum.GetValues(typeof(VBW)).Length, true, new EventHandler(vbw_settings_click), null, 13f, false));
 
-            freqSubmenus[4] = vbw;
+            freqSubmenus[VBW_ID] = vbw;
             this._controlPanel.Controls.Add(vbw);
 
             // Registered under FREQ_ID so the menu switching code can find these submenus by level
@@ -250,7 +250,7 @@ namespace SpectrumAnalyzerControl
                 avg.Controls.Add(createSimpleButton(SA.sampleCntValues[i].ToString(), i, true, new EventHandler(sample_settings_click), null,15f, true));
             }
 
-            traceSubmenus[0] = avg;
+            traceSubmenus[AVG_ID] = avg;
             this._controlPanel.Controls.Add(avg);
 
             Panel hold = new ControlPanel();
@@ -264,7 +264,7 @@ namespace SpectrumAnalyzerControl
                 hold.Controls.Add(createSimpleButton(_holdModes[i], i, true, new EventHandler(hold_settings_click), null,12f, true));
             }
 
-            traceSubmenus[1] = hold;
+            traceSubmenus[HOLD_ID] = hold;
             this._controlPanel.Controls.Add(hold);
 
             Panel sweepMode = new Panel();
@@ -281,7 +281,7 @@ namespace SpectrumAnalyzerControl
             }
             ((SA_Button)sweepMode.Controls[0]).setSelected(true);
 
-            traceSubmenus[2] = sweepMode;
+            traceSubmenus[SWEEP_ID] = sweepMode;
             this._controlPanel.Controls.Add(sweepMode);
 
 
@@ -298,7 +298,7 @@ namespace SpectrumAnalyzerControl
             }
             ((SA_Button)detectorMode.Controls[0]).setSelected(true);
 
-            traceSubmenus[3] = detectorMode;
+            traceSubmenus[DETECT_ID] = detectorMode;
             this._controlPanel.Controls.Add(detectorMode);
 
 
@@ -334,7 +334,7 @@ namespace SpectrumAnalyzerControl
             // Level 2 menu for tools
 
             Panel tool = null;
-            Panel[] traceSubmenus;
+            Panel[] toolsSubmenus;
 
 
             Panel toolsMenu = new ControlPanel();
@@ -352,7 +352,7 @@ namespace SpectrumAnalyzerControl
 
             // Sized after all five buttons are added, so the ID constants above index into it.
             // OVERLAY has no submenu and keeps a null slot.
-            traceSubmenus = new Panel[toolsMenu.Controls.Count];
+            toolsSubmenus = new Panel[toolsMenu.Controls.Count];
 
             this._level2Menu[TOOLS_ID] = toolsMenu;
             this._controlPanel.Controls.Add(toolsMenu);
@@ -370,7 +370,7 @@ namespace SpectrumAnalyzerControl
             // whenever level 3 menus are hidden.
             tool.Controls.Add(createSimpleButton("BW\nManual",       2, true, new EventHandler(pm_settings_click), _deselectTag, 13f, true));
             tool.Controls.Add(createSimpleButton("FREQ",             3, true, new EventHandler(pm_settings_click), _deselectTag, 13f, true));
-            traceSubmenus[PIB_ID] = tool;
+            toolsSubmenus[PIB_ID] = tool;
             this._controlPanel.Controls.Add(tool);
             this._controlPanel.Controls.Add(null);
 
@@ -391,7 +391,7 @@ namespace SpectrumAnalyzerControl
             tool.Controls.Add(createSimpleButton("SHOW\nSTATUS", REF_LINE_SHOW_STATUS_ID, true, new EventHandler(ref_line_menu_click), null, 11f, true));
             ((SA_Button)tool.Controls[REF_LINE_SHOW_STATUS_ID]).setSelected(true);
 
-            traceSubmenus[REF_LINE_MENU_ID] = tool;
+            toolsSubmenus[REF_LINE_MENU_ID] = tool;
             this._controlPanel.Controls.Add(tool);
 
             // Level 3 menus for Export
@@ -407,7 +407,7 @@ namespace SpectrumAnalyzerControl
             tool.Controls.Add(createSimpleButton("ADD\nTO\nREPORT",  ADD_TO_REPORT_ID, false, new EventHandler(export_settings_click), null, 11f, true));
             tool.Controls.Add(createSimpleButton("SHOW\nREPORT", SHOW_REPORT_ID,   false, new EventHandler(export_settings_click), null, 11f, true));
             tool.Controls.Add(createSimpleButton("NEW\nREPORT",  NEW_REPORT_ID,    false, new EventHandler(export_settings_click), null, 11f, true));
-            traceSubmenus[EXPORT_ID] = tool;
+            toolsSubmenus[EXPORT_ID] = tool;
             this._controlPanel.Controls.Add(tool);
 
             // Level 3 menus for Import
@@ -421,10 +421,10 @@ namespace SpectrumAnalyzerControl
             tool.Controls.Add(createSimpleButton("OPEN\nSCC",  IMPORT_ID,     false, new EventHandler(import_menu_click), null, 11f, false));
             tool.Controls.Add(createSimpleButton("ADD\nGPS",    IMPORT_GPX_ID,       false, new EventHandler(import_menu_click), null, 11f, false));
 
-            traceSubmenus[IMPORT_MENU_ID] = tool;
+            toolsSubmenus[IMPORT_MENU_ID] = tool;
             this._controlPanel.Controls.Add(tool);
 
-            this._level3Menu[TOOLS_ID] = traceSubmenus;
+            this._level3Menu[TOOLS_ID] = toolsSubmenus;
         }
 
         #endregion

@@ -26,16 +26,16 @@ namespace SpectrumAnalyzerControl
         /// </summary>
         private void SAMainWnd_MouseWheel(object sender, MouseEventArgs e)
         {
-            int g = 0;
+            int step = 0;
             if (e.Delta != 0)
             {
                 if (e.Delta > 0)
                 {
-                    g = 1;
+                    step = 1;
                 }
                 else
                 {
-                    g = -1;
+                    step = -1;
                 }
             }
 
@@ -50,38 +50,38 @@ namespace SpectrumAnalyzerControl
                         // Span steps by one twentieth of the current span, with the sign flipped
                         // so that a positive wheel delta narrows the span. For example, a span of
                         // 20000 gives a step of 1000, and a positive delta applies -1000.
-                        _spectrumPanel.incrementValueInEdit(g * -1 * ((int)(SA.Span / 20)), true);
+                        _spectrumPanel.incrementValueInEdit(step * -1 * ((int)(SA.Span / 20)), true);
                     }
                     else if (_spectrumPanel.PropertyInEdit == SAProperty.RefOffset
                         || _spectrumPanel.PropertyInEdit == SAProperty.RefLineLevel)
                     {
                         // Reference offset and reference line move by one SA.Unit per notch.
-                        _spectrumPanel.incrementValueInEdit(g * (int)SA.Unit, true);
+                        _spectrumPanel.incrementValueInEdit(step * (int)SA.Unit, true);
                     }
                     else if (_spectrumPanel.PropertyInEdit == SAProperty.MaxLevel
                         || _spectrumPanel.PropertyInEdit == SAProperty.MinLevel)
                     {
                         // Max and min level also step by one SA.Unit, but pass false as the second
                         // argument, unlike the reference properties.
-                        _spectrumPanel.incrementValueInEdit(g * (int)SA.Unit, false);
+                        _spectrumPanel.incrementValueInEdit(step * (int)SA.Unit, false);
                     }
                     else if (_spectrumPanel.PropertyInEdit == SAProperty.PMFreq
                         || _spectrumPanel.PropertyInEdit == SAProperty.PMBW)
                     {
                         // Power measurement frequency and bandwidth use a fixed step of 2000,
                         // whatever the span.
-                        _spectrumPanel.incrementValueInEdit(g * 2000, true);
+                        _spectrumPanel.incrementValueInEdit(step * 2000, true);
                     }
                     else if (_spectrumPanel.PropertyInEdit == SAProperty.Attenuation)
                     {
                         // Attenuation moves by exactly one per notch.
-                        _spectrumPanel.incrementValueInEdit(g, false);
+                        _spectrumPanel.incrementValueInEdit(step, false);
                     }
                     else//marker
                     {
                         // Any other edited property is treated as a marker and steps by span/20
                         // without the sign flip used for Span.
-                        _spectrumPanel.incrementValueInEdit(g * ((int)(SA.Span / 20)), true);
+                        _spectrumPanel.incrementValueInEdit(step * ((int)(SA.Span / 20)), true);
                     }
                     // The value is applied right after each step, so every wheel notch takes
                     // effect at once.
@@ -91,7 +91,7 @@ namespace SpectrumAnalyzerControl
                 {
                     // In imported mode the wheel moves one file forward or back, then restores the
                     // markers stored with that file.
-                    SA.changeActiveFile(g); markerFromScc();
+                    SA.changeActiveFile(step); markerFromScc();
                     this.Invoke(new MethodInvoker(delegate() { setImportInfo(); }));
                     
 
@@ -167,15 +167,6 @@ namespace SpectrumAnalyzerControl
             float pmFreq = float.NaN;
             float pmBw = float.NaN;
 
-            var dev_attenuation = SA.Attenuation;
-            var dev_gain = SA.Gain;
-
-            if (SA.Family == SpectrumFamily.Sub3.ToString())
-            {
-                dev_attenuation = SA.Attenuation;
-                dev_gain = SA.Gain;
-            }            
-            
             if (_spectrumPanel.Markers[0].Type != Marker.None)
             {
                 markerFreq = _spectrumPanel.Markers[0].LocationOnSpectrum.X;
@@ -209,11 +200,11 @@ namespace SpectrumAnalyzerControl
                 {
                     if (SA.Family == SpectrumFamily.Sub3.ToString())
                     {
-                        sb.Append(div + (SA.ImportedFiles[0].Points[i].X / (float)1000).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture));
+                        sb.Append(div + (SA.ImportedFiles[0].Points[i].X / 1000f).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture));
                     }
                     else
                     {
-                        sb.Append(div + (SA.ImportedFiles[0].Points[i].X / (float)1000).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
+                        sb.Append(div + (SA.ImportedFiles[0].Points[i].X / 1000f).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
                     }
                     Console.WriteLine(SA.ImportedFiles[0].Points[SA.ImportedFiles[0].Points.Length - 1].X);
 
@@ -223,7 +214,6 @@ namespace SpectrumAnalyzerControl
                 sb.Append("\r\n");
 
 
-                int counter = 1;
                 foreach (SCC_IMPORT s in SA.ImportedFiles)
                 {
 
@@ -292,7 +282,6 @@ namespace SpectrumAnalyzerControl
                     {
                         Console.WriteLine("DISCARDING : " + s.FileName + " FROM CSV!");
                     }
-                    counter++;
                 }
                 File.WriteAllText(fullPath, sb.ToString());
             }
@@ -316,11 +305,11 @@ namespace SpectrumAnalyzerControl
                     }
                     if (SA.Family == SpectrumFamily.Sub3.ToString())
                     {
-                        sb.Append(div + (SA.spectrumPoints[i].X / (float)1000).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture));
+                        sb.Append(div + (SA.spectrumPoints[i].X / 1000f).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture));
                     }
                     else
                     {
-                        sb.Append(div + (SA.spectrumPoints[i].X / (float)1000).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
+                        sb.Append(div + (SA.spectrumPoints[i].X / 1000f).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
                 Console.WriteLine(SA.spectrumPoints[SA.spectrumPoints.Length - 1].X);
@@ -814,7 +803,7 @@ namespace SpectrumAnalyzerControl
         /// </summary>
         private void procSliderChange()
         {
-            const int increment = 300; 
+            const int pause = 300; 
 
             while (true)
         {
@@ -839,7 +828,7 @@ namespace SpectrumAnalyzerControl
                             _spectrumPanel.incrementValueInEdit(1000 * _sliderDirection, false);
                         }
                     }
-                    System.Threading.Thread.Sleep(increment);
+                    System.Threading.Thread.Sleep(pause);
                 }
                 catch
                 {
@@ -869,9 +858,9 @@ namespace SpectrumAnalyzerControl
             {
                 // The text of the button at REALTIME_ID decides whether this switches to offline
                 // or to realtime.
-                SA_Button PRESET = ((SA_Button)_level2Menu[SYSTEM_ID].Controls[REALTIME_ID]);
+                SA_Button realtimeButton = ((SA_Button)_level2Menu[SYSTEM_ID].Controls[REALTIME_ID]);
 
-                if (PRESET.Text == "OFFLINE")
+                if (realtimeButton.Text == "OFFLINE")
                 {
                     // Going offline with no imports first prompts for an import. The switch
                     // happens only if something was imported.
@@ -896,7 +885,7 @@ namespace SpectrumAnalyzerControl
                         setRealtimeStatus(false);
                     }
                 }
-                else if (PRESET.Text == "REALTIME")
+                else if (realtimeButton.Text == "REALTIME")
                 {
                     _importedFilesControlPanelLeft.Visible = false;
 
@@ -1006,7 +995,7 @@ namespace SpectrumAnalyzerControl
                         {
                             if (_spectrumPanel.PropertyInEdit == SAProperty.Span)
                             {
-                                _spectrumPanel.incrementValueInEdit(((int)_sliderDirection) * -1 * ((int)(SA.Span / 20)), true);
+                                _spectrumPanel.incrementValueInEdit(_sliderDirection * -1 * ((int)(SA.Span / 20)), true);
                             }
                             else if (_spectrumPanel.PropertyInEdit == SAProperty.RefOffset)
                             {
@@ -1023,7 +1012,7 @@ namespace SpectrumAnalyzerControl
                             else
                             {
                                 
-                                _spectrumPanel.incrementValueInEdit(((int)_sliderDirection) * ((int)(SA.Span / 20)), true);
+                                _spectrumPanel.incrementValueInEdit(_sliderDirection * ((int)(SA.Span / 20)), true);
                             }
                             _spectrumPanel.applyValueInEdit();
                         }
