@@ -266,21 +266,21 @@ namespace SpectrumAnalyzerControl
             if (inputFilter != null)
                 buffer = inputFilter.Filter(buffer);
             //filter cursor position codes with following CR and LF codes
-            int _st = buffer.IndexOf("[");
+            int start = buffer.IndexOf("[");
 
-            if (_st > -1)
+            if (start > -1)
             {
-                int _end = buffer.IndexOf("H");
-                if (buffer.IndexOf(";") == _st + 3 && _end > _st + 3 && _end <= _st + 6)
+                int end = buffer.IndexOf("H");
+                if (buffer.IndexOf(";") == start + 3 && end > start + 3 && end <= start + 6)
                 {
-                    if (buffer.Length >= _end + 1)
-                        for (int iii = _end + 1; iii < buffer.Length; iii++)
+                    if (buffer.Length >= end + 1)
+                        for (int i = end + 1; i < buffer.Length; i++)
                         {
-                            if (buffer[iii] != '\n' && buffer[iii] != '\r' && buffer[iii] != ' ')
+                            if (buffer[i] != '\n' && buffer[i] != '\r' && buffer[i] != ' ')
                                 break;
-                            else _end = iii;
+                            else end = i;
                         }
-                    buffer = buffer.Remove(_st, _end - _st + 1);
+                    buffer = buffer.Remove(start, end - start + 1);
                 }
             }
 
