@@ -12,7 +12,7 @@ namespace SpectrumAnalyzerControl
         /// </summary>
         public static string AppName = "AirScout Spectrum Manager";
         public static string DeviceName = "AirScout Spectrum";
-        public static string DevicePreffix = "SA";
+        public static string DevicePrefix = "SA";
         
         public static Bitmap CompanyLogo = Properties.Resources.Tempo_Icon_Small;
         public static Bitmap AppLogo = Properties.Resources.Tempo_Icon_Large;

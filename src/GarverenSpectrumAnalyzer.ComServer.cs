@@ -24,7 +24,7 @@ namespace SpectrumAnalyzerControl
         
         protected System.Text.Encoding textEncoding = System.Text.Encoding.ASCII;
 
-        public static string SERVER_NAME = AppRes.DevicePreffix + " Server";
+        public static string SERVER_NAME = AppRes.DevicePrefix + " Server";
         public static int CHAR_TIMEOUT = 10;
 
         private int _comSpeed = 115200;
@@ -122,10 +122,10 @@ namespace SpectrumAnalyzerControl
                 if (answerString.ToLower().Contains(_deviceName))//Device Found!
                 {
                     SA.log("Login prompt received from remote COM server @ " + ipAddress);
-                    GarverenSpectrumAnalyzer.TelnetEvent(AppRes.DevicePreffix + " Server connected!");
+                    GarverenSpectrumAnalyzer.TelnetEvent(AppRes.DevicePrefix + " Server connected!");
                     try
                     {
-                        GarverenSpectrumAnalyzer.TelnetEvent(AppRes.DevicePreffix + " server login ...");
+                        GarverenSpectrumAnalyzer.TelnetEvent(AppRes.DevicePrefix + " server login ...");
                         if (proxyLogin())
                         {
                             GarverenSpectrumAnalyzer.TelnetEvent("Logged in OK!");
@@ -136,7 +136,7 @@ namespace SpectrumAnalyzerControl
                     catch (Exception e)
                     {
                         SA.log("Failed to connect to the : " + ipAddress + " Error : " + e.Message.ToString());
-                        GarverenSpectrumAnalyzer.TelnetEvent(AppRes.DevicePreffix + " server login/detect failed. Error = " + e.Message.ToString());
+                        GarverenSpectrumAnalyzer.TelnetEvent(AppRes.DevicePrefix + " server login/detect failed. Error = " + e.Message.ToString());
                         close();
                         return false;
                     }
@@ -343,7 +343,7 @@ namespace SpectrumAnalyzerControl
             }
             else if (answerString.ToLower().Contains("locked"))
             {
-                GarverenSpectrumAnalyzer.TelnetEvent(AppRes.DevicePreffix + " device in use!");
+                GarverenSpectrumAnalyzer.TelnetEvent(AppRes.DevicePrefix + " device in use!");
                 SA.SAError = MSG_LOCKED;
                 System.Threading.Thread.Sleep(5000);
                 close();

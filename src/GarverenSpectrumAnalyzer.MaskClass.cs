@@ -167,9 +167,9 @@ namespace SpectrumAnalyzerControl
             string deviceString = _device.ToString();
             deviceString = deviceString.Substring(3); //remove SC_
             if(deviceString.StartsWith("0_3"))
-                deviceString = "0.3-3 GHz " + AppRes.DevicePreffix + " ";
+                deviceString = "0.3-3 GHz " + AppRes.DevicePrefix + " ";
             else
-                deviceString = deviceString.Replace('_', '-') + " GHz " + AppRes.DevicePreffix + " ";
+                deviceString = deviceString.Replace('_', '-') + " GHz " + AppRes.DevicePrefix + " ";
 
             List<Point> calc = new List<Point>();
             List<Point> displ = new List<Point>();

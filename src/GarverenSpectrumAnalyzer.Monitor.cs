@@ -59,7 +59,7 @@ namespace SpectrumAnalyzerControl
                 {
                     string dir = mon.ResultsDir + "\\" + now.ToString(SpectrumMonitor.DIR_FORMAT);
                     Directory.CreateDirectory(dir);
-                    string file = dir + "\\" + AppRes.DevicePreffix + "_" + now.ToString(SpectrumMonitor.SCC_FORMAT);
+                    string file = dir + "\\" + AppRes.DevicePrefix + "_" + now.ToString(SpectrumMonitor.SCC_FORMAT);
 
                     float markerFreq = float.NaN, pibFreq = float.NaN, pibBw = float.NaN;
                     if (mon.SAPanel != null && mon.SAPanel.Markers[0].Type != Marker.None)

@@ -136,11 +136,11 @@ namespace SpectrumAnalyzerControl
             DateTime n = DateTime.Now;
             // The default name is the device prefix plus a yyyy_MM_dd_HH_mm_ss timestamp. When an
             // overlay is active, "_Overlay_Max_Hold_" is inserted before the timestamp.
-            string fileName = AppRes.DevicePreffix+ "_" + n.ToString("yyyy_MM_dd_HH_mm_ss");
+            string fileName = AppRes.DevicePrefix+ "_" + n.ToString("yyyy_MM_dd_HH_mm_ss");
 
             if (SA.Overlay != null)
             {
-                fileName = AppRes.DevicePreffix + "_Overlay_Max_Hold_" + n.ToString("yyyy_MM_dd_HH_mm_ss");
+                fileName = AppRes.DevicePrefix + "_Overlay_Max_Hold_" + n.ToString("yyyy_MM_dd_HH_mm_ss");
             }
 
             // Files go to the application folder under Personal unless a last-used path was
@@ -586,7 +586,7 @@ namespace SpectrumAnalyzerControl
                 System.Windows.Forms.MessageBox.Show("Failed to create spectrum image!", "Image Save Error", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                 return;
             }
-            string fileName = AppRes.DevicePreffix+"_Image_" + _imageTime.ToString("yyyy_MM_dd_HH_mm_ss");
+            string fileName = AppRes.DevicePrefix+"_Image_" + _imageTime.ToString("yyyy_MM_dd_HH_mm_ss");
 
 
             string path = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + AppRes.AppName;

@@ -129,7 +129,7 @@ namespace SpectrumAnalyzerControl
 
 
                     float indent = 20;
-                    grfx.DrawString(AppRes.DevicePreffix + " Server: " + SA.server.ipAddress, _saPropertyUnitFont, _unitBrush, new PointF(_specRect.X + indent, _specRect.Y + 60));
+                    grfx.DrawString(AppRes.DevicePrefix + " Server: " + SA.server.ipAddress, _saPropertyUnitFont, _unitBrush, new PointF(_specRect.X + indent, _specRect.Y + 60));
                     grfx.DrawString(status, _saPropertyUnitFont, bad ? _errorBrush : _unitBrush, new PointF(_specRect.X + indent, _specRect.Y + 80));
                 }
 

@@ -365,7 +365,7 @@ namespace SpectrumAnalyzerControl
         }
 
         /// <summary>
-        /// Looks for a path segment that contains AppRes.DevicePreffix and "J0S" or "ASP". It
+        /// Looks for a path segment that contains AppRes.DevicePrefix and "J0S" or "ASP". It
         /// splits that segment on '_' and returns its second and third parts. Example: a segment
         /// "X_A_B" gives "A B".
         /// </summary>
@@ -377,7 +377,7 @@ namespace SpectrumAnalyzerControl
             {
                 foreach (string s in _fullPath.Split('\\', '/'))
                 {
-                    if (s.Contains(AppRes.DevicePreffix))
+                    if (s.Contains(AppRes.DevicePrefix))
                     {
                         if (s.Contains("J0S") || s.Contains("ASP"))
                         {

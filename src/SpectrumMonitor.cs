@@ -30,9 +30,9 @@ namespace SpectrumAnalyzerControl
 
         private Dictionary<String, String> _comments = new Dictionary<string, string>
         {
-            {"host","# " + AppRes.DevicePreffix + " Server ip address or hostname"},
-            {"serverport","# " + AppRes.DevicePreffix + " Server tcpip port"},
-            {"servertype","# " + AppRes.DevicePreffix + " Server type Olimex, Mikrotik"},
+            {"host","# " + AppRes.DevicePrefix + " Server ip address or hostname"},
+            {"serverport","# " + AppRes.DevicePrefix + " Server tcpip port"},
+            {"servertype","# " + AppRes.DevicePrefix + " Server type Olimex, Mikrotik"},
 
             {"tracemode","# minhold, maxhold, minmaxhold, avg2, avg4, avg8, avg16"},
             {"maskfile","# mask file should be located in the same directory as the .smmc file"},
@@ -44,9 +44,9 @@ namespace SpectrumAnalyzerControl
             {"saveimage","# save "+AppRes.AppName+" image file in addition to .scc file"},
 
 
-            {"lcdon","# keep "+AppRes.DevicePreffix+" LCD screen on during monitoring session"},
+            {"lcdon","# keep "+AppRes.DevicePrefix+" LCD screen on during monitoring session"},
 
-            {"rbw","#  10 / 30 / 100 / 300 / 1000 kHz for " + AppRes.DevicePreffix + "_0.3-3 GHz; 100 / 300 / 1000 kHz for " + AppRes.DevicePreffix + "_V2"},
+            {"rbw","#  10 / 30 / 100 / 300 / 1000 kHz for " + AppRes.DevicePrefix + "_0.3-3 GHz; 100 / 300 / 1000 kHz for " + AppRes.DevicePrefix + "_V2"},
             {"vbw","# 1 / 3 / 10 / 30 / 100 kHz  "},
             {"lna","# set low noise amplifier on - 1, off - 0"},
             {"att","# set attenuation value [0-31]"},

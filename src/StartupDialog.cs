@@ -265,7 +265,7 @@ namespace SpectrumAnalyzerControl
                 if (sa != null && sa.IsDetected)
                 {
                     _devices.Add(sa);
-                    String displayString = AppRes.DevicePreffix + " Server @ " + SimpleSettings.AppSettings.SCServerAddress + " : " + getDisplayString(sa.ProductCode) + " " + getDisplayString(sa.SerialNumber);
+                    String displayString = AppRes.DevicePrefix + " Server @ " + SimpleSettings.AppSettings.SCServerAddress + " : " + getDisplayString(sa.ProductCode) + " " + getDisplayString(sa.SerialNumber);
 
                     try
                     {
@@ -305,7 +305,7 @@ namespace SpectrumAnalyzerControl
                     if (sa.IsDetected)
                     {
                         _devices.Add(sa);
-                        String displayString = AppRes.DevicePreffix + " @ " + port + " (" + getDisplayString(sa.Drive) + ") : " + getDisplayString(sa.ProductCode) + " " + getDisplayString(sa.SerialNumber);
+                        String displayString = AppRes.DevicePrefix + " @ " + port + " (" + getDisplayString(sa.Drive) + ") : " + getDisplayString(sa.ProductCode) + " " + getDisplayString(sa.SerialNumber);
                         // Only devices reporting both product code and serial number get a cache
                         // record and a sync.
                         if (sa.ProductCode != null && sa.SerialNumber != null)
@@ -745,7 +745,7 @@ namespace SpectrumAnalyzerControl
             }
             foreach (DirectoryInfo di in directories)
             {
-                if (di.Name.StartsWith(AppRes.DevicePreffix))
+                if (di.Name.StartsWith(AppRes.DevicePrefix))
                 {
                     if (di.GetFiles().Length > 0)
                     {
@@ -934,9 +934,9 @@ namespace SpectrumAnalyzerControl
                 {
                     while (true)
                     {
-                        if (Directory.Exists(_workingDir + "\\" + AppRes.DevicePreffix + "_" + _sernum + "_" + _product))
+                        if (Directory.Exists(_workingDir + "\\" + AppRes.DevicePrefix + "_" + _sernum + "_" + _product))
                         {
-                            return _workingDir + "\\" + AppRes.DevicePreffix + "_" + _sernum + "_" + _product;
+                            return _workingDir + "\\" + AppRes.DevicePrefix + "_" + _sernum + "_" + _product;
                         }
                         else
                         {
@@ -946,7 +946,7 @@ namespace SpectrumAnalyzerControl
                                 // CreateDirectory, which also creates missing parents. The notice
                                 // therefore appears only when the base was newly made.
                                 bool created = new DirectoryInfo(_workingDir).Exists;
-                                Directory.CreateDirectory(_workingDir + "\\" + AppRes.DevicePreffix + "_" + _sernum + "_" + _product);
+                                Directory.CreateDirectory(_workingDir + "\\" + AppRes.DevicePrefix + "_" + _sernum + "_" + _product);
                                 if (!created)
                                 {
                                     MessageBox.Show(AppRes.AppName + "'s directory was created in MyDocuments.", "Working Directory Created", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -954,7 +954,7 @@ namespace SpectrumAnalyzerControl
                             }
                             catch (Exception ex)
                             {
-                                DialogResult dr = MessageBox.Show("Unable to create local spectrum file directory : " + _workingDir + "\\" + AppRes.DevicePreffix + "_" + _sernum + "_" + _product + ". Error : " + ex.Message.ToString() + ".Do you want to select alternate working directory ?", "Directory Access Error", MessageBoxButtons.YesNo, MessageBoxIcon.Error);
+                                DialogResult dr = MessageBox.Show("Unable to create local spectrum file directory : " + _workingDir + "\\" + AppRes.DevicePrefix + "_" + _sernum + "_" + _product + ". Error : " + ex.Message.ToString() + ".Do you want to select alternate working directory ?", "Directory Access Error", MessageBoxButtons.YesNo, MessageBoxIcon.Error);
                                 if (dr == DialogResult.No)
                                 {
                                     return null;
