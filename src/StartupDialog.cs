@@ -35,23 +35,17 @@ namespace SpectrumAnalyzerControl
             // through setMaxProgress.
             _pbMain.Maximum = 10;
 
-            Control b = createSimpleButton("ReDetect", 0, false, new EventHandler(detectDevices), "Detect", 11, false);
-            _buttonPanel.Controls.Add(b);
+            _buttonPanel.Controls.Add(createSimpleButton("ReDetect", 0, false, new EventHandler(detectDevices), "Detect", 11, false));
 
-            Control b2 = createSimpleButton("Start\nRealtime", 1, false, new EventHandler(openMainWnd), "START_MAIN", 11, false);
-            _buttonPanel.Controls.Add(b2);
+            _buttonPanel.Controls.Add(createSimpleButton("Start\nRealtime", 1, false, new EventHandler(openMainWnd), "START_MAIN", 11, false));
 
-            Control b3 = createSimpleButton("Import\nLocal\nNew", 2, false, new EventHandler(openMainWndViewer), "START_MAIN_Viewer", 11, false);
-            _buttonPanel.Controls.Add(b3);
+            _buttonPanel.Controls.Add(createSimpleButton("Import\nLocal\nNew", 2, false, new EventHandler(openMainWndViewer), "START_MAIN_Viewer", 11, false));
 
-            Control b4 = createSimpleButton("Import\nLocal\nAll", 3, false, new EventHandler(openMainWndViewerAll), "START_MAIN_Viewer", 11, false);
-            _buttonPanel.Controls.Add(b4);
+            _buttonPanel.Controls.Add(createSimpleButton("Import\nLocal\nAll", 3, false, new EventHandler(openMainWndViewerAll), "START_MAIN_Viewer", 11, false));
 
-            Control b5 = createSimpleButton("Import\nFiles", 4, false, new EventHandler(openMainWndViewerFiles), "START_MAIN_Files", 11, false);
-            _buttonPanel.Controls.Add(b5);
+            _buttonPanel.Controls.Add(createSimpleButton("Import\nFiles", 4, false, new EventHandler(openMainWndViewerFiles), "START_MAIN_Files", 11, false));
 
-            Control b6 = createSimpleButton("Exit", 5, false, new EventHandler(exitApp), "Exit", 11, false);
-            _buttonPanel.Controls.Add(b6);
+            _buttonPanel.Controls.Add(createSimpleButton("Exit", 5, false, new EventHandler(exitApp), "Exit", 11, false));
 
 
 
@@ -63,7 +57,7 @@ namespace SpectrumAnalyzerControl
         {
             // The disk cache is loaded before detection starts so detected devices can match their
             // existing records by product and serial number.
-            _fileCache.AddRange(SC_FILE_STATUS.getLocalCache().ToArray());
+            _fileCache.AddRange(SC_FILE_STATUS.getLocalCache());
             if (_chLocalDevices.Items.Count > 0)
             {
                 _chLocalDevices.Enabled = true;
@@ -208,7 +202,6 @@ namespace SpectrumAnalyzerControl
                 }
                 catch { }
             }
-            _portCache = null;
             _portCache = new List<SerialPort>();
 
             if (closeServerConnection)
@@ -314,36 +307,36 @@ namespace SpectrumAnalyzerControl
                             // Pauses two seconds for each such device before matching and syncing
                             // its cache.
                             Thread.Sleep(2000);
-                            SC_FILE_STATUS cr = null;
-                            foreach (SC_FILE_STATUS ssr in _fileCache)
+                            SC_FILE_STATUS record = null;
+                            foreach (SC_FILE_STATUS cached in _fileCache)
                             {
-                                if (ssr.Product == sa.ProductCode && ssr.Sernum == sa.SerialNumber)
+                                if (cached.Product == sa.ProductCode && cached.Sernum == sa.SerialNumber)
                                 {
-                                    cr = ssr;
+                                    record = cached;
                                     // Records loaded by getLocalCache have no drive, so CurvesDir
                                     // would be null and sync would copy nothing. Attaching the
                                     // detected drive lets the matching cache record pull files
                                     // from the device.
-                                    cr.Drive = sa.Drive;
+                                    record.Drive = sa.Drive;
                                     break;
                                 }
                             }
-                            if (cr == null)
+                            if (record == null)
                             {
                                 // A new record is made only when the drive is known. A device
                                 // without one is still listed but gets no cache entry.
                                 if (sa.ProductCode != null && sa.SerialNumber != null && sa.Drive != null)
                                 {
-                                    cr = new SC_FILE_STATUS(sa.ProductCode, sa.SerialNumber, sa.Drive);
-                                    _fileCache.Add(cr);
+                                    record = new SC_FILE_STATUS(sa.ProductCode, sa.SerialNumber, sa.Drive);
+                                    _fileCache.Add(record);
                                 }
                             }
 
-                            if (cr != null)
+                            if (record != null)
                             {
                                 try
                                 {
-                                    cr.sync();
+                                    record.sync();
                                 }
                                 catch (Exception ex)
                                 {
@@ -721,7 +714,7 @@ namespace SpectrumAnalyzerControl
 
         public static List<SC_FILE_STATUS> getLocalCache()
         {
-            List<SC_FILE_STATUS> cr = new List<SC_FILE_STATUS>();
+            List<SC_FILE_STATUS> records = new List<SC_FILE_STATUS>();
 
             DirectoryInfo[] directories = null;
             if (SimpleSettings.AppSettings.WorkingDirectory.Trim().Length == 0)
@@ -730,7 +723,7 @@ namespace SpectrumAnalyzerControl
 
                 if (!baseCache.Exists)
                 {
-                    return cr;
+                    return records;
                 }
                 directories = baseCache.GetDirectories();
             }
@@ -739,7 +732,7 @@ namespace SpectrumAnalyzerControl
                 DirectoryInfo baseCache = new DirectoryInfo(SimpleSettings.AppSettings.WorkingDirectory);
                 if (!baseCache.Exists)
                 {
-                    return cr;
+                    return records;
                 }
                 directories = baseCache.GetDirectories();
             }
@@ -753,21 +746,21 @@ namespace SpectrumAnalyzerControl
                         // folder named prefix_1234_ABC gives sernum 1234 and product ABC. Names
                         // with fewer than three parts are skipped, and folders holding no *.scc or
                         // *.rsc files are dropped.
-                        String[] args = di.Name.Split(new char[] { '_' });
-                        if (args.Length > 2)
+                        String[] parts = di.Name.Split(new char[] { '_' });
+                        if (parts.Length > 2)
                         {
-                            SC_FILE_STATUS scc = new SC_FILE_STATUS(args[2], args[1], null);
-                            scc.getLocalFiles();
-                            if (scc.LocalFiles.Count > 0)
+                            SC_FILE_STATUS record = new SC_FILE_STATUS(parts[2], parts[1], null);
+                            record.getLocalFiles();
+                            if (record.LocalFiles.Count > 0)
                             {
-                                cr.Add(scc);
+                                records.Add(record);
                             }
                         }
                     }
                 }
             }
 
-            return cr;
+            return records;
         }
 
         public String getFileString(FileInfo[] files)
@@ -791,10 +784,8 @@ namespace SpectrumAnalyzerControl
                 {
                     DirectoryInfo localDir = new DirectoryInfo(WorkingDir);
 
-                    FileInfo[] files = localDir.GetFiles("*.scc");
-                    FileInfo[] files2 = localDir.GetFiles("*.rsc");
-                    _existingFiles.AddRange(files);
-                    _existingFiles.AddRange(files2);
+                    _existingFiles.AddRange(localDir.GetFiles("*.scc"));
+                    _existingFiles.AddRange(localDir.GetFiles("*.rsc"));
                 }
                 catch
                 {
@@ -843,14 +834,14 @@ namespace SpectrumAnalyzerControl
                 List<FileInfo> deviceFiles = new List<FileInfo>(deviceDir.GetFiles("*.scc"));
                 deviceFiles.AddRange(deviceDir.GetFiles("*.rsc"));
 
-                foreach (FileInfo fi2 in deviceFiles)
+                foreach (FileInfo deviceFile in deviceFiles)
                 {
                     bool newFile = true;
                     // A device file counts as new only if its bytes match no existing local file,
                     // whatever its name. Each comparison reads both files in full.
-                    foreach (FileInfo fi1 in _existingFiles)
+                    foreach (FileInfo localFile in _existingFiles)
                     {
-                        if (FileEquals(fi1.FullName, fi2.FullName))
+                        if (FileEquals(localFile.FullName, deviceFile.FullName))
                         {
                             newFile = false;
                             break;
@@ -859,19 +850,19 @@ namespace SpectrumAnalyzerControl
 
                     if (newFile)
                     {
-                        String targetName = fi2.Name;
+                        String targetName = deviceFile.Name;
                         // On a name clash the smallest free numeric prefix is used. If A.scc and
                         // (1)A.scc exist, the copy becomes (2)A.scc.
-                        if (File.Exists(WorkingDir + "\\" + fi2.Name))
+                        if (File.Exists(WorkingDir + "\\" + deviceFile.Name))
                         {
                             int i = 1;
-                            while (File.Exists(WorkingDir + "\\" + "(" + i + ")" + fi2.Name))
+                            while (File.Exists(WorkingDir + "\\" + "(" + i + ")" + deviceFile.Name))
                             {
                                 i++;
                             }
-                            targetName = "(" + i + ")" + fi2.Name;
+                            targetName = "(" + i + ")" + deviceFile.Name;
                         }
-                        copyFile(fi2, targetName);
+                        copyFile(deviceFile, targetName);
                     }
                 }
             }
@@ -945,9 +936,9 @@ namespace SpectrumAnalyzerControl
                                 // Records whether the base directory existed before
                                 // CreateDirectory, which also creates missing parents. The notice
                                 // therefore appears only when the base was newly made.
-                                bool created = new DirectoryInfo(_workingDir).Exists;
+                                bool existed = new DirectoryInfo(_workingDir).Exists;
                                 Directory.CreateDirectory(_workingDir + "\\" + AppRes.DevicePrefix + "_" + _sernum + "_" + _product);
-                                if (!created)
+                                if (!existed)
                                 {
                                     MessageBox.Show(AppRes.AppName + "'s directory was created in MyDocuments.", "Working Directory Created", MessageBoxButtons.OK, MessageBoxIcon.Information);
                                 }
@@ -1030,10 +1021,10 @@ namespace SpectrumAnalyzerControl
             {
                 // Built fresh on each call, existing files first and new ones after, so changes to
                 // the returned list are not kept.
-                List<FileInfo> cr = new List<FileInfo>();
-                cr.AddRange(_existingFiles);
-                cr.AddRange(_newFiles);
-                return cr;
+                List<FileInfo> files = new List<FileInfo>();
+                files.AddRange(_existingFiles);
+                files.AddRange(_newFiles);
+                return files;
             }
         }
 
