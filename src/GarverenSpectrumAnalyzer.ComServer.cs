@@ -180,8 +180,8 @@ namespace SpectrumAnalyzerControl
 
         private bool checkPrompt(string rec, string[] prompts)
         {
-            foreach (string prmt in prompts)
-                if (rec.ToLower().Contains(prmt))
+            foreach (string prompt in prompts)
+                if (rec.ToLower().Contains(prompt))
                     return true;
             return false;
         }
@@ -252,11 +252,11 @@ namespace SpectrumAnalyzerControl
 
             if (iEndBuffer != len)
             {
-                for (int bb = 0; bb < rec.Length - 1; bb++)
+                for (int i = 0; i < rec.Length - 1; i++)
                 {
-                    if (rec[bb] == '\0' && rec[bb + 1] == '\0')
+                    if (rec[i] == '\0' && rec[i + 1] == '\0')
                     {
-                        iEndBuffer = bb;
+                        iEndBuffer = i;
                         break;
                     }
                 }
