@@ -20,7 +20,7 @@ namespace SpectrumAnalyzerControl
 
         public void addEntry(String msg, bool comlog)
         {
-            if (this != null && !this.IsDisposed)
+            if (!this.IsDisposed)
             {
                 // Invoke runs the append on the form's UI thread and blocks the caller until it is
                 // done.

@@ -30,7 +30,7 @@ namespace SpectrumAnalyzerControl
             SA = sa;
         }
         /// <summary>
-        /// compatiblity
+        /// compatibility
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
@@ -163,7 +163,7 @@ namespace SpectrumAnalyzerControl
                     // break if required amount of dots received
                     if (dotCount >= requiredDotCount)
                     {
-                        GarverenSpectrumAnalyzer.log("breaking after" + dotCount + " out of 20 timer :" + timer, false);
+                        GarverenSpectrumAnalyzer.log("breaking after" + dotCount + " out of " + requiredDotCount + " timer :" + timer, false);
                         break;
                     }
                 }

@@ -8,7 +8,7 @@ using SpectrumAnalyzerControl;
 namespace SimpleSettings
 {
     /// <summary>
-    /// Class is for keeping persistent appplication settings, eg. between runs. Settings are stored in file.
+    /// Class is for keeping persistent application settings, eg. between runs. Settings are stored in file.
     /// </summary>
     public class AppSettings
     {
@@ -148,7 +148,6 @@ namespace SimpleSettings
                 // CRLF endings match the line split in Refresh.
                 sb.Append("\r\n");
             }
-            string p = Application.LocalUserAppDataPath; //not used any more
             StreamWriter sw = null;
             try
             {
